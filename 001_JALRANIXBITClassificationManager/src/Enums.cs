@@ -1,0 +1,92 @@
+using System;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
+using JALRANIX.BIT.Common.API.Localization;
+
+namespace JALRANIX.BIT.ClassificationManager.API
+{
+    public static class Enums
+    {
+        /// <summary>
+        /// The numeric values are explicit, so reordering members does not change values that may
+        /// already be stored.
+        /// </summary>
+        public enum CobieParameterType
+        {
+            /// <summary>
+            ///     Maps to COBie.Type.[Component]
+            /// </summary>
+            TypeCategory = 0,
+
+            /// <summary>
+            ///     Maps to COBie.Component.System
+            /// </summary>
+            SystemCategory = 1,
+
+            /// <summary>
+            ///     Maps to COBie.Facility.[Component]
+            /// </summary>
+            FacilityCategory = 2,
+
+            /// <summary>
+            ///     Maps to COBie.Space.[Component]
+            /// </summary>
+            SpaceCategory = 3
+        }
+
+        public enum GenericTabs
+        {
+            Options = 0
+        }
+
+        public enum IconTypes
+        {
+            Active = 0,
+            Inactive = 1,
+            Unavailable = 2
+        }
+
+        /// <summary>
+        /// Invalid is the last member; GetImagePath throws for it, while GetDisplayFunction returns
+        /// error text.
+        /// </summary>
+        public enum SystemFunctions
+        {
+            Contact = 0,
+            Facility = 1,
+            Space = 2,
+            Element = 3,
+            Invalid = 4
+        }
+
+        /// <summary>
+        /// Any value without a tab name, including Invalid, falls to the shared error text instead
+        /// of throwing, so callers always get a displayable string.
+        /// </summary>
+        public static string GetDisplayFunction(SystemFunctions function)
+        {
+            switch (function)
+            {
+                case SystemFunctions.Contact:
+                    return CMResources.TabName_Contact;
+                case SystemFunctions.Facility:
+                    return CMResources.TabName_Facility;
+                case SystemFunctions.Space:
+                    return CMResources.TabName_Space;
+                case SystemFunctions.Element:
+                    return CMResources.TabName_Element;
+                default:
+                    return CommonResources.DefaultText_Error;
+            }
+        }
+
+        /// <summary>
+        /// Custom is the template written by CreateDefaultDB from the embedded custom workbook.
+        /// </summary>
+        public enum TemplateTypes
+        {
+            US = 0,
+            UK = 1,
+            Custom = 2
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace JALRANIX.BIT.Common.API.DataModel
+{
+    public class SettingsEquipmentData : BitToolSettingsBase
+    {
+        /// <summary>
+        /// Code identifying this tool's settings. It is marked non-localizable, so it is never
+        /// translated.
+        /// </summary>
+        [Localizable(false)]
+        public override string ApplicationCode => "ED";
+    }
+}

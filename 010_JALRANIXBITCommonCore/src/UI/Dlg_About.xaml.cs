@@ -1,0 +1,24 @@
+using System.Windows;
+
+namespace JALRANIX.BIT.Common.Core.UI
+{
+    public partial class Dlg_About
+    {
+        /// <summary>
+        /// The caller supplies the view model, which becomes the DataContext.
+        /// </summary>
+        public Dlg_About(AboutVM vm)
+        {
+            InitializeComponent();
+            DataContext = vm;
+        }
+        
+        /// <summary>
+        /// Closes the dialog without setting DialogResult.
+        /// </summary>
+        private void BtnOk_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Autodesk.Revit.DB;
+using JALRANIX.BIT.Common.API.DataModel;
+using JALRANIX.BIT.Common.API.Services;
+
+namespace BIT.Common.RevitAPI.Services.Implementation
+{
+    public class UnitConverter : IUnitConverter
+    {
+        public double ConvertToDbUnits(double value, DisplayUnitData units)
+        {
+            // EnumValue must hold a unit type identifier string, because it is wrapped directly as
+            // a ForgeTypeId.
+            var dummyUnits = new ForgeTypeId(units.EnumValue);
+            return UnitUtils.ConvertToInternalUnits(value, dummyUnits);
+        }
+
+        public double ConvertFromDbUnits(double value, DisplayUnitData units)
+        {
+            var dummyUnits = new ForgeTypeId(units.EnumValue);
+            return UnitUtils.ConvertFromInternalUnits(value, dummyUnits);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Globalization;
+using JALRANIX.BIT.StandardizedData.API.Localization;
+using BuiltInDatabases = JALRANIX.BIT.Common.API.Enums.BuiltInDatabases;
+
+namespace JALRANIX.BIT.StandardizedData.Core.Converters;
+
+/// <summary>
+/// One-way converter from a BuiltInDatabases value to its display title. ConvertBack is not
+/// supported.
+/// </summary>
+public class ConvBuiltInDatabase : System.Windows.Data.IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        BuiltInDatabases db;
+        // Null or any non-enum value throws instead of producing a blank title.
+        if (value is not BuiltInDatabases db1)
+        {
+            throw new ArgumentException("value was not a recognized enum type.");
+        }
+
+        db = db1;
+        
+        // ISO128703 is shown with the IFC title. Enum values not listed here throw.
+        return db switch
+        {
+            BuiltInDatabases.Custom => CMResources.BuiltInDbTitle_Custom,
+            BuiltInDatabases.Uniclass2015 => CMResources.BuiltInDbTitle_Uniclass2015,
+            BuiltInDatabases.OmniClass => CMResources.BuiltInDbTitle_OmniClass,
+            BuiltInDatabases.UniformatMasterFormat => CMResources.BuiltInDbTitle_UniFormatMasterFormat,
+            BuiltInDatabases.ISO128703 => CMResources.BuiltInDbTitle_IFC,
+            BuiltInDatabases.UniformatII => CMResources.BuiltInDbTitle_UniformatII,
+            BuiltInDatabases.FICM => CMResources.BuiltInDbTitle_FICM,
+            _ => throw new ArgumentOutOfRangeException()
+        };
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
+        throw new NotImplementedException();
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+namespace JALRANIX.BIT.StandardizedData.Core.Services.Implementation
+{
+    using System.Linq;
+    using API.DataModel;
+    using DataModel;
+    using ViewModel;
+
+    /// <summary>
+    /// Groups classification systems.
+    /// </summary>
+    public class SystemGrouper : ISystemGrouper
+    {
+        /// <summary>
+        /// Public Method GroupSystems.
+        /// </summary>
+        /// <param name="systems">The systems.</param>
+        /// <returns>
+        /// A List&lt;SystemGroup&gt; value.
+        /// </returns>
+        public List<SystemGroup> GroupSystems(IEnumerable<ClassificationSystem> systems)
+        {
+            var groups = new List<SystemGroup>();
+
+            // One group is made per distinct Function, in the order each value first appears; an
+            // empty input gives an empty list.
+            foreach (var by in systems.GroupBy(s => s.Function))
+            {
+                var group = new SystemGroup(by.Key);
+                foreach (var g in by)
+                {
+                    group.ClassificationSystems.Add(new ClassificationSystemVM(g));
+                }
+                
+                // The first system of each group is preselected; groups are never empty, since
+                // GroupBy only yields keys with members.
+                group.SelectedSystem = group.ClassificationSystems.FirstOrDefault();
+                groups.Add(group);
+            }
+
+            return groups;
+        }
+    }
+}

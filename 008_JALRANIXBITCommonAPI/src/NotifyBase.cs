@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace JALRANIX.BIT.Common.API
 {
@@ -16,7 +17,7 @@ namespace JALRANIX.BIT.Common.API
         /// Raises the PropertyChanged event for the given property name.
         /// </summary>
         /// <param name="propName"></param>
-        protected void OnPropertyChanged(string propName)
+        protected void OnPropertyChanged([CallerMemberName] string propName = null)
         {
             // With no subscribers PropertyChanged is null and nothing is raised; the null check
             // reads the delegate once.

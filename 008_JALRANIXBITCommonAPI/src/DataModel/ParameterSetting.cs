@@ -219,13 +219,13 @@ namespace JALRANIX.BIT.Common.API.DataModel
             UnitOptions = new List<DisplayUnitData>();
         }
 
-        public void SetNewUseType(Enums.ClassificationValueUseTypes useType, string concatenationValue, bool setDefault)
+        public void SetNewUseType(Enums.ClassificationValueUseTypes useType, string concatenationValue, bool setDefault = true)
         {
             CMValueUseType = useType;
             UpdateValues(setDefault, concatenationValue);
         }
 
-        public void SetNewClassificationValue(string key, string description, string concatenationValue, bool setDefault)
+        public void SetNewClassificationValue(string key, string description, string concatenationValue, bool setDefault = true)
         {
             // Key and description must be set before UpdateValues, because it reads them back from
             // these properties.

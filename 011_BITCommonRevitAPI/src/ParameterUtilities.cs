@@ -14,7 +14,7 @@ namespace BIT.Common.RevitAPI
     public static class ParameterUtilities
     {
 
-        public static string GetParameterValue(Parameter parameter)
+        public static string GetParameterValue(this Parameter parameter)
         {
             if (parameter == null)
             {
@@ -49,7 +49,7 @@ namespace BIT.Common.RevitAPI
                     throw new ArgumentOutOfRangeException();
             }
         }
-        public static void SetParameter(Parameter parameter, string value)
+        public static void SetParameter(this Parameter parameter, string value)
         {
             if (parameter == null)
             {

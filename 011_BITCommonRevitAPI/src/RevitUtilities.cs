@@ -9,7 +9,7 @@ namespace BIT.Common.RevitAPI
         /// <summary>
         /// Returns a room or space name without the number that may be appended to it.
         /// </summary>
-        public static string GetRealSpatialElementName(SpatialElement element)
+        public static string GetRealSpatialElementName(this SpatialElement element)
         {
             if (element == null)
             {
@@ -34,7 +34,7 @@ namespace BIT.Common.RevitAPI
         /// Maps category id integers to category names for the document. Adding a duplicate id
         /// would throw.
         /// </summary>
-        public static Dictionary<int, string> CreateCategoryIdMap(Document doc)
+        public static Dictionary<int, string> CreateCategoryIdMap(this Document doc)
         {
             var categoryDictionary = new Dictionary<int, string>();
             foreach (Category category in doc.Settings.Categories)
@@ -60,7 +60,7 @@ namespace BIT.Common.RevitAPI
         /// <summary>
         /// True only when the definition's data type is the Yes/No spec.
         /// </summary>
-        public static bool IsParameterYesNo(Parameter p)
+        public static bool IsParameterYesNo(this Parameter p)
         {
             if (p == null)
             {
@@ -70,7 +70,7 @@ namespace BIT.Common.RevitAPI
             return p.Definition.GetDataType().TypeId == SpecTypeId.Boolean.YesNo.TypeId;
         }
 
-        public static bool IsParameterYesNo(FamilyParameter p)
+        public static bool IsParameterYesNo(this FamilyParameter p)
         {
             if (p == null)
             {

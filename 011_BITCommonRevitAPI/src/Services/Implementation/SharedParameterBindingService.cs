@@ -139,7 +139,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
         }
 
         /// <summary>
-        /// Returns true only when a binding exists and none of the given categories are bound; an
+        /// Returns true only when a binding exists and all of the given categories are bound; an
         /// empty category set also gives true.
         /// </summary>
         public bool ProjectHasBoundParameter(Document doc, Definition parameter, CategorySet categories)
@@ -150,7 +150,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                 return false;
             }
 
-            return categories.Cast<Category>().All(x => !existingBinding.Categories.Contains(x));
+            return categories.Cast<Category>().All(x => existingBinding.Categories.Contains(x));
         }
     }
 }

@@ -70,13 +70,20 @@ namespace BIT.Common.RevitAPI.Services.Implementation
             string xsDescription;
             switch (software)
             {
-                // Only EquipmentData and SpatialData get a manager here; other titles throw.
+                // Only ClassificationManager, EquipmentData and SpatialData get a manager here; other
+                // titles throw.
                 case SoftwareTitles.StandardizedData:
                     throw new InvalidOperationException("Standardized Data does not use extensible storage");
                 case SoftwareTitles.Cobie:
                     throw new InvalidOperationException($"COBie needs several xs managers that are initialized individually");
                 case SoftwareTitles.ModelChecker:
                     throw new InvalidOperationException($"Model Checker uses a different implementation of XS");
+                case SoftwareTitles.ClassificationManager:
+                    dataDict.Add("ExcelPath", "The path to the classification database");
+                    guid = "8f0d3c52-5b7e-4a61-9c2e-2d4f6a1b7e93";
+                    schemaName = "ClassificationManager_XS";
+                    xsDescription = "Extensible storage for Classification Manager";
+                    break;
                 case SoftwareTitles.EquipmentData:
                     dataDict.Add("ConfigPath", "The path to the configuration file");
                     // The GUID is the schema's identity in Revit extensible storage. Changing it

@@ -1,0 +1,43 @@
+// Stand-in for Revit's add-in attributes (RevitAPI.dll).
+using System;
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode
+    {
+        Manual,
+        ReadOnly
+    }
+
+    public enum RegenerationOption
+    {
+        Manual
+    }
+
+    public enum JournalingMode
+    {
+        UsingCommandData,
+        NoCommandData
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) => Mode = mode;
+        public TransactionMode Mode { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option) => Option = option;
+        public RegenerationOption Option { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class JournalingAttribute : Attribute
+    {
+        public JournalingAttribute(JournalingMode mode) => Mode = mode;
+        public JournalingMode Mode { get; }
+    }
+}

@@ -50,19 +50,20 @@ namespace JALRANIX.BIT.Common.API.Enums
     }
 
     /// <summary>
-    /// The classification databases that ship with Standardized Data. None is a database of the
-    /// user or company, NotApplicable the local pick list.
+    /// The classification databases that ship with Standardized Data. None, also named Custom and
+    /// NotApplicable, is any other database: a pick list or a database of the user or company.
     /// </summary>
     public enum BuiltInDatabases
     {
         None,
+        Custom = None,
+        NotApplicable = None,
         Uniclass2015,
         OmniClass,
         UniFormatIIMasterFormat,
         IFC,
         AstmE1557UniFormatII,
-        FICM,
-        NotApplicable
+        FICM
     }
 
     /// <summary>

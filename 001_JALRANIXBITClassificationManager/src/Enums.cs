@@ -30,7 +30,12 @@ namespace JALRANIX.BIT.ClassificationManager.API
             /// <summary>
             ///     Maps to COBie.Space.[Component]
             /// </summary>
-            SpaceCategory = 3
+            SpaceCategory = 3,
+
+            // Names that Standardized Data's callers give the same values
+            Component = TypeCategory,
+            System = SystemCategory,
+            Space = SpaceCategory
         }
 
         public enum GenericTabs
@@ -42,7 +47,8 @@ namespace JALRANIX.BIT.ClassificationManager.API
         {
             Active = 0,
             Inactive = 1,
-            Unavailable = 2
+            Unavailable = 2,
+            Disabled = Unavailable
         }
 
         /// <summary>
@@ -55,14 +61,28 @@ namespace JALRANIX.BIT.ClassificationManager.API
             Facility = 1,
             Space = 2,
             Element = 3,
-            Invalid = 4
+            Invalid = 4,
+
+            // Names that Standardized Data's callers give the same values
+            Contacts = Contact,
+            ContactFunction = Contact,
+            OmniClass = Facility,
+            Levels = Facility,
+            ProjectFunction = Facility,
+            Spaces = Space,
+            Rooms = Space,
+            RoomAreaFunction = Space,
+            Products = Element,
+            Component = Element,
+            FamilyFunction = Element,
+            InternalFunction = Invalid
         }
 
         /// <summary>
         /// Any value without a tab name, including Invalid, falls to the shared error text instead
         /// of throwing, so callers always get a displayable string.
         /// </summary>
-        public static string GetDisplayFunction(SystemFunctions function)
+        public static string GetDisplayFunction(this SystemFunctions function)
         {
             switch (function)
             {

@@ -1,4 +1,5 @@
 using JALRANIX.BIT.ClassificationManager.API.Localization;
+using JALRANIX.BIT.Common.API.Enums;
 using System;
 
 namespace JALRANIX.BIT.ClassificationManager.API.DataModel {
@@ -81,6 +82,12 @@ namespace JALRANIX.BIT.ClassificationManager.API.DataModel {
                 OnPropertyChanged("FilePath");
             }
         }
+
+        /// <summary>
+        /// The database of those that ship with Standardized Data that this one is; None for any
+        /// other database.
+        /// </summary>
+        public BuiltInDatabases BuiltInType { get; set; }
         #endregion
         #region Constructors
         /// <summary>

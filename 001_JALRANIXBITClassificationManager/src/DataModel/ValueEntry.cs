@@ -73,6 +73,15 @@ namespace JALRANIX.BIT.ClassificationManager.API.DataModel
 			}
 		}
 
+		/// <summary>
+		/// Called before the entry is shown: brings its child view up to date with the children and
+		/// the filter set while the system was read.
+		/// </summary>
+		public void PrepareForUIDisplay()
+		{
+			ChildView.Refresh();
+		}
+
 		public void SetExpansionRecursive(bool expand)
 		{
 			IsExpanded = expand;

@@ -72,6 +72,69 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Custom.
+        /// </summary>
+        public static string BuiltInDbTitle_Custom {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_Custom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FICM.
+        /// </summary>
+        public static string BuiltInDbTitle_FICM {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_FICM", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to IFC.
+        /// </summary>
+        public static string BuiltInDbTitle_IFC {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_IFC", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OmniClass.
+        /// </summary>
+        public static string BuiltInDbTitle_OmniClass {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_OmniClass", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Uniclass 2015.
+        /// </summary>
+        public static string BuiltInDbTitle_Uniclass2015 {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_Uniclass2015", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASTM E1557 UniFormat II.
+        /// </summary>
+        public static string BuiltInDbTitle_UniformatII {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_UniformatII", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to UniFormat / MasterFormat.
+        /// </summary>
+        public static string BuiltInDbTitle_UniFormatMasterFormat {
+            get {
+                return ResourceManager.GetString("BuiltInDbTitle_UniFormatMasterFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Unplaced element.
         /// </summary>
         public static string Default_UnplacedElement {
@@ -175,6 +238,33 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         public static string Error_Conversion_YesNo {
             get {
                 return ResourceManager.GetString("Error_Conversion_YesNo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reloading the database "{0}" met errors..
+        /// </summary>
+        public static string Error_Database_ReloadFailed {
+            get {
+                return ResourceManager.GetString("Error_Database_ReloadFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The workbook of the database "{0}" could not be read..
+        /// </summary>
+        public static string Error_DBLoad_ExcelRead {
+            get {
+                return ResourceManager.GetString("Error_DBLoad_ExcelRead", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The workbook of the database "{0}" could not be found or downloaded..
+        /// </summary>
+        public static string Error_DBLoad_LocalPathFailed {
+            get {
+                return ResourceManager.GetString("Error_DBLoad_LocalPathFailed", resourceCulture);
             }
         }
         
@@ -501,6 +591,15 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Pick List.
+        /// </summary>
+        public static string Label_Picklist {
+            get {
+                return ResourceManager.GetString("Label_Picklist", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Select Classification:.
         /// </summary>
         public static string Label_SelectClassification {
@@ -703,11 +802,29 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Classifications.
+        /// </summary>
+        public static string Ribbon_CommandName_Classifications {
+            get {
+                return ResourceManager.GetString("Ribbon_CommandName_Classifications", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Configuration.
         /// </summary>
         public static string Ribbon_CommandName_CreateConfig {
             get {
                 return ResourceManager.GetString("Ribbon_CommandName_CreateConfig", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Pick Lists.
+        /// </summary>
+        public static string Ribbon_CommandName_PickLists {
+            get {
+                return ResourceManager.GetString("Ribbon_CommandName_PickLists", resourceCulture);
             }
         }
         
@@ -771,6 +888,15 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         public static string Ribbon_CommandTooltip_ConfigureEquipmentData {
             get {
                 return ResourceManager.GetString("Ribbon_CommandTooltip_ConfigureEquipmentData", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Assign values from a pick list to elements..
+        /// </summary>
+        public static string Ribbon_CommandTooltip_PickLists {
+            get {
+                return ResourceManager.GetString("Ribbon_CommandTooltip_PickLists", resourceCulture);
             }
         }
         
@@ -843,6 +969,15 @@ namespace JALRANIX.BIT.ClassificationManager.API.Localization {
         public static string TabName_Space {
             get {
                 return ResourceManager.GetString("TabName_Space", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select the folder of the pick lists.
+        /// </summary>
+        public static string Title_PickListFolderDialog {
+            get {
+                return ResourceManager.GetString("Title_PickListFolderDialog", resourceCulture);
             }
         }
         

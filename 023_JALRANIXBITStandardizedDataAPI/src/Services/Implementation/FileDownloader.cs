@@ -1,4 +1,5 @@
 using System.Net;
+using JALRANIX.BIT.ClassificationManager.API.Services;
 
 namespace JALRANIX.BIT.StandardizedData.API.Services.Implementation
 {

@@ -1,5 +1,6 @@
 using JALRANIX.BIT.Common.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.Services;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

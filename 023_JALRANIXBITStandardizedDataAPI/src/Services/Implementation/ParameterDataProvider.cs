@@ -1,5 +1,6 @@
-using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

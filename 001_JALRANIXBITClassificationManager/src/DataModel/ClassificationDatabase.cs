@@ -84,8 +84,8 @@ namespace JALRANIX.BIT.ClassificationManager.API.DataModel {
         }
 
         /// <summary>
-        /// The database of those that ship with Standardized Data that this one is; None for any
-        /// other database.
+        /// Which of the databases that ship with Standardized Data this one is; None for any other
+        /// database.
         /// </summary>
         public BuiltInDatabases BuiltInType { get; set; }
         #endregion

@@ -49,7 +49,7 @@ namespace BIT.Tests.StandardizedData
             {
                 AddSheet(package, "Parts", "Element",
                     new object[] { "Level", "Number", "Description", "Category", "Rooms" },
-                    new object[] { 1, "P1", "Doors", -2000023, "R1" },
+                    new object[] { 1, "P1", "Doors", null, "R1" },
                     new object[] { 2, "P1.1", "Single door", -2000023 },
                     new object[] { 3, "P1.1.1", "Glazed door", -2000023 },
                     new object[] { 1, "P2", "Walls", -2000011, "R2" },
@@ -102,7 +102,7 @@ namespace BIT.Tests.StandardizedData
                 var mapping = parts.TopLevelEntries[0].MappedValues.Single();
                 Assert.Equal(("R1", rooms), (mapping.Value, mapping.MappedSystem));
                 Assert.Equal(new[] { "Any", "Doors", "Walls" }, parts.CategoryOptions);
-                Assert.Equal(new[] { -2000023, -2000011, -1, 999 }, parts.TopLevelEntries.Select(x => x.CategoryId));
+                Assert.Equal(new[] { -1, -2000011, -1, 999 }, parts.TopLevelEntries.Select(x => x.CategoryId));
 
                 // The sheet without a valid function, the rows without a level or a parent, and the
                 // two categories that can't be taken.

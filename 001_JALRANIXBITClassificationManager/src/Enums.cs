@@ -75,7 +75,11 @@ namespace JALRANIX.BIT.ClassificationManager.API
             Products = Element,
             Component = Element,
             FamilyFunction = Element,
-            InternalFunction = Invalid
+            InternalFunction = Invalid,
+
+            // Names that the older Classification Manager views (002) give the same values
+            Zone = Facility,
+            Unknown = Invalid
         }
 
         /// <summary>

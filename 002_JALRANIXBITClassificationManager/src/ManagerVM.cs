@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.API.Services;
 using JALRANIX.BIT.ClassificationManager.API.XlConnector;

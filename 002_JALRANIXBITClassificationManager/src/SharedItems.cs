@@ -14,6 +14,13 @@ using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.API.Services.Implementation;
+using ClassificationSystemService = JALRANIX.BIT.StandardizedData.API.Services.Implementation.ClassificationSystemService;
+using DbPublicDataService = JALRANIX.BIT.StandardizedData.API.Services.Implementation.DbPublicDataService;
+using FileDownloader = JALRANIX.BIT.StandardizedData.API.Services.Implementation.FileDownloader;
+using IClassificationSystemService = JALRANIX.BIT.StandardizedData.API.Services.IClassificationSystemService;
+using IParameterDataProvider = JALRANIX.BIT.StandardizedData.API.Services.IParameterDataProvider;
+using LocalCacheService = JALRANIX.BIT.StandardizedData.API.Services.Implementation.LocalCacheService;
+using ParameterDataProvider = JALRANIX.BIT.StandardizedData.API.Services.Implementation.ParameterDataProvider;
 
 namespace JALRANIX.BIT.ClassificationManager.Core
 {

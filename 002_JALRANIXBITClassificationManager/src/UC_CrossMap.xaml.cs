@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using JALRANIX.BIT.ClassificationManager.API.Attributes;
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
 using JALRANIX.BIT.Common.Core;
 using JetBrains.Annotations;

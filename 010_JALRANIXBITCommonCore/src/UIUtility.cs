@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -58,7 +59,7 @@ namespace JALRANIX.BIT.Common.Core
         /// All elements of type <typeparamref name="T"/> below <paramref name="parent"/> in the visual
         /// tree, depth first.
         /// </summary>
-        public static IEnumerable<T> FindVisualChildren<T>(DependencyObject parent) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent) where T : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
@@ -73,6 +74,15 @@ namespace JALRANIX.BIT.Common.Core
                     yield return grandChild;
                 }
             }
+        }
+
+        /// <summary>
+        /// The first element of type <typeparamref name="T"/> below <paramref name="parent"/> in the
+        /// visual tree, or null.
+        /// </summary>
+        public static T GetFirstVisualChild<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            return FindVisualChildren<T>(parent).FirstOrDefault();
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Localization;

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.Common.API.Localization;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.API.Services;
 using JALRANIX.BIT.ClassificationManager.Core.DataModel;

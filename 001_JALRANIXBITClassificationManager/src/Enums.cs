@@ -75,7 +75,9 @@ namespace JALRANIX.BIT.ClassificationManager.API
             Products = Element,
             Component = Element,
             FamilyFunction = Element,
-            InternalFunction = Invalid
+            InternalFunction = Invalid,
+            // No sheet has it, so no group is made for it
+            Family = Invalid
         }
 
         /// <summary>

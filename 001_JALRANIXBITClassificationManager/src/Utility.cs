@@ -86,6 +86,16 @@ namespace JALRANIX.BIT.ClassificationManager.API
         }
 
         /// <summary>
+        /// The icon of a database tab, e.g. "Icon_Sidebar_OmniClass_Active.png"; a database that is
+        /// not built in, such as the pick list, has the pick-list icon.
+        /// </summary>
+        public static Uri GetImagePath(Enums.IconTypes iconType, Common.API.Enums.BuiltInDatabases db)
+        {
+            string name = db == Common.API.Enums.BuiltInDatabases.None ? "PickList" : db.ToString();
+            return new Uri(@"pack://application:,,,/BIT.ClassificationManager.Core;component/Images/Icon_Sidebar_" + name + $"_{iconType}.png");
+        }
+
+        /// <summary>
         /// Returns only leaf entries, depth first: leaves of this level first, then leaves of each
         /// parent in order. An empty input gives an empty list.
         /// </summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using BuiltInDatabases = JALRANIX.BIT.Common.API.Enums.BuiltInDatabases;
 
 namespace JALRANIX.BIT.StandardizedData.Core.Converters;
@@ -22,15 +22,15 @@ public class ConvBuiltInDatabase : System.Windows.Data.IValueConverter
 
         db = db1;
         
-        // ISO128703 is shown with the IFC title. Enum values not listed here throw.
+        // Enum values not listed here throw.
         return db switch
         {
             BuiltInDatabases.Custom => CMResources.BuiltInDbTitle_Custom,
             BuiltInDatabases.Uniclass2015 => CMResources.BuiltInDbTitle_Uniclass2015,
             BuiltInDatabases.OmniClass => CMResources.BuiltInDbTitle_OmniClass,
-            BuiltInDatabases.UniformatMasterFormat => CMResources.BuiltInDbTitle_UniFormatMasterFormat,
-            BuiltInDatabases.ISO128703 => CMResources.BuiltInDbTitle_IFC,
-            BuiltInDatabases.UniformatII => CMResources.BuiltInDbTitle_UniformatII,
+            BuiltInDatabases.UniFormatIIMasterFormat => CMResources.BuiltInDbTitle_UniFormatMasterFormat,
+            BuiltInDatabases.IFC => CMResources.BuiltInDbTitle_IFC,
+            BuiltInDatabases.AstmE1557UniFormatII => CMResources.BuiltInDbTitle_UniformatII,
             BuiltInDatabases.FICM => CMResources.BuiltInDbTitle_FICM,
             _ => throw new ArgumentOutOfRangeException()
         };

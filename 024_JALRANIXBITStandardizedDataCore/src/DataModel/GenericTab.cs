@@ -1,8 +1,8 @@
 using System;
 using JALRANIX.BIT.Common.API.Localization;
-using JALRANIX.BIT.StandardizedData.API;
-using static JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 
 namespace JALRANIX.BIT.StandardizedData.Core.DataModel;
 

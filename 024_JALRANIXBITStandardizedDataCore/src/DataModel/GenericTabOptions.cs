@@ -6,7 +6,7 @@ namespace JALRANIX.BIT.StandardizedData.Core.DataModel;
 public class GenericTabOptions : GenericTab
 {
     private bool _visible = true;
-    public GenericTabOptions() : base(API.Enums.GenericTabs.Options)
+    public GenericTabOptions() : base(ClassificationManager.API.Enums.GenericTabs.Options)
     {
     }
     public override bool IsVisible

@@ -5,10 +5,11 @@ using System.Collections.Specialized;
 using System.Linq;
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Localization;
-using JALRANIX.BIT.StandardizedData.API;
+using JALRANIX.BIT.ClassificationManager.API;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
-using static JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 using JetBrains.Annotations;
 

@@ -11,5 +11,5 @@ public interface IManagerService
     [NotNull]
     ManagerVM GetManager();
 
-    void UpdateTabSelection(ManagerVM mgr, bool? isPickList);
+    void UpdateTabSelection(ManagerVM mgr, bool? isPickList = null);
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using SystemGroup = JALRANIX.BIT.StandardizedData.Core.DataModel.SystemGroup;
 using JALRANIX.BIT.StandardizedData.Core.DataModel;
 using JetBrains.Annotations;
 

@@ -2,8 +2,9 @@ using System;
 using System.Windows.Input;
 using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.Core;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using JALRANIX.BIT.ClassificationManager.API.Services;
 using JetBrains.Annotations;
 using Microsoft.Win32;
 

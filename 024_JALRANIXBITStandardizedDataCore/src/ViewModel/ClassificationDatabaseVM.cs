@@ -14,11 +14,16 @@ using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.Core;
 using JALRANIX.BIT.StandardizedData.Core.DataModel;
-using JALRANIX.BIT.StandardizedData.API;
+using JALRANIX.BIT.ClassificationManager.API;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using SystemGroup = JALRANIX.BIT.StandardizedData.Core.DataModel.SystemGroup;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
+using Utility = JALRANIX.BIT.ClassificationManager.API.Utility;
 using JALRANIX.BIT.StandardizedData.Core.Services;
 
 namespace JALRANIX.BIT.StandardizedData.Core.ViewModel

@@ -3,10 +3,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using JALRANIX.BIT.Common.API;
-using JALRANIX.BIT.StandardizedData.API;
+using JALRANIX.BIT.ClassificationManager.API;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
-using static JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JetBrains.Annotations;
 
 namespace JALRANIX.BIT.StandardizedData.Core.ViewModel;

@@ -9,8 +9,10 @@ using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.Common.Core;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using JALRANIX.BIT.ClassificationManager.API.Services;
 using JetBrains.Annotations;
 using Microsoft.Win32;
 

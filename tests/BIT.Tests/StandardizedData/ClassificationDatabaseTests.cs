@@ -43,7 +43,7 @@ namespace BIT.Tests.StandardizedData
                     sheet.Cells[8 + r, 1 + c].Value = rows[r][c];
         }
 
-        private static string WriteWorkbook(TempFolder temp)
+        internal static string WriteWorkbook(TempFolder temp)
         {
             using (var package = new ExcelPackage())
             {

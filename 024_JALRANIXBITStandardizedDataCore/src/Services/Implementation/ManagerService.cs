@@ -6,6 +6,8 @@ using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
 using JALRANIX.BIT.StandardizedData.Core.DataModel;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 

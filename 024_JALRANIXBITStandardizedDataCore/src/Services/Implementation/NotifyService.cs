@@ -8,6 +8,7 @@ namespace JALRANIX.BIT.StandardizedData.Core.Services.Implementation
     using JALRANIX.BIT.StandardizedData.Core.UI;
     using JALRANIX.BIT.StandardizedData.Core.ViewModel;
     using API.Services;
+    using JALRANIX.BIT.ClassificationManager.API.Services;
     using DataModel;
 
     /// <summary>

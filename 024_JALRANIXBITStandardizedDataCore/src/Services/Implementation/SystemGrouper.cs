@@ -4,6 +4,8 @@ namespace JALRANIX.BIT.StandardizedData.Core.Services.Implementation
 {
     using System.Linq;
     using API.DataModel;
+    using JALRANIX.BIT.ClassificationManager.API.DataModel;
+    using SystemGroup = JALRANIX.BIT.StandardizedData.Core.DataModel.SystemGroup;
     using DataModel;
     using ViewModel;
 

@@ -76,6 +76,8 @@ namespace JALRANIX.BIT.ClassificationManager.API
             Component = Element,
             FamilyFunction = Element,
             InternalFunction = Invalid,
+            // No sheet has it, so no group is made for it
+            Family = Invalid,
 
             // Names that the older Classification Manager views (002) give the same values
             Zone = Facility,

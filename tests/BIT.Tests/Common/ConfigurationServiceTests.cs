@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.Common.API.Services.Implementation;
-using PublicServer;
 using Xunit;
 
 namespace BIT.Tests.Common
@@ -45,27 +43,14 @@ namespace BIT.Tests.Common
         [InlineData(null, true, null)]
         public async Task PublicServiceListsTheServedConfigurationsOfOneTool(string list, bool hasError, string title)
         {
-            var before = ServiceContainer.SettingService;
-            using (var temp = new TempFolder())
-            using (var server = new FileServer(temp.Path))
+            using (var site = new PublicSite())
             {
-                if (list != null) File.WriteAllText(temp.File("configurations.json"), list);
-                var settingsService = new SettingsService(temp.File("Settings.json"));
-                var settings = settingsService.GetSettings();
-                settings.PublicConfigurationsUrl = server.BaseUrl + "configurations.json";
-                settingsService.SaveSettings(settings);
-                ServiceContainer.SettingService = settingsService;
-                try
-                {
-                    var result = await new ConfigurationService().GetConfigs("ED");
+                if (list != null) File.WriteAllText(site.Temp.File("configurations.json"), list);
 
-                    Assert.Equal(hasError, result.HasError);
-                    Assert.Equal(title == null ? new string[0] : new[] { title }, result.ResultContent.Select(x => x.Title));
-                }
-                finally
-                {
-                    ServiceContainer.SettingService = before;
-                }
+                var result = await new ConfigurationService().GetConfigs("ED");
+
+                Assert.Equal(hasError, result.HasError);
+                Assert.Equal(title == null ? new string[0] : new[] { title }, result.ResultContent.Select(x => x.Title));
             }
         }
     }

@@ -1,13 +1,11 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.Common.API.Services.Implementation;
 using JALRANIX.BIT.Common.Core.ViewModel;
-using PublicServer;
 using Xunit;
 
 namespace BIT.Tests.Core
@@ -36,40 +34,27 @@ namespace BIT.Tests.Core
         [InlineData(false)]
         public async Task StartVMListsRecentPublicAndCompanyConfigurationsAndSelectsTheStoredOne(bool serverHasList)
         {
-            var before = ServiceContainer.SettingService;
-            using (var temp = new TempFolder())
-            using (var server = new FileServer(temp.Path))
+            using (var site = new PublicSite())
             {
+                var temp = site.Temp;
                 if (serverHasList) File.WriteAllText(temp.File("configurations.json"), "[{\"Title\":\"Pumps\",\"ApplicationCode\":\"ED\",\"FilePath\":\"http://x/Pumps.xml\"}]");
-                var settingsService = new SettingsService(temp.File("Settings.json"));
-                var bitSettings = settingsService.GetSettings();
-                bitSettings.PublicConfigurationsUrl = server.BaseUrl + "configurations.json";
-                settingsService.SaveSettings(bitSettings);
-                ServiceContainer.SettingService = settingsService;
-                try
-                {
-                    Directory.CreateDirectory(temp.File("company"));
-                    File.WriteAllText(temp.File("company/Fans.xml"), "<Config/>");
-                    var recent = new RecentFileService("ED", temp.Path);
-                    recent.AddRecent(new Configuration { Title = "Valves", FilePath = temp.File("Valves.xml") });
-                    var settings = new SettingsEquipmentData();
-                    var publicTask = new ConfigurationService().GetConfigs(settings.ApplicationCode);
-                    var localTask = new ConfigurationServiceLocal(new[] { temp.File("company") }, new TitleFromFileName()).GetConfigs(settings.ApplicationCode);
-                    await Task.WhenAll(publicTask, localTask);
+                Directory.CreateDirectory(temp.File("company"));
+                File.WriteAllText(temp.File("company/Fans.xml"), "<Config/>");
+                var recent = new RecentFileService("ED", temp.Path);
+                recent.AddRecent(new Configuration { Title = "Valves", FilePath = temp.File("Valves.xml") });
+                var settings = new SettingsEquipmentData();
+                var publicTask = new ConfigurationService().GetConfigs(settings.ApplicationCode);
+                var localTask = new ConfigurationServiceLocal(new[] { temp.File("company") }, new TitleFromFileName()).GetConfigs(settings.ApplicationCode);
+                await Task.WhenAll(publicTask, localTask);
 
-                    var vm = new StartVM(SoftwareTitles.EquipmentData, new Finished(publicTask), new Finished(localTask), recent, settings, new TitleFromFileName(), "Setup", temp.File("company/Fans.xml"));
+                var vm = new StartVM(SoftwareTitles.EquipmentData, new Finished(publicTask), new Finished(localTask), recent, settings, new TitleFromFileName(), "Setup", temp.File("company/Fans.xml"));
 
-                    Assert.Equal(new[] { "Valves" }, vm.RecentConfigs.Select(x => x.Title));
-                    Assert.Equal(serverHasList ? new[] { "Pumps" } : new string[0], vm.PublicConfigs.Select(x => x.Title));
-                    Assert.Equal(serverHasList, vm.HasPublic);
-                    Assert.Equal(new[] { "Fans" }, vm.PrivateConfigs.Select(x => x.Title));
-                    Assert.Same(vm.PrivateConfigs[0], vm.SelectedConfig);
-                    Assert.False(vm.StartFromScratch);
-                }
-                finally
-                {
-                    ServiceContainer.SettingService = before;
-                }
+                Assert.Equal(new[] { "Valves" }, vm.RecentConfigs.Select(x => x.Title));
+                Assert.Equal(serverHasList ? new[] { "Pumps" } : new string[0], vm.PublicConfigs.Select(x => x.Title));
+                Assert.Equal(serverHasList, vm.HasPublic);
+                Assert.Equal(new[] { "Fans" }, vm.PrivateConfigs.Select(x => x.Title));
+                Assert.Same(vm.PrivateConfigs[0], vm.SelectedConfig);
+                Assert.False(vm.StartFromScratch);
             }
         }
     }

@@ -10,7 +10,6 @@ using JALRANIX.BIT.Common.API.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
 using JALRANIX.BIT.StandardizedData.API.Services.Implementation;
 using OfficeOpenXml;
-using PublicServer;
 using Xunit;
 
 namespace BIT.Tests.StandardizedData
@@ -153,41 +152,30 @@ namespace BIT.Tests.StandardizedData
         [Fact]
         public async Task BuiltInDatabaseFallsBackToItsWorkbookAndPublicOneIsDownloadedAndCached()
         {
-            var before = ServiceContainer.SettingService;
-            using (var temp = new TempFolder())
-            using (var server = new FileServer(temp.Path))
+            using (var site = new PublicSite())
             {
+                var temp = site.Temp;
+                var server = site.Server;
                 string name = "Codes" + Guid.NewGuid().ToString("N") + ".xlsx";
                 new ClassificationDatabaseService(new DbPublicDataService(new ConfigurationService())).CreateDefaultDB(temp.File(name));
                 File.WriteAllText(temp.File("configurations.json"), $"[{{\"Title\":\"Public codes\",\"ApplicationCode\":\"SDT\",\"FilePath\":\"{server.BaseUrl}{name}\"}}]");
-                var settingsService = new SettingsService(temp.File("Settings.json"));
-                var settings = settingsService.GetSettings();
-                settings.PublicConfigurationsUrl = server.BaseUrl + "configurations.json";
-                settingsService.SaveSettings(settings);
-                ServiceContainer.SettingService = settingsService;
-                try
-                {
-                    var cache = new LocalCacheService(new FileDownloader());
 
-                    // The server has no workbook of the built-in database.
-                    var builtIn = new DbRepository().GetBuiltInDatabases().Single(x => x.BuiltInType == BuiltInDatabases.Uniclass2015);
-                    Assert.Equal("Uniclass 2015 Systems", (await Load(cache.GetLocalPathLocation(builtIn))).Systems.Single().Title);
+                var cache = new LocalCacheService(new FileDownloader());
 
-                    var publicData = new DbPublicDataService(new ConfigurationService());
-                    var db = new ClassificationDatabase("", "", DateTime.Now, server.BaseUrl + name, "");
-                    string path = cache.GetLocalPathLocation(db);
-                    Assert.Equal("Public codes", (await publicData.GetPublicData(db)).Title);
-                    Assert.Equal(path, cache.GetLocalPathLocation(db));
-                    Assert.StartsWith(Path.GetTempPath(), path);
-                    Assert.Equal(2, (await Load(path)).Systems.Count);
+                // The server has no workbook of the built-in database.
+                var builtIn = new DbRepository().GetBuiltInDatabases().Single(x => x.BuiltInType == BuiltInDatabases.Uniclass2015);
+                Assert.Equal("Uniclass 2015 Systems", (await Load(cache.GetLocalPathLocation(builtIn))).Systems.Single().Title);
 
-                    cache.RemoveLocalCache(db);
-                    Assert.False(File.Exists(path));
-                }
-                finally
-                {
-                    ServiceContainer.SettingService = before;
-                }
+                var publicData = new DbPublicDataService(new ConfigurationService());
+                var db = new ClassificationDatabase("", "", DateTime.Now, server.BaseUrl + name, "");
+                string path = cache.GetLocalPathLocation(db);
+                Assert.Equal("Public codes", (await publicData.GetPublicData(db)).Title);
+                Assert.Equal(path, cache.GetLocalPathLocation(db));
+                Assert.StartsWith(Path.GetTempPath(), path);
+                Assert.Equal(2, (await Load(path)).Systems.Count);
+
+                cache.RemoveLocalCache(db);
+                Assert.False(File.Exists(path));
             }
         }
     }

@@ -17,7 +17,6 @@ using JALRANIX.BIT.StandardizedData.API.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Core;
 using JALRANIX.BIT.StandardizedData.Core.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
-using PublicServer;
 using Xunit;
 
 namespace BIT.Tests.StandardizedDataCore
@@ -41,23 +40,14 @@ namespace BIT.Tests.StandardizedDataCore
         /// </summary>
         private sealed class Env : IDisposable
         {
-            private readonly ISettingsService _before = ServiceContainer.SettingService;
-            private readonly FileServer _server;
-            public readonly TempFolder Temp = new TempFolder();
+            private readonly PublicSite _site = new PublicSite();
             public readonly Notes Notes = new Notes();
-            public readonly SettingsService Settings;
-
-            public Env()
-            {
-                _server = new FileServer(Temp.Path);
-                Settings = new SettingsService(Temp.File("Settings.json"));
-                ServiceContainer.SettingService = Settings;
-            }
+            public TempFolder Temp => _site.Temp;
+            public SettingsService Settings => _site.Settings;
 
             public void Save(Action<SettingsStandardizedData> set)
             {
                 var settings = Settings.GetSettings();
-                settings.PublicConfigurationsUrl = _server.BaseUrl + "configurations.json";
                 settings.StandardizedData.ShowPublicDbs = false;
                 set(settings.StandardizedData);
                 Settings.SaveSettings(settings);
@@ -76,12 +66,7 @@ namespace BIT.Tests.StandardizedDataCore
                     new RecentFileService("CM", Temp.Path), configurations, new DownloadService(cache));
             }
 
-            public void Dispose()
-            {
-                ServiceContainer.SettingService = _before;
-                _server.Dispose();
-                Temp.Dispose();
-            }
+            public void Dispose() => _site.Dispose();
         }
 
         private static string Keys(ICollectionView view) => string.Join(" ", view.Cast<ValueEntry>().Select(x => x.Key));

@@ -14,14 +14,14 @@ namespace System.Windows.Data
 {
     public delegate void FilterEventHandler(object sender, FilterEventArgs e);
 
-    public class FilterEventArgs : EventArgs
+    public partial class FilterEventArgs : EventArgs
     {
         public FilterEventArgs(object item) => Item = item;
         public object Item { get; }
         public bool Accepted { get; set; } = true;
     }
 
-    public class CollectionViewSource
+    public partial class CollectionViewSource
     {
         private FilterEventHandler _filter;
 
@@ -57,7 +57,7 @@ namespace System.Windows.Data
     /// in or dropped at once, while the items already there are filtered again only on Refresh or a
     /// new filter.
     /// </summary>
-    public class CollectionView : ICollectionView
+    public partial class CollectionView : ICollectionView
     {
         private readonly IEnumerable _source;
         private Predicate<object> _filter;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace System.Windows.Data
 {
-    public class CompositeCollection : IEnumerable
+    public partial class CompositeCollection : IEnumerable
     {
         private readonly List<object> _items = new List<object>();
 
@@ -21,7 +21,7 @@ namespace System.Windows.Data
             _items.SelectMany(x => x is CollectionContainer c ? c.Collection.Cast<object>() : new[] { x }).GetEnumerator();
     }
 
-    public class CollectionContainer
+    public partial class CollectionContainer
     {
         public IEnumerable Collection { get; set; }
     }

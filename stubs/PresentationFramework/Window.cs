@@ -3,7 +3,7 @@
 // INotifyService names, can be loaded.
 namespace System.Windows
 {
-    public class Window
+    public partial class Window
     {
     }
 }

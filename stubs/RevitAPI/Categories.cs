@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace Autodesk.Revit.DB
 {
-    public class Category
+    public partial class Category
     {
         internal Category(BuiltInCategory builtInCategory)
         {
@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB
         public override int GetHashCode() => Id.GetHashCode();
     }
 
-    public class Categories : IEnumerable<Category>
+    public partial class Categories : IEnumerable<Category>
     {
         private readonly List<Category> _items;
 
@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class CategorySet : IEnumerable
+    public partial class CategorySet : IEnumerable
     {
         private readonly List<Category> _items = new List<Category>();
 
@@ -75,11 +75,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public abstract class Binding
+    public abstract partial class Binding
     {
     }
 
-    public abstract class ElementBinding : Binding
+    public abstract partial class ElementBinding : Binding
     {
         protected ElementBinding(CategorySet categories)
         {
@@ -89,14 +89,14 @@ namespace Autodesk.Revit.DB
         public CategorySet Categories { get; set; }
     }
 
-    public class InstanceBinding : ElementBinding
+    public partial class InstanceBinding : ElementBinding
     {
         public InstanceBinding(CategorySet categories) : base(categories)
         {
         }
     }
 
-    public class TypeBinding : ElementBinding
+    public partial class TypeBinding : ElementBinding
     {
         public TypeBinding(CategorySet categories) : base(categories)
         {
@@ -107,7 +107,7 @@ namespace Autodesk.Revit.DB
     /// The shared parameters bound in a project. The map keeps its own copy of each binding's
     /// categories, so a changed binding counts only once it is inserted again.
     /// </summary>
-    public class BindingMap
+    public partial class BindingMap
     {
         private readonly Document _document;
         private readonly List<KeyValuePair<Definition, ElementBinding>> _items = new List<KeyValuePair<Definition, ElementBinding>>();

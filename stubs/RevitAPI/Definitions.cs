@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class Definition
+    public abstract partial class Definition
     {
         protected Definition(string name, ForgeTypeId dataType)
         {
@@ -32,7 +32,7 @@ namespace Autodesk.Revit.DB
             ReferenceEquals(a, b) || (a is ExternalDefinition x && b is ExternalDefinition y && x.GUID == y.GUID);
     }
 
-    public class InternalDefinition : Definition
+    public partial class InternalDefinition : Definition
     {
         public InternalDefinition(string name, ForgeTypeId dataType, BuiltInParameter builtInParameter = BuiltInParameter.INVALID)
             : base(name, dataType)
@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
         public BuiltInParameter BuiltInParameter { get; }
     }
 
-    public class ExternalDefinition : Definition
+    public partial class ExternalDefinition : Definition
     {
         internal ExternalDefinition(ExternalDefinitionCreationOptions options, DefinitionGroup group)
             : base(options.Name, options.Type)
@@ -64,7 +64,7 @@ namespace Autodesk.Revit.DB
         public DefinitionGroup OwnerGroup { get; }
     }
 
-    public class ExternalDefinitionCreationOptions
+    public partial class ExternalDefinitionCreationOptions
     {
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType)
         {
@@ -81,7 +81,7 @@ namespace Autodesk.Revit.DB
         public bool HideWhenNoValue { get; set; }
     }
 
-    public class Definitions : IEnumerable<Definition>
+    public partial class Definitions : IEnumerable<Definition>
     {
         private readonly List<Definition> _items = new List<Definition>();
         private readonly DefinitionGroup _group;
@@ -116,7 +116,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class DefinitionGroup
+    public partial class DefinitionGroup
     {
         internal DefinitionGroup(DefinitionFile file, int id, string name)
         {
@@ -132,7 +132,7 @@ namespace Autodesk.Revit.DB
         public Definitions Definitions { get; }
     }
 
-    public class DefinitionGroups : IEnumerable<DefinitionGroup>
+    public partial class DefinitionGroups : IEnumerable<DefinitionGroup>
     {
         private readonly List<DefinitionGroup> _items = new List<DefinitionGroup>();
         private readonly DefinitionFile _file;
@@ -170,7 +170,7 @@ namespace Autodesk.Revit.DB
     /// A shared parameter file: tab-separated META, GROUP and PARAM rows, each kind after a header
     /// row starting with '*' that names its columns.
     /// </summary>
-    public class DefinitionFile
+    public partial class DefinitionFile
     {
         private DefinitionFile(string filename)
         {

@@ -7,7 +7,7 @@ using Autodesk.Revit.ApplicationServices;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document
+    public partial class Document
     {
         private readonly List<Element> _elements = new List<Element>();
         private int _nextId = 1000;
@@ -84,7 +84,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Settings
+    public partial class Settings
     {
         internal Settings(Document document)
         {

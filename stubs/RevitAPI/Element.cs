@@ -7,7 +7,7 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IEquatable<ElementId>, IComparable<ElementId>
+    public partial class ElementId : IEquatable<ElementId>, IComparable<ElementId>
     {
         public static readonly ElementId InvalidElementId = new ElementId(-1);
 
@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
-    public class Element
+    public partial class Element
     {
         private readonly List<Parameter> _parameters = new List<Parameter>();
         private readonly Dictionary<Guid, Entity> _entities = new Dictionary<Guid, Entity>();
@@ -132,20 +132,20 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ElementType : Element
+    public partial class ElementType : Element
     {
         public string FamilyName { get; set; } = string.Empty;
     }
 
-    public class ProjectInfo : Element
+    public partial class ProjectInfo : Element
     {
     }
 
-    public class Family : Element
+    public partial class Family : Element
     {
     }
 
-    public class SpatialElement : Element
+    public partial class SpatialElement : Element
     {
         public string Number { get; set; } = string.Empty;
     }
@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementSet : System.Collections.IEnumerable
+    public partial class ElementSet : System.Collections.IEnumerable
     {
         private readonly System.Collections.Generic.List<Element> _items = new System.Collections.Generic.List<Element>();
 

@@ -1,35 +1,35 @@
 // Stand-in for Revit's exception types (RevitAPI.dll).
 namespace Autodesk.Revit.Exceptions
 {
-    public class ApplicationException : System.ApplicationException
+    public partial class ApplicationException : System.ApplicationException
     {
         public ApplicationException(string message) : base(message)
         {
         }
     }
 
-    public class InvalidOperationException : ApplicationException
+    public partial class InvalidOperationException : ApplicationException
     {
         public InvalidOperationException(string message) : base(message)
         {
         }
     }
 
-    public class ModificationOutsideTransactionException : InvalidOperationException
+    public partial class ModificationOutsideTransactionException : InvalidOperationException
     {
         public ModificationOutsideTransactionException(string message) : base(message)
         {
         }
     }
 
-    public class ArgumentException : ApplicationException
+    public partial class ArgumentException : ApplicationException
     {
         public ArgumentException(string message) : base(message)
         {
         }
     }
 
-    public class ArgumentNullException : ArgumentException
+    public partial class ArgumentNullException : ArgumentException
     {
         public ArgumentNullException(string name) : base($"The argument {name} is null.")
         {

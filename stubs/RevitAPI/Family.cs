@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class FamilyParameter
+    public partial class FamilyParameter
     {
         internal FamilyParameter(Definition definition, bool isInstance, int id)
         {
@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
         public Guid GUID => Definition is ExternalDefinition external ? external.GUID : throw new InvalidOperationException("The parameter is not shared.");
     }
 
-    public class FamilyType
+    public partial class FamilyType
     {
         internal readonly Dictionary<FamilyParameter, object> Values = new Dictionary<FamilyParameter, object>();
 
@@ -41,7 +41,7 @@ namespace Autodesk.Revit.DB
         public ElementId AsElementId(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v as ElementId : null;
     }
 
-    public class FamilyParameterSet : IEnumerable
+    public partial class FamilyParameterSet : IEnumerable
     {
         private readonly List<FamilyParameter> _items;
 
@@ -54,7 +54,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
-    public class FamilyTypeSet : IEnumerable
+    public partial class FamilyTypeSet : IEnumerable
     {
         private readonly List<FamilyType> _items;
 
@@ -67,7 +67,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
-    public class FamilyManager
+    public partial class FamilyManager
     {
         private readonly Document _document;
         private readonly List<FamilyParameter> _parameters = new List<FamilyParameter>();

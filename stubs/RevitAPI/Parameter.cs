@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
         ElementId
     }
 
-    public class Parameter
+    public partial class Parameter
     {
         private object _value;
 
@@ -74,7 +74,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    internal static class RevitUtilsText
+    internal static partial class RevitUtilsText
     {
         public static string YesNo(Definition definition, int value)
         {
@@ -87,7 +87,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ParameterSet : IEnumerable
+    public partial class ParameterSet : IEnumerable
     {
         private readonly List<Parameter> _items = new List<Parameter>();
 

@@ -4,7 +4,7 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         private readonly Document _document;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
@@ -87,7 +87,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SubTransaction : IDisposable
+    public partial class SubTransaction : IDisposable
     {
         private readonly Document _document;
         private TransactionStatus _status = TransactionStatus.Uninitialized;

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ForgeTypeId : IEquatable<ForgeTypeId>
+    public partial class ForgeTypeId : IEquatable<ForgeTypeId>
     {
         public ForgeTypeId(string typeId)
         {
@@ -23,7 +23,7 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ForgeTypeId a, ForgeTypeId b) => !(a == b);
     }
 
-    public static class SpecTypeId
+    public static partial class SpecTypeId
     {
         public static ForgeTypeId Length { get; } = new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
         public static ForgeTypeId Area { get; } = new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
@@ -36,25 +36,25 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Moment { get; } = new ForgeTypeId("autodesk.spec.aec.structural:moment-2.0.0");
         public static ForgeTypeId Custom { get; } = new ForgeTypeId("autodesk.spec:custom-1.0.0");
 
-        public static class String
+        public static partial class String
         {
             public static ForgeTypeId Text { get; } = new ForgeTypeId("autodesk.spec:spec.string-2.0.0");
             public static ForgeTypeId MultilineText { get; } = new ForgeTypeId("autodesk.spec.string:multilineText-2.0.0");
             public static ForgeTypeId Url { get; } = new ForgeTypeId("autodesk.spec.string:url-2.0.0");
         }
 
-        public static class Int
+        public static partial class Int
         {
             public static ForgeTypeId Integer { get; } = new ForgeTypeId("autodesk.spec:spec.int64-2.0.0");
             public static ForgeTypeId NumberOfPoles { get; } = new ForgeTypeId("autodesk.spec.aec.electrical:numberOfPoles-2.0.0");
         }
 
-        public static class Boolean
+        public static partial class Boolean
         {
             public static ForgeTypeId YesNo { get; } = new ForgeTypeId("autodesk.spec:spec.bool-1.0.0");
         }
 
-        public static class Reference
+        public static partial class Reference
         {
             public static ForgeTypeId Material { get; } = new ForgeTypeId("autodesk.spec.reference:material-2.0.0");
             public static ForgeTypeId LoadClassification { get; } = new ForgeTypeId("autodesk.spec.reference:loadClassification-2.0.0");
@@ -87,7 +87,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public static class UnitTypeId
+    public static partial class UnitTypeId
     {
         public static ForgeTypeId Feet { get; } = new ForgeTypeId("autodesk.unit.unit:feet-1.0.1");
         public static ForgeTypeId Inches { get; } = new ForgeTypeId("autodesk.unit.unit:inches-1.0.1");
@@ -103,7 +103,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId General { get; } = new ForgeTypeId("autodesk.unit.unit:general-1.0.1");
     }
 
-    public static class UnitUtils
+    public static partial class UnitUtils
     {
         /// <summary>
         /// Each unit with its spec, its label and how many internal units one of it is.
@@ -148,7 +148,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public static class LabelUtils
+    public static partial class LabelUtils
     {
         public static string GetLabelForUnit(ForgeTypeId unitTypeId) => UnitUtils.GetLabel(unitTypeId);
 

@@ -43,7 +43,7 @@ namespace Autodesk.Revit.UI
         TimedOut
     }
 
-    public class ExternalEvent : IDisposable
+    public partial class ExternalEvent : IDisposable
     {
         private readonly IExternalEventHandler _handler;
 
@@ -69,7 +69,7 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public class UIApplication
+    public partial class UIApplication
     {
         internal static UIApplication Current { get; private set; }
 
@@ -84,7 +84,7 @@ namespace Autodesk.Revit.UI
         public UIDocument ActiveUIDocument { get; }
     }
 
-    public class UIDocument
+    public partial class UIDocument
     {
         public UIDocument(Document document)
         {
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection { get; } = new Selection.Selection();
     }
 
-    public class ExternalCommandData
+    public partial class ExternalCommandData
     {
         public UIApplication Application { get; set; }
         public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
@@ -114,7 +114,7 @@ namespace Autodesk.Revit.UI
     /// <summary>
     /// Revit's message dialog; the stand-in writes the message to the console.
     /// </summary>
-    public class TaskDialog
+    public partial class TaskDialog
     {
         public static TaskDialogResult Show(string title, string mainInstruction)
         {
@@ -126,7 +126,7 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public class Selection
+    public partial class Selection
     {
         private ICollection<ElementId> _ids = new List<ElementId>();
 
@@ -137,7 +137,7 @@ namespace Autodesk.Revit.UI.Selection
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class IdlingEventArgs : EventArgs
+    public partial class IdlingEventArgs : EventArgs
     {
     }
 }

@@ -7,7 +7,7 @@ using System.Windows.Media;
 
 namespace Autodesk.Revit.UI
 {
-    public class UIControlledApplication
+    public partial class UIControlledApplication
     {
         private readonly List<string> _tabs = new List<string>();
         private readonly List<RibbonPanel> _panels = new List<RibbonPanel>();
@@ -51,7 +51,7 @@ namespace Autodesk.Revit.UI
         public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
     }
 
-    public class RibbonPanel
+    public partial class RibbonPanel
     {
         private readonly List<RibbonItem> _items = new List<RibbonItem>();
 
@@ -80,7 +80,7 @@ namespace Autodesk.Revit.UI
         public IList<RibbonItem> GetItems() => _items.ToList();
     }
 
-    public abstract class RibbonItemData
+    public abstract partial class RibbonItemData
     {
         protected RibbonItemData(string name)
         {
@@ -94,7 +94,7 @@ namespace Autodesk.Revit.UI
         public void SetContextualHelp(ContextualHelp contextualHelp) => ContextualHelp = contextualHelp;
     }
 
-    public class PushButtonData : RibbonItemData
+    public partial class PushButtonData : RibbonItemData
     {
         public PushButtonData(string name, string text, string assemblyName, string className) : base(name)
         {
@@ -111,12 +111,12 @@ namespace Autodesk.Revit.UI
         public ImageSource LargeImage { get; set; }
     }
 
-    public abstract class RibbonItem
+    public abstract partial class RibbonItem
     {
         public string Name { get; protected set; }
     }
 
-    public class PushButton : RibbonItem
+    public partial class PushButton : RibbonItem
     {
         internal PushButton(PushButtonData data)
         {
@@ -140,7 +140,7 @@ namespace Autodesk.Revit.UI
         ContextId
     }
 
-    public class ContextualHelp
+    public partial class ContextualHelp
     {
         public ContextualHelp(ContextualHelpType helpType, string helpPath)
         {

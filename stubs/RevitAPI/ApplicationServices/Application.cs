@@ -2,7 +2,7 @@
 // the factory of bindings.
 namespace Autodesk.Revit.ApplicationServices
 {
-    public class Application
+    public partial class Application
     {
         public string SharedParametersFilename { get; set; } = string.Empty;
         public string VersionNumber { get; set; } = "2024";
@@ -19,7 +19,7 @@ namespace Autodesk.Revit.ApplicationServices
 
 namespace Autodesk.Revit.Creation
 {
-    public class Application
+    public partial class Application
     {
         public DB.InstanceBinding NewInstanceBinding(DB.CategorySet categories) => new DB.InstanceBinding(categories);
         public DB.TypeBinding NewTypeBinding(DB.CategorySet categories) => new DB.TypeBinding(categories);
@@ -31,7 +31,7 @@ namespace Autodesk.Revit.ApplicationServices
     /// <summary>
     /// The application as an add-in sees it at start-up; it raises the document events.
     /// </summary>
-    public class ControlledApplication
+    public partial class ControlledApplication
     {
         public event System.EventHandler<DB.Events.DocumentOpenedEventArgs> DocumentOpened;
         public event System.EventHandler<DB.Events.DocumentCreatedEventArgs> DocumentCreated;
@@ -45,19 +45,19 @@ namespace Autodesk.Revit.ApplicationServices
 
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentOpenedEventArgs : System.EventArgs
+    public partial class DocumentOpenedEventArgs : System.EventArgs
     {
         public DocumentOpenedEventArgs(Document document) => Document = document;
         public Document Document { get; }
     }
 
-    public class DocumentCreatedEventArgs : System.EventArgs
+    public partial class DocumentCreatedEventArgs : System.EventArgs
     {
         public DocumentCreatedEventArgs(Document document) => Document = document;
         public Document Document { get; }
     }
 
-    public class DocumentClosedEventArgs : System.EventArgs
+    public partial class DocumentClosedEventArgs : System.EventArgs
     {
         public DocumentClosedEventArgs(int documentId) => DocumentId = documentId;
         public int DocumentId { get; }

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         Application
     }
 
-    public class Field
+    public partial class Field
     {
         internal Field(Schema schema, string name, Type valueType, string documentation)
         {
@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public string Documentation { get; }
     }
 
-    public class Schema
+    public partial class Schema
     {
         private static readonly Dictionary<Guid, Schema> Registered = new Dictionary<Guid, Schema>();
         private readonly List<Field> _fields = new List<Field>();
@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
     }
 
-    public class FieldBuilder
+    public partial class FieldBuilder
     {
         internal FieldBuilder(string name, Type valueType)
         {
@@ -90,7 +90,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
     }
 
-    public class SchemaBuilder
+    public partial class SchemaBuilder
     {
         public SchemaBuilder(Guid guid)
         {
@@ -129,7 +129,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
     }
 
-    public class Entity
+    public partial class Entity
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 

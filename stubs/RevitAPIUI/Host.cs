@@ -82,6 +82,9 @@ namespace Autodesk.Revit.UI
 
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get; }
+
+        /// <summary>There is no main window here; dialogs get no owner.</summary>
+        public IntPtr MainWindowHandle => IntPtr.Zero;
     }
 
     public partial class UIDocument

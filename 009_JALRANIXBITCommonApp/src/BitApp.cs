@@ -22,7 +22,7 @@ using JALRANIX.BIT.SpatialData.Core.ViewModel.Execute;
 using JALRANIX.BIT.SpatialData.Revit;
 using JALRANIX.BIT.SpatialData.Revit.ExternalEvents;
 using JALRANIX.BIT.StandardizedData.API;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.Revit;
 using JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Revit.Commands;

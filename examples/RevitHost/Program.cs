@@ -49,7 +49,8 @@ namespace RevitHost
                 }
             }
 
-            // The document: an empty project.
+            // The document: an empty project. (Opening a model file given on the command line goes here, through
+            // Application.OpenDocumentFile, once the stand-in reads model files.)
             var revitApplication = new Application();
             var document = new Document(false, revitApplication);
             // Revit's application over the active document: the sender of Idling, and what external events run with.

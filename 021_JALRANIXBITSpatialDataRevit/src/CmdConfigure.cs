@@ -113,7 +113,7 @@ namespace JALRANIX.BIT.SpatialData.Revit
             {
                 // A configuration that cannot be read is reported and treated as null, so the
                 // dialog still opens, starting without a stored configuration.
-                currentConfig = configRepository.GetConfig();
+                currentConfig = configRepository.GetConfig(null);
             }
             catch (Exception exc)
             {
@@ -147,7 +147,7 @@ namespace JALRANIX.BIT.SpatialData.Revit
             {
                 transaction.Start();
 
-                configRepository.SaveConfig(vm.CurrentConfig);
+                configRepository.SaveConfig(vm.CurrentConfig, null);
 
                 // Validation runs after the save in the same transaction, so a throw here rolls
                 // back the saved configuration as well.

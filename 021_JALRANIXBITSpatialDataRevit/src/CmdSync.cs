@@ -72,7 +72,7 @@ namespace JALRANIX.BIT.SpatialData.Revit
             SpatialDataConfig currentConfig;
             try
             {
-                currentConfig = configRepository.GetConfig();
+                currentConfig = configRepository.GetConfig(null);
             }
             catch (Exception exc)
             {

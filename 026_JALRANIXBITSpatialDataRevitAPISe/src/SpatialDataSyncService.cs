@@ -8,7 +8,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
     using JALRANIX.BIT.Common.API.Localization;
     using JALRANIX.BIT.SpatialData.API.DataModel;
     using JALRANIX.BIT.SpatialData.API.Services;
-    using JALRANIX.BIT.StandardizedData.API.Localization;
+    using JALRANIX.BIT.ClassificationManager.API.Localization;
     using JALRANIX.BIT.StandardizedData.API.Services;
 
     using Autodesk.Revit.DB;

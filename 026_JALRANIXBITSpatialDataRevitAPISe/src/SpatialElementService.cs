@@ -6,7 +6,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
 
     using JALRANIX.BIT.SpatialData.API.DataModel;
     using JALRANIX.BIT.SpatialData.API.Services;
-    using JALRANIX.BIT.StandardizedData.API.Localization;
+    using JALRANIX.BIT.ClassificationManager.API.Localization;
 
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;

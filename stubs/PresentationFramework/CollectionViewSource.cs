@@ -72,9 +72,9 @@ namespace System.Windows.Data
                 changing.CollectionChanged += (sender, e) =>
                 {
                     var added = e.NewItems?.Cast<object>().Where(Passes).ToList() ?? new List<object>();
-                    _items = e.Action == NotifyCollectionChangedAction.Reset
-                        ? _source.Cast<object>().Where(Passes).ToList()
-                        : _source.Cast<object>().Where(x => _items.Contains(x) || added.Contains(x)).ToList();
+                    _items = Sorted(e.Action == NotifyCollectionChangedAction.Reset
+                        ? _source.Cast<object>().Where(Passes)
+                        : _source.Cast<object>().Where(x => _items.Contains(x) || added.Contains(x)));
                 };
             }
         }
@@ -91,7 +91,7 @@ namespace System.Windows.Data
 
         public IEnumerable SourceCollection => _source;
 
-        public void Refresh() => _items = _source.Cast<object>().Where(Passes).ToList();
+        public void Refresh() => _items = Sorted(_source.Cast<object>().Where(Passes));
 
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
 
@@ -112,7 +112,6 @@ namespace System.Windows.Data
         public ReadOnlyObservableCollection<object> Groups => throw new NotSupportedException();
         public bool IsCurrentAfterLast => throw new NotSupportedException();
         public bool IsCurrentBeforeFirst => throw new NotSupportedException();
-        public SortDescriptionCollection SortDescriptions => throw new NotSupportedException();
         public event EventHandler CurrentChanged { add { } remove { } }
         public event CurrentChangingEventHandler CurrentChanging { add { } remove { } }
         public event NotifyCollectionChangedEventHandler CollectionChanged { add { } remove { } }

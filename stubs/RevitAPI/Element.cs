@@ -147,7 +147,19 @@ namespace Autodesk.Revit.DB
 
     public partial class SpatialElement : Element
     {
-        public string Number { get; set; } = string.Empty;
+        private string _number = string.Empty;
+
+        /// <summary>Changing the number of a placed room or area is a change of the model.</summary>
+        public string Number
+        {
+            get => _number;
+            set
+            {
+                var old = _number;
+                Document?.Modify(() => _number = old);
+                _number = value ?? string.Empty;
+            }
+        }
     }
 }
 

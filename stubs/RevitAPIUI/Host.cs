@@ -77,7 +77,8 @@ namespace Autodesk.Revit.UI
         {
             Application = application ?? throw new ArgumentNullException(nameof(application));
             ActiveUIDocument = activeDocument == null ? null : new UIDocument(activeDocument);
-            Current = this;
+            // An application made only for its main window keeps the one in use, with its document.
+            if (activeDocument != null || Current?.Application != application) Current = this;
         }
 
         public ApplicationServices.Application Application { get; }

@@ -41,12 +41,14 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
 
             Dlg_Progress progressDialog = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat,
                 CommonResources.Application_Title_SD_Short));
+            // Taken off again at the end, so that a later run doesn't drive this run's closed dialog.
+            ProgressChangedDelegate progressChanged = (double percent, string description) =>
+            {
+                progressDialog.UpdateProgress(percent, description);
+            };
             try
             {
-                SpatialDataSyncService.ProgressChanged += (double percent, string description) =>
-                {
-                    progressDialog.UpdateProgress(percent, description);
-                };
+                SpatialDataSyncService.ProgressChanged += progressChanged;
                 progressDialog.Show();
 
                 List<string> failedElements;
@@ -101,7 +103,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                     AutodeskMessagebox.Show(
                         Title: CommonResources.Application_Title_SD_Short,
                         Header: SpatialDataResources.Error_SyncFailed_Title,
-                        Text: string.Format(SpatialDataResources.Error_SyncFailed_Description, string.Join("\\n", failedElements)));
+                        Text: string.Format(SpatialDataResources.Error_SyncFailed_Description, string.Join("\n", failedElements)));
                 }
 
                 if (incompleteElements.Any())
@@ -109,7 +111,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                     AutodeskMessagebox.Show(
                         Title: CommonResources.Application_Title_SD_Short,
                         Header: SpatialDataResources.Warning_SyncIncomplete_Title,
-                        Text: string.Format(SpatialDataResources.Warning_SyncIncomplete_Description, string.Join("\\n", incompleteElements)));
+                        Text: string.Format(SpatialDataResources.Warning_SyncIncomplete_Description, string.Join("\n", incompleteElements)));
                 }
             }
             catch (Exception e)
@@ -126,6 +128,10 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                     Title: CommonResources.Application_Title_SD_Short,
                     Header: SpatialDataResources.Error_SyncDataFailed_Title,
                     Text: string.Format(SpatialDataResources.Error_SyncDataFailed_Description, e.Message));
+            }
+            finally
+            {
+                SpatialDataSyncService.ProgressChanged -= progressChanged;
             }
         }
 

@@ -107,7 +107,7 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
             // disabled.
             CmdFinish = new RelayCommand(parameter => Finish(), parameter => CurrentPage == Pages.Finish);
 
-            _startVM = new StartVM(Enums.SoftwareTitles.SpatialData, configurationServicePublic, configurationServiceLocal, _recentFileService, settings, infoService, CommonResources.Label_Setup, null, false);
+            _startVM = new StartVM(SoftwareTitles.SpatialData, configurationServicePublic, configurationServiceLocal, _recentFileService, settings, infoService, CommonResources.Label_Setup, null, false);
             _sharedParametersVM = new SelectSharedParameterFileVM(sharedParameterService, CommonResources.Label_Setup);
             _parametersVM = new SelectParametersVM();
             _otherParametersVM = new OtherParametersVM(revitParameterGroupService, managerService);
@@ -130,6 +130,46 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
                 Author = CommonResources.DefaultText_Unknown
             };
             _startVM.StartFromScratch = false;
+            // The stored config is the one loaded: Next goes on with it and reads no file.
+            _lastLoadedPath = string.Empty;
+            ShowConfig(null);
+        }
+
+        /// <summary>
+        /// Fills the pages from CurrentConfig, as loaded from a file or stored in the model.
+        /// </summary>
+        void ShowConfig(string relativePathRoot)
+        {
+            _sharedParametersVM.SharedParameterFile = CurrentConfig.SharedParameterFile;
+            _sharedParametersVM.RelativePathRoot = relativePathRoot;
+
+            _parametersVM.SelectedParameters.Clear();
+            foreach (var parameter in CurrentConfig.SyncedParameters)
+            {
+                _parametersVM.SelectedParameters.Add(parameter);
+            }
+
+            _parametersVM.ApplyAreas = CurrentConfig.ApplyToAreas;
+            _parametersVM.ApplyRooms = CurrentConfig.ApplyToRooms;
+            
+            _otherParametersVM.Parameters.Clear();
+            foreach (var parameterSetting in CurrentConfig.OtherParameters)
+            {
+                if (parameterSetting.Parameter.ParameterType == ParameterTypes.Number)
+                {
+                    // Unit options are rebuilt from the display unit service
+                    // rather than taken from the file.
+                    parameterSetting.UnitOptions.AddRange(_displayUnitService.GetValidDisplayUnits(parameterSetting.Parameter.UnitTypeEnumValue));
+                    // The stored unit is matched by EnumValue to an item in
+                    // the options, so the selection refers to an element of
+                    // the list. If nothing matches, the first option is used,
+                    // or null when there are no options.
+                    parameterSetting.DisplayUnit = parameterSetting.UnitOptions.FirstOrDefault(x => x.EnumValue == parameterSetting.DisplayUnit?.EnumValue) ?? parameterSetting.UnitOptions
+                        .FirstOrDefault();
+                }
+
+                _otherParametersVM.Parameters.Add(parameterSetting);
+            }
         }
 
         void Close()
@@ -164,38 +204,9 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
                                 _recentFileService.AddRecent(_startVM.SelectedConfig);
 
                                 _lastLoadedPath = _startVM.SelectedConfig.FilePath;
-                                _sharedParametersVM.SharedParameterFile = CurrentConfig.SharedParameterFile;
                                 // Relative shared parameter paths are resolved against the folder
                                 // of the loaded config file.
-                                _sharedParametersVM.RelativePathRoot = Path.GetDirectoryName(_startVM.SelectedConfig.FilePath);
-
-                                _parametersVM.SelectedParameters.Clear();
-                                foreach (var parameter in CurrentConfig.SyncedParameters)
-                                {
-                                    _parametersVM.SelectedParameters.Add(parameter);
-                                }
-
-                                _parametersVM.ApplyAreas = CurrentConfig.ApplyToAreas;
-                                _parametersVM.ApplyRooms = CurrentConfig.ApplyToRooms;
-                                
-                                _otherParametersVM.Parameters.Clear();
-                                foreach (var parameterSetting in CurrentConfig.OtherParameters)
-                                {
-                                    if (parameterSetting.Parameter.ParameterType == ParameterTypes.Number)
-                                    {
-                                        // Unit options are rebuilt from the display unit service
-                                        // rather than taken from the file.
-                                        parameterSetting.UnitOptions.AddRange(_displayUnitService.GetValidDisplayUnits(parameterSetting.Parameter.UnitTypeEnumValue));
-                                        // The stored unit is matched by EnumValue to an item in
-                                        // the options, so the selection refers to an element of
-                                        // the list. If nothing matches, the first option is used,
-                                        // or null when there are no options.
-                                        parameterSetting.DisplayUnit = parameterSetting.UnitOptions.FirstOrDefault(x => x.EnumValue == parameterSetting.DisplayUnit?.EnumValue) ?? parameterSetting.UnitOptions
-                                            .FirstOrDefault();
-                                    }
-
-                                    _otherParametersVM.Parameters.Add(parameterSetting);
-                                }
+                                ShowConfig(Path.GetDirectoryName(_startVM.SelectedConfig.FilePath));
                             }
                         }
 

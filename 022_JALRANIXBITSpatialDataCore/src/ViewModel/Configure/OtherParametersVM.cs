@@ -16,6 +16,7 @@ using JALRANIX.BIT.StandardizedData.Core.Services;
 using JALRANIX.BIT.StandardizedData.Core.UI;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 using AutodeskMessagebox = JALRANIX.BIT.Common.Core.AutodeskMessagebox;
+using ValueEntry = JALRANIX.BIT.ClassificationManager.API.DataModel.ValueEntry;
 
 namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
 {

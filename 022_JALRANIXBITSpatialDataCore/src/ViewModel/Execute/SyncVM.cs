@@ -64,7 +64,7 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Execute
             {
                 // Falls back to a placeholder text so a missing room still shows a label in the
                 // grid.
-                return Mapping.Room?.Name ?? SpatialDataResources.Default_NoEquivalentRoom;
+                return Mapping.Room?.Name ?? string.Format(SpatialDataResources.Default_NoEquivalentRoom, Mapping.Area?.Number);
             }
         }
 
@@ -80,7 +80,7 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Execute
         {
             get
             {
-                return Mapping.Area?.Name ?? SpatialDataResources.Default_NoEquivalentArea;
+                return Mapping.Area?.Name ?? string.Format(SpatialDataResources.Default_NoEquivalentArea, Mapping.Room?.Number, _areaSchemeName);
             }
         }
 
@@ -115,9 +115,12 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Execute
             }
         }
 
-        public MappingConfiguration(SpatialMapping coreMapping)
+        private readonly string _areaSchemeName;
+
+        public MappingConfiguration(SpatialMapping coreMapping, string areaSchemeName = null)
         {
             Mapping = coreMapping ?? throw new ArgumentNullException(nameof(coreMapping));
+            _areaSchemeName = areaSchemeName;
         }
     }
 
@@ -413,7 +416,7 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Execute
 
                 foreach (SpatialMapping mapping in result)
                 {
-                    MappingConfiguration config = new MappingConfiguration(mapping);
+                    MappingConfiguration config = new MappingConfiguration(mapping, AreaScheme?.Name);
 
                     // Each new pair gets the handler so ticks spread across a multi-row selection.
                     config.PropertyChanged += Config_PropertyChanged;

@@ -13,7 +13,7 @@ namespace JALRANIX.BIT.COBie.API
 		/// Dispatches on the runtime enum type to its localized label; a type not listed falls back
 		/// to splitting its member name at capitals.
 		/// </summary>
-		public static string GetDisplayValue(object convEnum)
+		public static string GetDisplayValue(this object convEnum)
 		{
 			switch (convEnum)
 			{
@@ -631,16 +631,39 @@ namespace JALRANIX.BIT.COBie.API
 		/// <summary>
 		/// Unit types used for export
 		/// </summary>
-		public enum UnitTypes { Linear, Area, Volume, Currency, }
+		public enum UnitTypes
+		{
+			Linear, Area, Volume, Currency,
+			// Other names that callers use for the same values.
+			LinearUnit = Linear, linear = Linear, area = Area, volume = Volume, currency = Currency,
+		}
 
-		public enum FieldSettings { Blank, All, None, }
-		public enum ListOptions { AsDelimitedList, AsUniqueLines, }
+		public enum FieldSettings
+		{
+			Blank, All, None,
+			// Blank sets only fields that are unset, All sets every field, None leaves them.
+			SetIfBlank = Blank, SetIfUnSetOnly = Blank, SetAlways = All, Ignore = None,
+		}
+		public enum ListOptions { AsDelimitedList, AsUniqueLines, SameLine = AsDelimitedList, DifferentLine = AsUniqueLines, }
 		/// <summary>
 		/// Explicit values make each stored number stable, so members must not be renumbered.
 		/// </summary>
-		public enum LinearUnit { Default = 0, Inch = 1, Foot = 2, mm = 3, meter = 4, }
-		public enum AreaUnit { Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4, }
-		public enum VolumeUnit { Default = 0, CubicFeet = 1, CubicMeter = 2, }
+		public enum LinearUnit
+		{
+			Default = 0, Inch = 1, Foot = 2, mm = 3, meter = 4,
+			ModelUnits = Default, projectUnit = Default, inches = Inch, feet = Foot, MM = mm, Millimeter = mm, millimeter = mm, Meter = meter,
+		}
+		public enum AreaUnit
+		{
+			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4, hectares = 5,
+			ModelUnits = Default, projectUnit = Default, SquareFoot = SqFt, squareFeet = SqFt, SquareMile = SqMi, mailes = SqMi,
+			SquareMeter = SqMeter, squareMeters = SqMeter, SquareKilometer = SqKm,
+		}
+		public enum VolumeUnit
+		{
+			Default = 0, CubicFeet = 1, CubicMeter = 2,
+			ModelUnits = Default, projectUnit = Default, CubicFoot = CubicFeet, cubicFeet = CubicFeet, CubicMetre = CubicMeter, cubicMeters = CubicMeter,
+		}
 		/// <summary>
 		/// Default is 0 and the rest follow in order, so Dollar is 1, Euro 2 and Pound 3; inserting
 		/// a member shifts the ones after it.
@@ -650,15 +673,26 @@ namespace JALRANIX.BIT.COBie.API
 		/// Values are implicit from 0 in this order, so inserting a member shifts every stored
 		/// value after it.
 		/// </summary>
-		public enum MeasurementStandards { RevitDefault, ASTM, BOMAGross, BOMAIndustrial, BOMAMixed, BOMAmuResidential, BOMAOffice, BOMARetail, GWCAR, IFMA, Other, }
+		public enum MeasurementStandards { RevitDefault, ASTM, BOMAGross, BOMAIndustrial, BOMAMixed, BOMAmuResidential, BOMAOffice, BOMARetail, GWCAR, IFMA, Other, OverrideStandard = Other, }
 		/// <summary>
 		/// Values are implicit from 0 in this order, so inserting a member shifts every stored
 		/// value after it.
 		/// </summary>
-		public enum PriorityOptions { AssemblyCode_Uniformat, StandardizedDataUniformat, StandardizedDataOC21, StandardizedDataMasterformat, StandardizedDataOC22, OmniClass, StandardizedDataOC23, UniclassPr, UniclassEf, Keynote, NA, }
+		public enum PriorityOptions
+		{
+			AssemblyCode_Uniformat, StandardizedDataUniformat, StandardizedDataOC21, StandardizedDataMasterformat, StandardizedDataOC22, OmniClass, StandardizedDataOC23, UniclassPr, UniclassEf, Keynote, NA, Unset,
+			// The short names of the export code.
+			EC = AssemblyCode_Uniformat, UN = StandardizedDataUniformat, OC21 = StandardizedDataOC21, MF = StandardizedDataMasterformat, OC22 = StandardizedDataOC22,
+			SC = OmniClass, OC23 = StandardizedDataOC23, UC = UniclassPr, UCEF = UniclassEf, CA = Keynote, DisabledString = NA,
+		}
 		public enum Hierarchy { Instance, Type, Both, }
 		public enum RoomOption { All, Rooms, Spaces, }
-		public enum IDStyle { RevitId, GlobalId, Mapped, }
+		public enum IDStyle
+		{
+			RevitId, GlobalId, Mapped,
+			// Mapped ids are numbered by the user (the external identifier parameter, an IFC GUID).
+			ElementId = RevitId, UniqueId = GlobalId, Parameter = Mapped, Numbered = Mapped, IFCGloballyUniqueID = Mapped,
+		}
 		/// <summary>
 		/// Values are grouped by hundreds, 101 to 103, 201 to 204, 301 to 303 and 401, with
 		/// single-digit codes for the rest; keep new values out of the used ranges.
@@ -682,9 +716,30 @@ namespace JALRANIX.BIT.COBie.API
 			RevitCategory = 3,
 			Manual = 4,
 			Custom = 5,
-
+			FileName = 501,
+			Manufacturer = 502,
+			// Other names that callers use for the same values.
+			FamilyAndType = Family,
+			FamilyName = Type,
+			GlobalId = GUID,
+			Levels = Level,
+			manual_input = Manual,
+			PartNumber = Mark,
+			RoomAndSpace = Name,
+			RoomNumber = Number,
+			SpaceAndName = RevitCategory,
+			Category = RevitCategory,
+			SystemAbbriviation = SystemClassification,
+			WorksheetParameter = Custom,
+			Parameter = Custom,
+			Description = TypeDescription,
+			Model = TypeMark,
 		}
-		public enum SystemCategoryOptions { CMOmniClass21, CMUniFormat, CMUniclassSs, LeaveBlank, }
+		public enum SystemCategoryOptions
+		{
+			CMOmniClass21, CMUniFormat, CMUniclassSs, LeaveBlank, Unset, ByClassification,
+			OC21 = CMOmniClass21, UN = CMUniFormat, USS = CMUniclassSs, N = LeaveBlank, CategoryNamesOnly = LeaveBlank,
+		}
 		/// <summary>
 		/// Member names double as spreadsheet headers in GetSpreadsheetHeader and GetColumnType, so
 		/// renaming one changes the file format; positions are implicit, so new members belong at
@@ -792,19 +847,30 @@ namespace JALRANIX.BIT.COBie.API
 			FloorName,
 			ComponentNames,
 			TypeName,
-			SpaceNames
+			SpaceNames,
+			// Other names that callers use for the same values.
+			ExtIdentifier = ExternalId,
+			ExternalIDReference = ExternalId,
+			CoordinateX = CoordinateXAxis,
+			CoordinateY = CoordinateYAxis,
+			CoordinateZ = CoordinateZAxis,
+			WarrantyDuration = Description,
 
 		}
 
 		public enum DataTypes { Unknown, YesNo, Text, }
 
-		public enum ParameterSystems { Extension, Toolkit, Custom, }
+		public enum ParameterSystems { Extension, Toolkit, Custom, COBie = Extension, COBieParam = Extension, ToolkitParam = Toolkit, RevitParametersOnly = Custom, }
 		public enum ImportMode { Replace, AddIgnore, AddOverwrite, }
 		public enum UnitAppliedTo { Type, Instance, Both, None, Other, }
 		public enum ParameterTypes { Type, Instance, }
-		public enum ScheduleTypes { Floor, Component, Doors, Windows, Rooms, Spaces, Ducts, Pipes, Circuits, SwitchSystems, Types, }
+		public enum ScheduleTypes
+		{
+			Floor, Component, Doors, Windows, Rooms, Spaces, Ducts, Pipes, Circuits, SwitchSystems, Types,
+			Levels = Floor, Components = Component, DuctSystems = Ducts, Cables = Circuits, Switches = SwitchSystems,
+		}
 		public enum NamingTypes { Spaces, Types, Systems, Components, }
-		public enum RoomOptionTypes { Room, Space, }
+		public enum RoomOptionTypes { Room, Space, NO = Room, ALL = Space, }
 		/// <summary>
 		/// Known sheets in COBie standard that require to be managed.
 		/// </summary>
@@ -826,6 +892,8 @@ namespace JALRANIX.BIT.COBie.API
 			Space = 10,
 			System = 11,
 			Zone = 12,
+
+			Componenet = Component,
 		}
 		#endregion
 

@@ -12,21 +12,26 @@ namespace JALRANIX.BIT.COBie.API
     /// </summary>
     public static class SharedData
     {
-        private static string _stdFeedback;
+        private static string _cmFeedback;
+
+        /// <summary>
+        /// Whether the Classification Manager link is available; set with <see cref="CmFeedback"/>.
+        /// </summary>
+        public static bool IsCmEnabled { get; set; }
 
         /// <summary>
         /// Gets-and-sets the state of the request to look for data in Revit worksheets based on common BIM/COBie concepts/properties.
         /// </summary>
-        public static string StDFeedback
+        public static string CmFeedback
         {
             get
             {
                 // Reading this raises GetStandardizedDataProperties first, so handlers can set the
                 // value before it is returned.
                 GetStandardizedDataProperties?.Invoke();
-                return _stdFeedback;
+                return _cmFeedback;
             }
-            set { _stdFeedback = value; }
+            set { _cmFeedback = value; }
         }
 
         /// <summary>

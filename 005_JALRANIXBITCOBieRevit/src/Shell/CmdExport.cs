@@ -1538,7 +1538,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             {
                 switch (settings.Volume)
                 {
-                    case VolumeUnit.CubicMeter:
+                    case VolumeUnit.Default:
                         ut = SpecTypeId.Volume;
                         break;
                     case VolumeUnit.CubicFoot:

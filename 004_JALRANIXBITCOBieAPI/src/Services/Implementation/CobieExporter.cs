@@ -1,5 +1,5 @@
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Exceptions;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.Common.API.Localization;

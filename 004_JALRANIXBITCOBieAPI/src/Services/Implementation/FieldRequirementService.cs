@@ -1,6 +1,6 @@
 using System;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 
 namespace JALRANIX.BIT.COBie.API.Services.Implementation
 {

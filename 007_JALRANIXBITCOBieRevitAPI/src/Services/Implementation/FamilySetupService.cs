@@ -301,7 +301,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             {
                 case NameFields.FileName:
                     return string.IsNullOrEmpty(famDoc.PathName) ? CommonResources.DefaultText_UnsavedFile : Path.GetFileNameWithoutExtension(famDoc.PathName);
-                case NameFields.Custom:
+                case NameFields.Manual:
                     return field.FieldText;
                 case NameFields.Description:
                     var p = famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MARK);

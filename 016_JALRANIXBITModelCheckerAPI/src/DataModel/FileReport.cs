@@ -82,7 +82,7 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
 
                 // This throws when neither an override nor a configuration is set, which can
                 // happen after the path-override constructor if no cached set is supplied.
-                return new ConvConfigFilePathDisplay().Convert(_checkSet.FilePath, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture)?.ToString();
+                return new ConvChecksetPathDisplayWithTemplateCheck().Convert(_checkSet.FilePath, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture)?.ToString();
             }
         }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JetBrains.Annotations;
 
 namespace JALRANIX.BIT.ModelChecker.API.Services

@@ -1,5 +1,5 @@
 using JALRANIX.BIT.ModelChecker.API.DataModel.PrebuiltChecks;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JetBrains.Annotations;
 
 namespace JALRANIX.BIT.ModelChecker.API.Services

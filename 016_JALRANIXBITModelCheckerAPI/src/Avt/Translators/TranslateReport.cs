@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using JALRANIX.BIT.ModelChecker.API.Avt;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JetBrains.Annotations;
 
 namespace JALRANIX.BIT.ModelChecker.API.Avt.Translators

@@ -1,6 +1,6 @@
 using JALRANIX.BIT.ModelChecker.API.Converters;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JALRANIX.BIT.ModelChecker.API.Localization;
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Localization;

@@ -294,7 +294,7 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
         /// therefore holds a reference to this check. A null or empty idOverride gives a fresh id;
         /// any other value must parse as a Guid.
         /// </summary>
-        public Check([CanBeNull] CheckSet vm, string idOverride = null)
+        public Check([CanBeNull] CheckSet vm = null, string idOverride = null)
         {
             _checkSet = vm;
 

@@ -369,7 +369,7 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
 		/// Only direct checks are set here; nested checks are reached through the recursive call on
 		/// each sub-section.
 		/// </summary>
-		public void SetBranchCheckState(bool check, bool setAsDefault)
+		public void SetBranchCheckState(bool check, bool setAsDefault = false)
 		{
 		    if (setAsDefault)
 		    {

@@ -270,7 +270,7 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
         public bool HasDescription => !string.IsNullOrWhiteSpace(Description);
 
         /// <summary>
-        /// Custom checks report only for the count and cost conditions. Any other condition throws.
+        /// Custom checks report only for the count, list and cost conditions. Any other condition throws.
         /// File name checks never report, and every other type reports.
         /// </summary>
         public bool IsReporting => CheckType switch
@@ -280,6 +280,7 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
                                            Enums.ResultConditions.FailMatchingElements => false,
                                            Enums.ResultConditions.FailNoElements       => false,
                                            Enums.ResultConditions.ReportCount          => true,
+                                           Enums.ResultConditions.CountAndList         => true,
                                            Enums.ResultConditions.TotalCostInUSD       => true,
                                            _                                           => throw new ArgumentOutOfRangeException()
                                        },

@@ -11,10 +11,13 @@ using JALRANIX.BIT.EquipmentData.API.Services.Implementation;
 using JALRANIX.BIT.EquipmentData.Core.UI.Execute;
 using JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute;
 using JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
+using IClassificationSystemService = JALRANIX.BIT.StandardizedData.API.Services.IClassificationSystemService;
 using JALRANIX.BIT.StandardizedData.API.Services;
 using JALRANIX.BIT.StandardizedData.API.Services.Implementation;
-using JALRANIX.BIT.StandardizedData.API.Utility;
+using static JALRANIX.BIT.ClassificationManager.API.Utility;
 using JALRANIX.BIT.StandardizedData.Core;
 using JALRANIX.BIT.StandardizedData.Core.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
@@ -111,7 +114,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit
                 if (currentDoc.IsFamilyDocument
                     && !string.IsNullOrEmpty(currentDoc.PathName))
                 {
-                    vmSetup.FamilySelection.Families.Add(new EquipmentData.API.DataModel.FamilyData(currentDoc.PathName, Path.GetDirectoryName(currentDoc.PathName) ?? EquipmentDataResources.Default_UnsavedFamily));
+                    vmSetup.FamilySelection.Families.Add(new EquipmentData.API.DataModel.FamilyData(currentDoc.PathName, Path.GetFileNameWithoutExtension(currentDoc.PathName) ?? EquipmentDataResources.Default_UnsavedFamily));
                 }
             }
 
@@ -190,7 +193,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit
                     AutodeskMessagebox.Show(
                         CommonResources.Application_Title_ED_Short,
                         EquipmentDataResources.Error_FamilyProcessingFailed_Title,
-                        string.Format(EquipmentDataResources.Error_FamilyProcessingFailed_Description, string.Join("\\n", exceptions.Select(x => x.Key.Name + " - " + x.Value.Message)))
+                        string.Format(EquipmentDataResources.Error_FamilyProcessingFailed_Description, string.Join("\n", exceptions.Select(x => x.Key.Name + " - " + x.Value.Message)))
                         , AutodeskMessagebox.AutodeskMessageboxImages.Warning);
                 }
 

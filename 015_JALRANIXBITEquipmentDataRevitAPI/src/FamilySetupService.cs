@@ -11,6 +11,7 @@ using JALRANIX.BIT.EquipmentData.API.DataModel;
 using JALRANIX.BIT.EquipmentData.API.Localization;
 using JALRANIX.BIT.EquipmentData.API.Services;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
 using JALRANIX.BIT.StandardizedData.API.Services;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;

@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB
                 OwnerFamily = AddElement(new Family());
                 FamilyManager = new FamilyManager(this);
             }
+
+            Application.Opened(this);
         }
 
         public Application Application { get; }
@@ -75,12 +77,27 @@ namespace Autodesk.Revit.DB
 
         public bool Close(bool saveModified)
         {
+            if (saveModified)
+            {
+                Save();
+            }
+
             _closed = true;
+            Application.Closed(this);
             return true;
         }
 
+        /// <summary>
+        /// Writes the document to its file (see SaveAs); a document never saved has none.
+        /// </summary>
         public void Save()
         {
+            if (string.IsNullOrEmpty(PathName))
+            {
+                throw new Exceptions.InvalidOperationException("The document has not been saved yet.");
+            }
+
+            SaveAs(PathName);
         }
     }
 

@@ -1,5 +1,7 @@
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using SharedParameterData = JALRANIX.BIT.Common.API.DataModel.SharedParameterData;
 using System.Collections.Generic;
 
 namespace JALRANIX.BIT.EquipmentData.API.DataModel

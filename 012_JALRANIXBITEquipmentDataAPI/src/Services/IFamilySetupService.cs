@@ -1,6 +1,7 @@
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.EquipmentData.API.DataModel;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
 using JALRANIX.BIT.StandardizedData.API.Services;
 using System;
 using System.Collections.Generic;

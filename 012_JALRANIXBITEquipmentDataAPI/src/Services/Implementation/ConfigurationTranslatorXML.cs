@@ -10,6 +10,8 @@ using JALRANIX.BIT.Common.API.Services;
 using JALRANIX.BIT.EquipmentData.API.DataModel;
 using JALRANIX.BIT.EquipmentData.API.Localization;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
 
 namespace JALRANIX.BIT.EquipmentData.API.Services.Implementation
 {

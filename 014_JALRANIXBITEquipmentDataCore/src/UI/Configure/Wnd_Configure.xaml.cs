@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
 using System.Windows;
+using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure;
+using Telerik.Windows.Controls;
 
 namespace JALRANIX.BIT.EquipmentData.Core.UI.Configure
 {
@@ -21,6 +24,20 @@ namespace JALRANIX.BIT.EquipmentData.Core.UI.Configure
             {
                 DialogResult = result;
             };
+        }
+
+        /// <summary>
+        /// The grid's selected rows can't be bound: the view model's list mirrors them.
+        /// </summary>
+        private void GvParameters_SelectionChanged(object sender, SelectionChangeEventArgs e)
+        {
+            if (!(sender is RadGridView grid) || !(grid.DataContext is OtherParametersVM vm)) return;
+
+            vm.SelectedParameters.Clear();
+            foreach (var setting in grid.SelectedItems.OfType<ParameterSetting>())
+            {
+                vm.SelectedParameters.Add(setting);
+            }
         }
     }
 }

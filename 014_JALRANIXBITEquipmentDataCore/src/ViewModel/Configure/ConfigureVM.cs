@@ -22,7 +22,12 @@ using JALRANIX.BIT.StandardizedData.Core.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 using ClassificationValueUseTypes = JALRANIX.BIT.Common.API.Enums.ClassificationValueUseTypes;
 using Configuration = JALRANIX.BIT.Common.API.DataModel.Configuration;
-using SystemFunctions = JALRANIX.BIT.StandardizedData.API.Enums.SystemFunctions;
+using SystemFunctions = JALRANIX.BIT.ClassificationManager.API.Enums.SystemFunctions;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
+using Utility = JALRANIX.BIT.ClassificationManager.API.Utility;
+using SharedParameterData = JALRANIX.BIT.Common.API.DataModel.SharedParameterData;
 
 namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure
 {

@@ -11,6 +11,8 @@ using JALRANIX.BIT.EquipmentData.API.DataModel;
 using JALRANIX.BIT.EquipmentData.API.Localization;
 using JALRANIX.BIT.StandardizedData.API;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using Utility = JALRANIX.BIT.ClassificationManager.API.Utility;
 using System.Windows.Input;
 using JALRANIX.BIT.EquipmentData.Core.UI.Configure;
 using JALRANIX.BIT.StandardizedData.Core.Services;

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Localization;

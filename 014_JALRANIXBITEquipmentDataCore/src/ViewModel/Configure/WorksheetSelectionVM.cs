@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
 
 namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure
 {

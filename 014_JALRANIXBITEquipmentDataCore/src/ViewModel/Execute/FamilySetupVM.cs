@@ -21,6 +21,9 @@ using JALRANIX.BIT.StandardizedData.API.Services;
 using JALRANIX.BIT.StandardizedData.Core.Services;
 using JALRANIX.BIT.StandardizedData.Core.Services.Implementation;
 using JALRANIX.BIT.StandardizedData.Core.ViewModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.Services;
+using IExcelFileService = JALRANIX.BIT.StandardizedData.API.Services.IExcelFileService;
 using Trace = JALRANIX.BIT.EquipmentData.Core.TraceManager.Trace;
 
 namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
@@ -196,7 +199,7 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                         // error message, each on its own line.
                         if (exceptions.Any())
                         {
-                            AutodeskMessagebox.Show(CommonResources.Application_Title_ED_Short, EquipmentDataResources.Error_GetTypesFailed_Title, string.Format(EquipmentDataResources.Error_GetTypesFailed_Description, string.Join("\\n", exceptions.Select(x => x.Message))), AutodeskMessagebox.AutodeskMessageboxImages.Error);
+                            AutodeskMessagebox.Show(CommonResources.Application_Title_ED_Short, EquipmentDataResources.Error_GetTypesFailed_Title, string.Format(EquipmentDataResources.Error_GetTypesFailed_Description, string.Join("\n", exceptions.Select(x => x.Message))), AutodeskMessagebox.AutodeskMessageboxImages.Error);
                             return;
                         }
                         ValueSelectVM target = _valueVM;

@@ -1,0 +1,318 @@
+// Stand-in for Revit's open documents and model files (RevitAPI.dll): the application lists the
+// documents open in the session, opens a model or family file and makes a new project; a document is
+// saved to a file and read back.
+//
+// A model or family file (.rvt, .rfa) is, to the stand-in, a JSON file of this plain form:
+// {
+//   "Family": true,                      // a family document (false: a project)
+//   "Parameters": [                      // family documents: the family parameters
+//     { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Instance": false } ],   // no Guid: not shared
+//   "Types": [                           // family documents: the types and their values by parameter name
+//     { "Name": "Pump 1", "Values": { "Code": "21" } } ],
+//   "CurrentType": "Pump 1",
+//   "Elements": [                        // every element, the project information and owner family too
+//     { "Class": "ProjectInfo", "Id": 1000, "Name": "", "Category": -2003101,
+//       "Parameters": [ { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Value": "21" } ],
+//       "Entities": [ { "Schema": "…", "Name": "SchemaName", "Fields": { "ConfigPath": "C:\\a.xml" } } ] } ]
+// }
+// DataType is the shared parameter file's name of the spec (TEXT, INTEGER, YESNO, LENGTH…) or its
+// ForgeTypeId; a value is a string, an integer, a number, or an element id as an integer.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public partial class Application
+    {
+        private readonly DocumentSet _documents = new DocumentSet();
+
+        /// <summary>The documents open in the session.</summary>
+        public DocumentSet Documents => _documents;
+
+        internal void Opened(Document document) => _documents.Insert(document);
+        internal void Closed(Document document) => _documents.Erase(document);
+
+        public Document OpenDocumentFile(string fileName)
+        {
+            if (!File.Exists(fileName))
+            {
+                throw new Exceptions.FileNotFoundException($"The file {fileName} does not exist.");
+            }
+
+            return Document.Read(this, fileName);
+        }
+
+        public Document NewProjectDocument(UnitSystem unitSystem) => new Document(false, this);
+    }
+}
+
+namespace Autodesk.Revit.Exceptions
+{
+    public partial class FileNotFoundException : ApplicationException
+    {
+        public FileNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public enum UnitSystem
+    {
+        Imperial,
+        Metric
+    }
+
+    public partial class DocumentSet : IEnumerable
+    {
+        private readonly List<Document> _items = new List<Document>();
+
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Contains(Document document) => _items.Contains(document);
+
+        public bool Insert(Document document)
+        {
+            if (document == null || Contains(document)) return false;
+            _items.Add(document);
+            return true;
+        }
+
+        public bool Erase(Document document) => _items.Remove(document);
+
+        public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
+    }
+
+    public partial class Document
+    {
+        /// <summary>
+        /// Writes the document to the file in the stand-in's plain form; the document takes the file's
+        /// path and name.
+        /// </summary>
+        public void SaveAs(string fileName)
+        {
+            var json = new JObject { ["Family"] = IsFamilyDocument };
+            if (IsFamilyDocument)
+            {
+                FamilyManager.Write(json);
+            }
+
+            json["Elements"] = new JArray(_elements.Select(x => x.Write()));
+            File.WriteAllText(fileName, json.ToString());
+            PathName = fileName;
+            Title = Path.GetFileNameWithoutExtension(fileName);
+        }
+
+        internal static Document Read(ApplicationServices.Application application, string fileName)
+        {
+            var json = JObject.Parse(File.ReadAllText(fileName));
+            var document = new Document((bool?)json["Family"] ?? false, application)
+            {
+                PathName = fileName,
+                Title = Path.GetFileNameWithoutExtension(fileName)
+            };
+            foreach (JObject item in json["Elements"] ?? new JArray())
+            {
+                var id = new ElementId((int)item["Id"]);
+                var element = document.GetElement(id);
+                if (element == null)
+                {
+                    var type = typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + (string)item["Class"]) ?? typeof(Element);
+                    element = document.AddElement((Element)Activator.CreateInstance(type, true));
+                    element.Id = id;
+                }
+
+                element.Read(item);
+            }
+
+            document._nextId = Math.Max(document._nextId, document._elements.Select(x => x.Id.IntegerValue + 1).DefaultIfEmpty(0).Max());
+            document.FamilyManager?.Read(json);
+            return document;
+        }
+
+        internal static JObject WriteDefinition(Definition definition)
+        {
+            var json = new JObject { ["Name"] = definition.Name, ["DataType"] = SpecTypeId.ToFileName(definition.GetDataType()) };
+            if (definition is ExternalDefinition external)
+            {
+                json["Guid"] = external.GUID.ToString();
+            }
+            else if (definition is InternalDefinition { BuiltInParameter: not BuiltInParameter.INVALID } builtIn)
+            {
+                json["BuiltIn"] = builtIn.BuiltInParameter.ToString();
+            }
+
+            return json;
+        }
+
+        internal static Definition ReadDefinition(JObject json)
+        {
+            var dataType = SpecTypeId.FromFileName((string)json["DataType"]);
+            if (json["Guid"] != null)
+            {
+                return new ExternalDefinition(new ExternalDefinitionCreationOptions((string)json["Name"], dataType) { GUID = Guid.Parse((string)json["Guid"]) }, null);
+            }
+
+            Enum.TryParse((string)json["BuiltIn"], out BuiltInParameter builtIn);
+            return new InternalDefinition((string)json["Name"], dataType, json["BuiltIn"] == null ? BuiltInParameter.INVALID : builtIn);
+        }
+
+        internal static JToken WriteValue(object value) => value is ElementId id ? new JValue(id.IntegerValue) : new JValue(value);
+
+        internal static object ReadValue(JToken json, StorageType type)
+        {
+            if (json == null || json.Type == JTokenType.Null) return null;
+            switch (type)
+            {
+                case StorageType.Integer: return (int)json;
+                case StorageType.Double: return (double)json;
+                case StorageType.ElementId: return new ElementId((int)json);
+                default: return (string)json;
+            }
+        }
+    }
+
+    public partial class Element
+    {
+        internal JObject Write() => new JObject
+        {
+            ["Class"] = GetType().Name,
+            ["Id"] = Id.IntegerValue,
+            ["Name"] = _name,
+            ["Category"] = Category == null ? null : (int?)Category.Id.IntegerValue,
+            ["Parameters"] = new JArray(_parameters.Select(x =>
+            {
+                var json = Document.WriteDefinition(x.Definition);
+                json["Value"] = Document.WriteValue(x.Value);
+                return json;
+            })),
+            ["Entities"] = new JArray(_entities.Values.Select(x => x.Write()))
+        };
+
+        internal void Read(JObject json)
+        {
+            _name = (string)json["Name"] ?? string.Empty;
+            if (json["Category"] is JValue { Type: JTokenType.Integer } category)
+            {
+                Category = Document.Settings.Categories.get_Item((BuiltInCategory)(int)category);
+            }
+
+            foreach (JObject item in json["Parameters"] ?? new JArray())
+            {
+                var definition = Document.ReadDefinition(item);
+                AddParameter(definition, Document.ReadValue(item["Value"], definition.StorageType));
+            }
+
+            foreach (JObject item in json["Entities"] ?? new JArray())
+            {
+                var entity = Entity.Read(item);
+                _entities[entity.Schema.GUID] = entity;
+            }
+        }
+    }
+
+    public partial class Parameter
+    {
+        internal object Value => _value;
+    }
+
+    public partial class FamilyManager
+    {
+        internal void Write(JObject json)
+        {
+            json["Parameters"] = new JArray(_parameters.Select(x =>
+            {
+                var item = Document.WriteDefinition(x.Definition);
+                item["Instance"] = x.IsInstance;
+                return item;
+            }));
+            json["Types"] = new JArray(_types.Select(t => new JObject
+            {
+                ["Name"] = t.Name,
+                ["Values"] = new JObject(t.Values.Select(v => new JProperty(v.Key.Definition.Name, Document.WriteValue(v.Value))))
+            }));
+            json["CurrentType"] = CurrentType?.Name;
+        }
+
+        internal void Read(JObject json)
+        {
+            foreach (JObject item in json["Parameters"] ?? new JArray())
+            {
+                _parameters.Add(new FamilyParameter(Document.ReadDefinition(item), (bool?)item["Instance"] ?? false, _nextId++));
+            }
+
+            if (json["Types"] is not JArray types)
+            {
+                return;
+            }
+
+            _types.Clear();
+            foreach (JObject item in types)
+            {
+                var type = new FamilyType((string)item["Name"]);
+                foreach (var value in (JObject)item["Values"] ?? new JObject())
+                {
+                    var parameter = get_Parameter(value.Key);
+                    if (parameter != null)
+                    {
+                        type.Values[parameter] = Document.ReadValue(value.Value, parameter.StorageType);
+                    }
+                }
+
+                _types.Add(type);
+            }
+
+            CurrentType = _types.FirstOrDefault(x => x.Name == (string)json["CurrentType"]) ?? _types.FirstOrDefault();
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    public partial class Entity
+    {
+        internal JObject Write() => new JObject
+        {
+            ["Schema"] = Schema.GUID.ToString(),
+            ["Name"] = Schema.SchemaName,
+            ["Fields"] = new JObject(_values.Select(x => new JProperty(x.Key, Document.WriteValue(x.Value))))
+        };
+
+        /// <summary>
+        /// Reads an entity; a schema not yet registered in the session is registered from the fields
+        /// that the file holds.
+        /// </summary>
+        internal static Entity Read(JObject json)
+        {
+            var guid = Guid.Parse((string)json["Schema"]);
+            var fields = (JObject)json["Fields"] ?? new JObject();
+            var schema = Schema.Lookup(guid);
+            if (schema == null)
+            {
+                var builder = new SchemaBuilder(guid).SetSchemaName((string)json["Name"]);
+                foreach (var field in fields)
+                {
+                    builder.AddSimpleField(field.Key, ((JValue)field.Value).Value?.GetType() ?? typeof(string));
+                }
+
+                schema = builder.Finish();
+            }
+
+            var entity = new Entity(schema);
+            foreach (var field in fields)
+            {
+                var valueType = schema.GetField(field.Key)?.ValueType ?? typeof(string);
+                entity._values[field.Key] = field.Value.ToObject(valueType);
+            }
+
+            return entity;
+        }
+    }
+}

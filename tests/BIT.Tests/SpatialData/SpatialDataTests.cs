@@ -19,7 +19,8 @@ using JALRANIX.BIT.SpatialData.Core.ViewModel.Configure;
 using JALRANIX.BIT.SpatialData.Core.ViewModel.Execute;
 using JALRANIX.BIT.SpatialData.Revit;
 using JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation;
-using JALRANIX.BIT.StandardizedData.Core;
+using JALRANIX.BIT.StandardizedData.Core.Services;
+using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 using Xunit;
 
 namespace BIT.Tests.SpatialData
@@ -35,6 +36,15 @@ namespace BIT.Tests.SpatialData
             "*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\n" +
             "PARAM\t0c8f1e2a-3333-4c3a-9d55-0a1b2c3d4e5f\tSpace Code\tTEXT\t\t1\t1\t\t1\n" +
             "PARAM\t0c8f1e2a-4444-4c3a-9d55-0a1b2c3d4e5f\tOccupancy\tTEXT\t\t1\t1\t\t1\n";
+
+        /// <summary>
+        /// Takes the place of the shared Standardized Data manager, which the walks here don't open.
+        /// </summary>
+        private class NoManager : IManagerService
+        {
+            public ManagerVM GetManager() => throw new NotSupportedException();
+            public void UpdateTabSelection(ManagerVM mgr, bool? isPickList = null) { }
+        }
 
         /// <summary>
         /// A project with two rooms on a level and, in the scheme "Gross", an area inside the office
@@ -85,7 +95,7 @@ namespace BIT.Tests.SpatialData
                 return new ConfigureVM(new ConfigurationService(), new ConfigurationServiceLocal(settings.LocalDbFolders, infoService),
                     new RecentFileService("SD", Temp.Path), settings, SharedParameterService, new ConfigurationRepositoryFile(Translator),
                     new ConfigurationRepositoryFile(Translator), new RevitParameterGroupService(), infoService, new DisplayUnitService(),
-                    ServiceManagerStandardizedData.ManagerService, ConfigRepository.GetConfig(null));
+                    new NoManager(), ConfigRepository.GetConfig(null));
             }
 
             /// <summary>

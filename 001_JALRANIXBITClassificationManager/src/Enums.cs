@@ -35,7 +35,9 @@ namespace JALRANIX.BIT.ClassificationManager.API
             // Names that Standardized Data's callers give the same values
             Component = TypeCategory,
             System = SystemCategory,
-            Space = SpaceCategory
+            Space = SpaceCategory,
+            // The project information, which is the COBie facility
+            Type = FacilityCategory
         }
 
         public enum GenericTabs

@@ -1,4 +1,4 @@
-using JALRANIX.BIT.StandardizedData.API.DataModel;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using JALRANIX.BIT.StandardizedData.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using Autodesk.Revit.DB;
 using System;
 

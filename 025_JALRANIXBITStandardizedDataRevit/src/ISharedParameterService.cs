@@ -1,5 +1,5 @@
-using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
             Name = name;
         }
 
-        public string Name { get; }
+        public string Name { get; internal set; }
         public bool HasValue(FamilyParameter parameter) => Values.ContainsKey(parameter);
         public string AsString(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v as string : null;
         public int? AsInteger(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v as int? : null;

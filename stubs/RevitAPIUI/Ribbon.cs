@@ -46,9 +46,9 @@ namespace Autodesk.Revit.UI
         public List<RibbonPanel> GetRibbonPanels(string tabName) => _panels.Where(x => x.TabName == tabName).ToList();
 
         /// <summary>
-        /// Revit raises Idling when it has nothing to do.
+        /// Revit raises Idling when it has nothing to do; its sender is the UIApplication.
         /// </summary>
-        public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
+        public void RaiseIdling() => Idling?.Invoke(UIApplication.Current, new Events.IdlingEventArgs());
     }
 
     public partial class RibbonPanel

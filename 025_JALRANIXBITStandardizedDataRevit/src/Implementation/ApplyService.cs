@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using BIT.Common.RevitAPI;

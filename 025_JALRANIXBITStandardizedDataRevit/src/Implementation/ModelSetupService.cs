@@ -1,9 +1,10 @@
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Localization;
-using JALRANIX.BIT.StandardizedData.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.StandardizedData.API.Exceptions;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.StandardizedData.API.Services;
+using INotifyService = JALRANIX.BIT.ClassificationManager.API.Services.INotifyService;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using System;

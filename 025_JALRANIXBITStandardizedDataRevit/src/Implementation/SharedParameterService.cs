@@ -1,8 +1,8 @@
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Localization;
-using JALRANIX.BIT.StandardizedData.API.DataModel;
-using JALRANIX.BIT.StandardizedData.API.Enums;
-using JALRANIX.BIT.StandardizedData.API.Localization;
+using JALRANIX.BIT.ClassificationManager.API.DataModel;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -30,7 +30,7 @@ namespace BIT.Tests.StandardizedData
             return await new SystemExtractor(new ClassificationSystemService()).GetSystemGroups(file);
         }
 
-        private static void AddSheet(ExcelPackage package, string name, string function, params object[][] rows)
+        internal static void AddSheet(ExcelPackage package, string name, string function, params object[][] rows)
         {
             var sheet = package.Workbook.Worksheets.Add(name);
             sheet.Cells[1, 2].Value = name;

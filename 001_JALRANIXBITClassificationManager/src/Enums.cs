@@ -37,7 +37,11 @@ namespace JALRANIX.BIT.ClassificationManager.API
             System = SystemCategory,
             Space = SpaceCategory,
             // The project information, which is the COBie facility
-            Type = FacilityCategory
+            Type = FacilityCategory,
+
+            // Names that the older Classification Manager's Revit services (003) give the same values
+            Universal = TypeCategory,
+            Project = FacilityCategory
         }
 
         public enum GenericTabs
@@ -83,7 +87,11 @@ namespace JALRANIX.BIT.ClassificationManager.API
 
             // Names that the older Classification Manager views (002) give the same values
             Zone = Facility,
-            Unknown = Invalid
+            Unknown = Invalid,
+
+            // Names that the older Classification Manager's Revit services (003) give the same values
+            None = Contact,
+            Project = Facility
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using Autodesk.Revit.DB;
 
 namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services

@@ -1,5 +1,5 @@
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using ApplicationServices = Autodesk.Revit.ApplicationServices;

@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using BIT.Common.RevitAPI;
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.API.Services;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -179,9 +179,9 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                 throw new InvalidOperationException(CMResources.Error_InvalidDocumentType);
             }
             setErrors = new List<Exception>();
-            // Only Family systems may write into a family document; any other function gives a
+            // Only family function systems may write into a family document; any other function gives a
             // single warning and changes nothing.
-            if (system.Function != SystemFunctions.Family)
+            if (system.Function != SystemFunctions.FamilyFunction)
             {
                 setErrors.Add(new Exception(string.Format(CMResources.Warning_IncorrectSystemTypeFamily, system.Function.GetDisplayFunction())));
                 return;
@@ -283,7 +283,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             }
             try
             {
-                typeCobName = _cobieDataService.GetCobieParameterName(CobieParameterType.Type, doc);
+                typeCobName = _cobieDataService.GetCobieParameterName(CobieParameterType.System, doc);
             }
             catch (Exception ex)
             {
@@ -312,7 +312,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             foreach (var e in elements)
             {
                 string paramToSet;
-                // MEP systems and their types use the Type COBie parameter, spatial elements the
+                // MEP systems and their types use the System COBie parameter, spatial elements the
                 // Space one, and project info the Project one; everything else falls back to
                 // Universal.
                 switch (e)
@@ -365,7 +365,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             {
                 throw new InvalidOperationException(CMResources.Error_InvalidDocumentType);
             }
-            if (system.Function != SystemFunctions.Family)
+            if (system.Function != SystemFunctions.FamilyFunction)
             {
                 setErrors.Add(new Exception(string.Format(CMResources.Warning_IncorrectSystemTypeFamily, system.Function.GetDisplayFunction())));
                 return;

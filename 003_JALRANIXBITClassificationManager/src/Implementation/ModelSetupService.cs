@@ -1,5 +1,6 @@
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Exceptions;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.StandardizedData.API.Exceptions;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.API.Services;
 using JALRANIX.BIT.ClassificationManager.API.XlConnector;
@@ -117,7 +118,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
 
             var paramSets = _parameterProvider.GetParametersRequiredBySystems(file);
             // No names are forced to instance here, so in a project every parameter outside the
-            // Spaces and Zones functions is bound by type.
+            // Levels and Rooms functions is bound by type.
             TryBindParameters(doc, definitionFile, new List<string>(), paramSets);
             TrySetSharedParameterFile(doc.Application, originalSharedParameterPath);
         }

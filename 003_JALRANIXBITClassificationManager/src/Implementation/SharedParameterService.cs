@@ -1,6 +1,6 @@
 using JALRANIX.BIT.ClassificationManager.API.DataModel;
-using JALRANIX.BIT.ClassificationManager.API.Enums;
-using JALRANIX.BIT.ClassificationManager.API.Exceptions;
+using static JALRANIX.BIT.ClassificationManager.API.Enums;
+using JALRANIX.BIT.StandardizedData.API.Exceptions;
 using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.Revit.API.Services;
 using JALRANIX.BIT.Common.API;
@@ -119,16 +119,16 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                             Binding bind;
                             switch (functions)
                             {
-                                // Spaces parameters are bound as instance parameters to Project
+                                // Levels parameters are bound as instance parameters to Project
                                 // Information only, whatever the forced instance list says.
-                                case SystemFunctions.Spaces:
+                                case SystemFunctions.Levels:
                                     var catset = new CategorySet();
                                     catset.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation));
                                     bind = doc.Application.Create.NewInstanceBinding(catset);
                                     break;
                                 // These system functions are not included in the BindingCategories collection, because their use cases are so specific,
                                 // and they are not applicable to the general Revit user, so we create the CategorySets in-case to reduce any confusion.
-                                case SystemFunctions.Zones:
+                                case SystemFunctions.Rooms:
                                     var catsetZones = new CategorySet();
                                     catsetZones.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
                                     catsetZones.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_MEPSpaces));
@@ -138,7 +138,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                                     break;
                                 default:
                                     // The exclusion and force-instance checks apply only here.
-                                    // Spaces and Zones parameters always get their fixed instance
+                                    // Levels and Rooms parameters always get their fixed instance
                                     // bindings.
                                     if (excludedParameters.Contains(param.Name))
                                         bind = null;

@@ -8,6 +8,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BIT.Tests.StandardizedData;
+using JALRANIX.BIT.ClassificationManager.API.Localization;
 using JALRANIX.BIT.ClassificationManager.API.Services;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.Core;
@@ -189,6 +190,27 @@ namespace BIT.Tests.StandardizedDataRevit
                 foreach (FamilyType type in fm.Types)
                     Assert.Equal(("P2", "Walls"), (type.AsString(fm.get_Parameter("Parts Number")), type.AsString(fm.get_Parameter("Parts Description"))));
                 Assert.Empty(env.Notes.Messages);
+            }
+        }
+
+        [Fact]
+        public async Task AssignWarnsOfAnEmptySelectionAndReportsTheValuesItCannotSet()
+        {
+            using (var env = new Env())
+            {
+                var doc = new Document();
+                var room = doc.AddElement(new SpatialElement { Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms) });
+                var app = Open(doc);
+                var manager = await env.Show(app, new CmdPickLists());
+                Apply(manager, manager.SelectedSystem.System.AllEntries[0].Key);
+                Assert.StartsWith(CMResources.Warning_NoInstances, Assert.Single(env.Notes.Messages));
+
+                // The workbook lists no parameters of the rooms' system.
+                app.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { room.Id });
+                env.Revit.RaiseIdling();
+                Apply(manager, "R1");
+                Assert.Contains(env.Notes.Messages, x => x.Contains("Rooms Number"));
+                Assert.False(manager.SelectedSystem.SelectedValue.ShowApplied);
             }
         }
 

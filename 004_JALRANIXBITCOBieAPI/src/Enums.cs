@@ -351,8 +351,8 @@ namespace JALRANIX.BIT.COBie.API
 			switch (fld)
 			{
 				case NameFields.GUID:
-					// GUID is shown literally, without localization.
-					return fld.ToString();
+					// GUID is shown literally, without localization (ToString could give an alias).
+					return nameof(NameFields.GUID);
 				case NameFields.NA:
 					return CobieResources.DefaultText_NotUsed;
 				case NameFields.Number:
@@ -892,8 +892,6 @@ namespace JALRANIX.BIT.COBie.API
 			Space = 10,
 			System = 11,
 			Zone = 12,
-
-			Componenet = Component,
 		}
 		#endregion
 

@@ -66,7 +66,8 @@ public static class ExportValueUtilities
         Parameter pDescription = null;
 
         // Type requested from an instance so redirect
-        if (stgs.SystemCategoryOption.ToString().StartsWith("CM") && e is not ElementType)
+        // The classification (CM) options; their names can't be read back, as the options have aliases.
+        if (stgs.SystemCategoryOption is SystemCategoryOptions.CMOmniClass21 or SystemCategoryOptions.CMUniFormat or SystemCategoryOptions.CMUniclassSs && e is not ElementType)
         {
             Element rootType = e.Document.GetElement(e.GetTypeId());
             if (rootType == null)

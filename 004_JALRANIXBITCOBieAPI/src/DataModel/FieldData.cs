@@ -165,7 +165,7 @@ namespace JALRANIX.BIT.COBie.API.DataModel
             // per-sheet entries have only a root name.
             this.AllFields.Add(new FieldData(Enums.CobieSheets.All, Enums.ColumnTypes.CreatedBy) { RootParameterName = "COBie.CreatedBy", SecondRootParameter = "COBie.Type.CreatedBy" });
             this.AllFields.Add(new FieldData(Enums.CobieSheets.All, Enums.ColumnTypes.CreatedOn) { RootParameterName = "COBie.CreatedOn", SecondRootParameter = "COBie.Type.CreatedOn" });
-            if (showExternalId) { this.AllFields.Add(new FieldData(Enums.CobieSheets.All, Enums.ColumnTypes.ExternalId) { RootParameterName = "COBie.ExternalIdentifier", SecondRootParameter = "COBie.Type.ExtIdentifier" }); }
+            if (showExternalId) { this.AllFields.Add(new FieldData(Enums.CobieSheets.All, Enums.ColumnTypes.ExternalId) { RootParameterName = "COBie.ExternalIdentifier", SecondRootParameter = "COBie.Type.ExternalIdentifier" }); }
 
             this.AllFields.Add(new FieldData(Enums.CobieSheets.Facility, Enums.ColumnTypes.Name) { RootParameterName = "COBie.Facility.Name" });
             this.AllFields.Add(new FieldData(Enums.CobieSheets.Facility, Enums.ColumnTypes.ProjectName) { RootParameterName = "COBie.Facility.ProjectName" });

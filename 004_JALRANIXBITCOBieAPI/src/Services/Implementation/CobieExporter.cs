@@ -42,8 +42,9 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
 
             var exportProgress = 0d;
             // Rows share 80 of the 100 progress points; with 40 rows each adds 2. With no exported
-            // rows this divides by zero and gives infinity.
-            var progressPerRow = 80d / model.Sheets.Where(x => x.Export).SelectMany(x => x.ExportObjects).Count();
+            // rows there is nothing to share.
+            var rowCount = model.Sheets.Where(x => x.Export).SelectMany(x => x.ExportObjects).Count();
+            var progressPerRow = rowCount == 0 ? 0d : 80d / rowCount;
 
             ExportProgressChanged?.Invoke(exportProgress, model.Configuration.CreateNew ? CobieResources.ProgressSteps_CreatingExport : CobieResources.ProgressSteps_OpeningExport);
             if (model.Configuration.CreateNew)
@@ -142,14 +143,14 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
             if (appendMode)
             {
                 // Appends below the last used row. Dimension is null on a worksheet with no cells.
-                sheet.CurrentExportRow = worksheet.Dimension.Rows + 1;
+                sheet.CurrentExportRow = (worksheet.Dimension?.Rows ?? 1) + 1;
             }
 
             var headerRow = new Dictionary<ColumnTypes, int>();
 
             // Row 1 is taken as the header; only headers that map to a column type are kept. Two
             // headers mapping to the same type make Add throw.
-            for (var i = 1; i <= worksheet.Dimension.Columns; i++)
+            for (var i = 1; i <= (worksheet.Dimension?.Columns ?? 0); i++)
             {
                 var headermatch = Enums.GetColumnType(worksheet.Cells[1, i].Value?.ToString());
                 if (headermatch != null)

@@ -37,9 +37,8 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
                 var createdBy = contact.AllFields.FirstOrDefault(x => x.DataType == Enums.ColumnTypes.CreatedBy);
                 if (createdBy == null || createdBy.Value == CobieResources.Label_NotSet || string.IsNullOrEmpty(createdBy.Value))
                 {
-                    // When no CreatedBy field exists this adds null, and reading FieldName below
-                    // then throws.
-                    notProvided.Add(createdBy);
+                    // A contact without a CreatedBy field is reported by that field's name.
+                    notProvided.Add(createdBy ?? new ContactField(Enums.ColumnTypes.CreatedBy, null));
                 }
 
                 if (notProvided.Count > 0)
@@ -49,9 +48,8 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
 
                 // ------ Validate Email format
                 var expression = new Regex(".+@.+");
-                // Assumes Email and its value are non-null; the duplicate check below allows for a
-                // null Email.
-                if (!expression.IsMatch(contact.Email.Value))
+                // A contact without an Email field is checked as an empty address.
+                if (!expression.IsMatch(contact.EmailText ?? string.Empty))
                 {
                     validation.Add(CobieResources.Warning_Contact_InvalidEmail);
                 }

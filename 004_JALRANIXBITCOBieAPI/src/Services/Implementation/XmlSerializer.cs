@@ -658,7 +658,7 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
                                 foreach (var bic2 in cats)
                                 {
                                     var catData = settings.CategorySettings.FirstOrDefault(
-                                        x => x.BicName == bic2.ToString());
+                                        x => x.BicId == bic2);
                                     if (catData == null)
                                     {
                                         catData = _categoryDataService.GetCategoryDataById(bic2,

@@ -66,7 +66,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             }
 
             // Get the mappings which are applicable to this family
-            var mappings = map.Mappings.Where(x => (x.SheetType == CobieSheets.Componenet || x.SheetType == CobieSheets.Type ||
+            var mappings = map.Mappings.Where(x => (x.SheetType == CobieSheets.Component || x.SheetType == CobieSheets.Type ||
             x.SheetType == CobieSheets.System || x.SheetType == CobieSheets.Zone)
                 && x.BICategories.Contains(doc.OwnerFamily.FamilyCategoryId.IntegerValue));
 

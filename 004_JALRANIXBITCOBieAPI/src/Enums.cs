@@ -635,34 +635,67 @@ namespace JALRANIX.BIT.COBie.API
 		{
 			Linear, Area, Volume, Currency,
 			// Other names that callers use for the same values.
-			LinearUnit = Linear, linear = Linear, area = Area, volume = Volume, currency = Currency,
+			LinearUnit = Linear,
+			linear = Linear,
+			area = Area,
+			volume = Volume,
+			currency = Currency,
 		}
 
 		public enum FieldSettings
 		{
 			Blank, All, None,
 			// Blank sets only fields that are unset, All sets every field, None leaves them.
-			SetIfBlank = Blank, SetIfUnSetOnly = Blank, SetAlways = All, Ignore = None,
+			SetIfBlank = Blank,
+			SetIfUnSetOnly = Blank,
+			SetAlways = All,
+			Ignore = None,
 		}
-		public enum ListOptions { AsDelimitedList, AsUniqueLines, SameLine = AsDelimitedList, DifferentLine = AsUniqueLines, }
+		public enum ListOptions
+		{
+			AsDelimitedList, AsUniqueLines,
+			SameLine = AsDelimitedList,
+			DifferentLine = AsUniqueLines,
+		}
 		/// <summary>
 		/// Explicit values make each stored number stable, so members must not be renumbered.
 		/// </summary>
 		public enum LinearUnit
 		{
 			Default = 0, Inch = 1, Foot = 2, mm = 3, meter = 4,
-			ModelUnits = Default, projectUnit = Default, inches = Inch, feet = Foot, MM = mm, Millimeter = mm, millimeter = mm, Meter = meter,
+			ModelUnits = Default,
+			projectUnit = Default,
+			inches = Inch,
+			feet = Foot,
+			MM = mm,
+			Millimeter = mm,
+			millimeter = mm,
+			Meter = meter,
 		}
 		public enum AreaUnit
 		{
-			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4, hectares = 5,
-			ModelUnits = Default, projectUnit = Default, SquareFoot = SqFt, squareFeet = SqFt, SquareMile = SqMi, mailes = SqMi,
-			SquareMeter = SqMeter, squareMeters = SqMeter, SquareKilometer = SqKm,
+			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4,
+			// No other value means hectares.
+			hectares = 5,
+			ModelUnits = Default,
+			projectUnit = Default,
+			SquareFoot = SqFt,
+			squareFeet = SqFt,
+			SquareMile = SqMi,
+			mailes = SqMi,
+			SquareMeter = SqMeter,
+			squareMeters = SqMeter,
+			SquareKilometer = SqKm,
 		}
 		public enum VolumeUnit
 		{
 			Default = 0, CubicFeet = 1, CubicMeter = 2,
-			ModelUnits = Default, projectUnit = Default, CubicFoot = CubicFeet, cubicFeet = CubicFeet, CubicMetre = CubicMeter, cubicMeters = CubicMeter,
+			ModelUnits = Default,
+			projectUnit = Default,
+			CubicFoot = CubicFeet,
+			cubicFeet = CubicFeet,
+			CubicMetre = CubicMeter,
+			cubicMeters = CubicMeter,
 		}
 		/// <summary>
 		/// Default is 0 and the rest follow in order, so Dollar is 1, Euro 2 and Pound 3; inserting
@@ -673,7 +706,11 @@ namespace JALRANIX.BIT.COBie.API
 		/// Values are implicit from 0 in this order, so inserting a member shifts every stored
 		/// value after it.
 		/// </summary>
-		public enum MeasurementStandards { RevitDefault, ASTM, BOMAGross, BOMAIndustrial, BOMAMixed, BOMAmuResidential, BOMAOffice, BOMARetail, GWCAR, IFMA, Other, OverrideStandard = Other, }
+		public enum MeasurementStandards
+		{
+			RevitDefault, ASTM, BOMAGross, BOMAIndustrial, BOMAMixed, BOMAmuResidential, BOMAOffice, BOMARetail, GWCAR, IFMA, Other,
+			OverrideStandard = Other,
+		}
 		/// <summary>
 		/// Values are implicit from 0 in this order, so inserting a member shifts every stored
 		/// value after it.
@@ -682,8 +719,17 @@ namespace JALRANIX.BIT.COBie.API
 		{
 			AssemblyCode_Uniformat, StandardizedDataUniformat, StandardizedDataOC21, StandardizedDataMasterformat, StandardizedDataOC22, OmniClass, StandardizedDataOC23, UniclassPr, UniclassEf, Keynote, NA, Unset,
 			// The short names of the export code.
-			EC = AssemblyCode_Uniformat, UN = StandardizedDataUniformat, OC21 = StandardizedDataOC21, MF = StandardizedDataMasterformat, OC22 = StandardizedDataOC22,
-			SC = OmniClass, OC23 = StandardizedDataOC23, UC = UniclassPr, UCEF = UniclassEf, CA = Keynote, DisabledString = NA,
+			EC = AssemblyCode_Uniformat,
+			UN = StandardizedDataUniformat,
+			OC21 = StandardizedDataOC21,
+			MF = StandardizedDataMasterformat,
+			OC22 = StandardizedDataOC22,
+			SC = OmniClass,
+			OC23 = StandardizedDataOC23,
+			UC = UniclassPr,
+			UCEF = UniclassEf,
+			CA = Keynote,
+			DisabledString = NA,
 		}
 		public enum Hierarchy { Instance, Type, Both, }
 		public enum RoomOption { All, Rooms, Spaces, }
@@ -691,7 +737,11 @@ namespace JALRANIX.BIT.COBie.API
 		{
 			RevitId, GlobalId, Mapped,
 			// Mapped ids are numbered by the user (the external identifier parameter, an IFC GUID).
-			ElementId = RevitId, UniqueId = GlobalId, Parameter = Mapped, Numbered = Mapped, IFCGloballyUniqueID = Mapped,
+			ElementId = RevitId,
+			UniqueId = GlobalId,
+			Parameter = Mapped,
+			Numbered = Mapped,
+			IFCGloballyUniqueID = Mapped,
 		}
 		/// <summary>
 		/// Values are grouped by hundreds, 101 to 103, 201 to 204, 301 to 303 and 401, with
@@ -716,6 +766,7 @@ namespace JALRANIX.BIT.COBie.API
 			RevitCategory = 3,
 			Manual = 4,
 			Custom = 5,
+			// The family file name and the manufacturer, which family setup names types by.
 			FileName = 501,
 			Manufacturer = 502,
 			// Other names that callers use for the same values.
@@ -738,7 +789,11 @@ namespace JALRANIX.BIT.COBie.API
 		public enum SystemCategoryOptions
 		{
 			CMOmniClass21, CMUniFormat, CMUniclassSs, LeaveBlank, Unset, ByClassification,
-			OC21 = CMOmniClass21, UN = CMUniFormat, USS = CMUniclassSs, N = LeaveBlank, CategoryNamesOnly = LeaveBlank,
+			OC21 = CMOmniClass21,
+			UN = CMUniFormat,
+			USS = CMUniclassSs,
+			N = LeaveBlank,
+			CategoryNamesOnly = LeaveBlank,
 		}
 		/// <summary>
 		/// Member names double as spreadsheet headers in GetSpreadsheetHeader and GetColumnType, so
@@ -848,7 +903,8 @@ namespace JALRANIX.BIT.COBie.API
 			ComponentNames,
 			TypeName,
 			SpaceNames,
-			// Other names that callers use for the same values.
+			// Other names that callers use for the same values. A header is read by its value, but
+			// ToString of these values may give either name.
 			ExtIdentifier = ExternalId,
 			ExternalIDReference = ExternalId,
 			CoordinateX = CoordinateXAxis,
@@ -860,17 +916,33 @@ namespace JALRANIX.BIT.COBie.API
 
 		public enum DataTypes { Unknown, YesNo, Text, }
 
-		public enum ParameterSystems { Extension, Toolkit, Custom, COBie = Extension, COBieParam = Extension, ToolkitParam = Toolkit, RevitParametersOnly = Custom, }
+		public enum ParameterSystems
+		{
+			Extension, Toolkit, Custom,
+			COBie = Extension,
+			COBieParam = Extension,
+			ToolkitParam = Toolkit,
+			RevitParametersOnly = Custom,
+		}
 		public enum ImportMode { Replace, AddIgnore, AddOverwrite, }
 		public enum UnitAppliedTo { Type, Instance, Both, None, Other, }
 		public enum ParameterTypes { Type, Instance, }
 		public enum ScheduleTypes
 		{
 			Floor, Component, Doors, Windows, Rooms, Spaces, Ducts, Pipes, Circuits, SwitchSystems, Types,
-			Levels = Floor, Components = Component, DuctSystems = Ducts, Cables = Circuits, Switches = SwitchSystems,
+			Levels = Floor,
+			Components = Component,
+			DuctSystems = Ducts,
+			Cables = Circuits,
+			Switches = SwitchSystems,
 		}
 		public enum NamingTypes { Spaces, Types, Systems, Components, }
-		public enum RoomOptionTypes { Room, Space, NO = Room, ALL = Space, }
+		public enum RoomOptionTypes
+		{
+			Room, Space,
+			NO = Room,
+			ALL = Space,
+		}
 		/// <summary>
 		/// Known sheets in COBie standard that require to be managed.
 		/// </summary>

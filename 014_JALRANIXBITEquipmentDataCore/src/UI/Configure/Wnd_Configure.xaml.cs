@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using JALRANIX.BIT.Common.API.DataModel;
 using JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure;
+using JALRANIX.BIT.StandardizedData.Core.ViewModel;
 using Telerik.Windows.Controls;
 
 namespace JALRANIX.BIT.EquipmentData.Core.UI.Configure
@@ -24,6 +25,14 @@ namespace JALRANIX.BIT.EquipmentData.Core.UI.Configure
             {
                 DialogResult = result;
             };
+        }
+
+        /// <summary>
+        /// The database setup's own-file browse is a method, not a command.
+        /// </summary>
+        private void BtnBrowseDb_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as FrameworkElement)?.DataContext is ClassificationDatabaseSelectionVM vm) vm.SetupVM.Browse();
         }
 
         /// <summary>

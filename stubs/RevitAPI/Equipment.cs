@@ -11,7 +11,7 @@
 //     { "Name": "Pump 1", "Values": { "Code": "21" } } ],
 //   "CurrentType": "Pump 1",
 //   "Elements": [                        // every element, the project information and owner family too
-//     { "Class": "ProjectInfo", "Id": 1000, "Name": "", "Category": -2003101,
+//     { "Class": "Autodesk.Revit.DB.ProjectInfo", "Id": 1000, "Name": "", "Category": -2003101,
 //       "Parameters": [ { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Value": "21" } ],
 //       "Entities": [ { "Schema": "…", "Name": "SchemaName", "Fields": { "ConfigPath": "C:\\a.xml" } } ] } ]
 // }
@@ -45,7 +45,8 @@ namespace Autodesk.Revit.ApplicationServices
                 throw new Exceptions.FileNotFoundException($"The file {fileName} does not exist.");
             }
 
-            return Document.Read(this, fileName);
+            // A document open already is handed back, as Revit does.
+            return _documents.Cast<Document>().FirstOrDefault(x => x.PathName == fileName) ?? Document.Read(this, fileName);
         }
 
         public Document NewProjectDocument(UnitSystem unitSystem) => new Document(false, this);
@@ -124,7 +125,7 @@ namespace Autodesk.Revit.DB
                 var element = document.GetElement(id);
                 if (element == null)
                 {
-                    var type = typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + (string)item["Class"]) ?? typeof(Element);
+                    var type = typeof(Element).Assembly.GetType((string)item["Class"] ?? string.Empty) ?? typeof(Element);
                     element = document.AddElement((Element)Activator.CreateInstance(type, true));
                     element.Id = id;
                 }
@@ -183,7 +184,7 @@ namespace Autodesk.Revit.DB
     {
         internal JObject Write() => new JObject
         {
-            ["Class"] = GetType().Name,
+            ["Class"] = GetType().FullName,
             ["Id"] = Id.IntegerValue,
             ["Name"] = _name,
             ["Category"] = Category == null ? null : (int?)Category.Id.IntegerValue,

@@ -93,7 +93,7 @@ namespace System.Windows.Data
 
         public void Refresh() => _items = _source.Cast<object>().Where(Passes).ToList();
 
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public IEnumerator GetEnumerator() => Sorted(_items).GetEnumerator();
 
         public bool Contains(object item) => _items.Contains(item);
 
@@ -112,7 +112,6 @@ namespace System.Windows.Data
         public ReadOnlyObservableCollection<object> Groups => throw new NotSupportedException();
         public bool IsCurrentAfterLast => throw new NotSupportedException();
         public bool IsCurrentBeforeFirst => throw new NotSupportedException();
-        public SortDescriptionCollection SortDescriptions => throw new NotSupportedException();
         public event EventHandler CurrentChanged { add { } remove { } }
         public event CurrentChangingEventHandler CurrentChanging { add { } remove { } }
         public event NotifyCollectionChangedEventHandler CollectionChanged { add { } remove { } }

@@ -14,7 +14,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// the formatted text.
     /// </summary>
     [ValueConversion(typeof(FileReport), typeof(string))]
-    internal class ConvCheckBreakdown : IValueConverter
+    public class ConvCheckBreakdown : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -13,7 +13,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Converts between Conditions values and their display text, either one value or a sequence of
     /// them.
     /// </summary>
-    internal class ConvConditions : IValueConverter
+    public class ConvConditions : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -11,7 +11,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// the path is blank.
     /// </summary>
     [ValueConversion(typeof(string), typeof(string))]
-    internal class ConvConfigFileNameDisplay : IValueConverter
+    public class ConvConfigFileNameDisplay : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

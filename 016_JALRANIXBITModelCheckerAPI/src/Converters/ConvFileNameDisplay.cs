@@ -10,7 +10,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Shows only the file name of a model path, or the unsaved-file label when the path is blank.
     /// </summary>
     [ValueConversion(typeof(string), typeof(string))]
-    internal class ConvFileNameDisplay : IValueConverter
+    public class ConvFileNameDisplay : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

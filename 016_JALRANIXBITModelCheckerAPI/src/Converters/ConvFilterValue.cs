@@ -11,7 +11,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Formats a filter value according to MyFilter.Validation and checks edited text back against
     /// it; MyFilter must be set before binding.
     /// </summary>
-    internal class ConvFilterValue : IValueConverter
+    public class ConvFilterValue : IValueConverter
     {
         public DataModel.Filter MyFilter { get; set; }
 

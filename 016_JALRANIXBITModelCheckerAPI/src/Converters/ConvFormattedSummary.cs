@@ -15,7 +15,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// DTO.
     /// </summary>
     [ValueConversion(typeof(StructureItem), typeof(string))]
-    internal class ConvFormattedSummary : IValueConverter
+    public class ConvFormattedSummary : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -9,7 +9,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Formats a last-update date as a long date in the current thread culture.
     /// </summary>
     [ValueConversion(typeof(DateTime), typeof(string))]
-    internal class ConvLastUpdate : IValueConverter
+    public class ConvLastUpdate : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

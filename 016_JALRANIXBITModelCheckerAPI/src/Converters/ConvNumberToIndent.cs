@@ -11,7 +11,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// 45.
     /// </summary>
     [ValueConversion(typeof(int), typeof(Thickness))]
-    internal class ConvNumberToIndent : IValueConverter
+    public class ConvNumberToIndent : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

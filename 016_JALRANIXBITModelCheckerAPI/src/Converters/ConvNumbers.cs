@@ -9,7 +9,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Shows a stored length in the current unit system and parses typed text back to decimal feet
     /// as an invariant-culture string.
     /// </summary>
-    internal class ConvNumbers : IValueConverter
+    public class ConvNumbers : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

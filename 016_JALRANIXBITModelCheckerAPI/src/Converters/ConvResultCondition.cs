@@ -13,7 +13,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// <summary>
     /// Shows a sequence of ResultConditions as their display texts.
     /// </summary>
-    internal class ConvResultConditions : IValueConverter
+    public class ConvResultConditions : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -38,7 +38,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// <summary>
     /// Converts one ResultConditions value to and from its display text.
     /// </summary>
-    internal class ConvResultCondition : IValueConverter
+    public class ConvResultCondition : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -67,7 +67,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// <summary>
     /// Converts one Operators value to and from its display text.
     /// </summary>
-    internal class ConvOperator : IValueConverter
+    public class ConvOperator : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -96,7 +96,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
     /// Shows an Operators array as display texts; only an array is accepted, not any other
     /// sequence.
     /// </summary>
-    internal class ConvOperators : IValueConverter
+    public class ConvOperators : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

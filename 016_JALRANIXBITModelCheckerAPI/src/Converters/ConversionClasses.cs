@@ -19,7 +19,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 	/// Converts/invert a boolean
 	/// </summary>
 	[ValueConversion(typeof(bool), typeof(bool))]
-	class ConvBoolInvert : IValueConverter
+	public class ConvBoolInvert : IValueConverter
 	{
 		/// <summary>
 		/// Anything but a bool, null included, throws rather than falling back to a default.
@@ -97,7 +97,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 		}
 	}
 
-	class ConvUnitClasses : IValueConverter
+	public class ConvUnitClasses : IValueConverter
 	{
 
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -127,7 +127,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 		}
 	}
 
-	class ConvCategories : IValueConverter
+	public class ConvCategories : IValueConverter
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
@@ -155,7 +155,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 		}
 	}
 
-	class ConvCategory : IValueConverter
+	public class ConvCategory : IValueConverter
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
@@ -182,7 +182,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 	}
 
 	[ValueConversion(typeof(Enums.CheckResults), typeof(string))]
-	class ConvCheckResult : IValueConverter
+	public class ConvCheckResult : IValueConverter
 	{
 		/// <summary>
 		/// Result labels are shown upper-cased in the current culture; an undefined enum value
@@ -225,7 +225,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
 	}
 
 	[ValueConversion(typeof(string), typeof(string))]
-	class ConvChecksetPathDisplayWithTemplateCheck : IValueConverter
+	public class ConvChecksetPathDisplayWithTemplateCheck : IValueConverter
 	{
 		/// <summary>
 		/// Empty paths, template-folder paths and paths starting with "http" in any case show as an

@@ -57,7 +57,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in raster images: {ex}", show: true, functionName: "RasterImages");
+			Log.AddLine($"Exception in raster images: {ex}", true, "RasterImages");
 			// The full exception text, not just its message, goes into the localized warning.
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_RasterImageCheckFailed, ex);
 		}
@@ -89,7 +89,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in CAD links: {ex}", show: true, functionName: "LinkedCad");
+			Log.AddLine($"Exception in CAD links: {ex}", true, "LinkedCad");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_LinkedCadFailed, ex);
 		}
 	}
@@ -124,7 +124,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in pinned links: {ex}", show: true, functionName: "PinnedLinks");
+			Log.AddLine($"Exception in pinned links: {ex}", true, "PinnedLinks");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_PinnedLinksFailed, ex);
 		}
 	}
@@ -160,7 +160,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in link method: {ex}", show: true, functionName: "LinkMethod");
+			Log.AddLine($"Exception in link method: {ex}", true, "LinkMethod");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_LinkMethodFailed, ex);
 		}
 	}
@@ -191,7 +191,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in import sketchup: {ex}", show: true, functionName: "ImportedSkp");
+			Log.AddLine($"Exception in import sketchup: {ex}", true, "ImportedSkp");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_ImportedSketchupFailed, ex);
 		}
 	}

@@ -1,6 +1,6 @@
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JALRANIX.BIT.ModelChecker.API.Localization;
 using System.Collections.Generic;
 using System.ComponentModel;

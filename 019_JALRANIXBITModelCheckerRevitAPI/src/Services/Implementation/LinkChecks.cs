@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 
 using JALRANIX.BIT.ModelChecker.API.DataModel;
 using JALRANIX.BIT.ModelChecker.API.Services;
-using JALRANIX.BIT.ModelChecker.API.SharedData;
+using static JALRANIX.BIT.ModelChecker.API.SharedData;
 
 using JetBrains.Annotations;
 
@@ -40,7 +40,7 @@ public class LinkChecks : ILinkChecks
 		{
 			// Each check starts as Pass and stays Pass even when items are listed or an exception
 			// is caught; findings and failures go only into CheckResult.
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Only element instances are listed, with invalid categories excluded, in any view.
 			foreach (Element e in ObjectRetrieval.GetAllByCategory(BuiltInCategory.OST_RasterImages, ObjectRetrieval.ObjectHeirarchy.InstanceOnly, _doc, includeInvalidCategories: false, checkProject: true, viewOption: ObjectRetrieval.ViewOption.Any))
@@ -71,7 +71,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Lists link types, not placed instances, so a CAD file placed several times appears
 			// once.
@@ -102,7 +102,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// The multiclass filter narrows the collector before the LINQ step, which then looks
 			// up each element's type.
@@ -137,7 +137,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			foreach (RevitLinkType link in new FilteredElementCollector(_doc).OfClass(typeof(RevitLinkType)).Cast<RevitLinkType>())
 			{
@@ -173,7 +173,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Only non-linked imports whose type name ends in ".skp" are listed; the name is
 			// lowercased first, so ".SKP" also matches.

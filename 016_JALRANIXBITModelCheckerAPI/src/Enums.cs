@@ -351,6 +351,7 @@ namespace JALRANIX.BIT.ModelChecker.API
                 case ResultConditions.CountOnly: return "Report count";
                 case ResultConditions.CountAndList: return "Report count and list";
                 case ResultConditions.TotalCostInUSD: return "Total cost in USD";
+                case ResultConditions.OK: return "OK";
                 default: return Utility.ExpandByCapitals(condition.ToString());
             }
         }

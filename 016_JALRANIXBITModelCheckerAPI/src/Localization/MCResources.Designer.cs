@@ -428,7 +428,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to OR.
+        ///   Looks up a localized string similar to or.
         /// </summary>
         public static string Label_Condition_Or {
             get {
@@ -986,7 +986,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} report.
+        ///   Looks up a localized string similar to {0} reported.
         /// </summary>
         public static string ResultBreakdown_File_CountList {
             get {

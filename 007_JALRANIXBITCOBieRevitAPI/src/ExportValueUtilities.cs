@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using JALRANIX.BIT.COBie.API;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.Common.API.Localization;
 using Autodesk.Revit.DB;

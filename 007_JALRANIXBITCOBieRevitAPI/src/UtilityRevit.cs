@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.API.Services;
 using JALRANIX.BIT.COBie.API.Services.Implementation;
@@ -23,7 +23,7 @@ public static class UtilityRevit
   /// </summary>
   /// <param name="doc">The Revit document.</param>
   /// <returns>The populated document repository.</returns>
-  public static ISettingsService GetDocumentRepository(Document doc)
+  public static ISettingsService GetDocumentRepository(this Document doc)
   {
 
     if (doc == null)

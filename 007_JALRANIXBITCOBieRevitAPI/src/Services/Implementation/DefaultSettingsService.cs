@@ -1,6 +1,6 @@
 using JALRANIX.BIT.COBie.API;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Services;
 using Autodesk.Revit.DB;
 using System;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;

@@ -1,7 +1,6 @@
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
-using JALRANIX.BIT.COBie.Revit.API.Services.Abstraction;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

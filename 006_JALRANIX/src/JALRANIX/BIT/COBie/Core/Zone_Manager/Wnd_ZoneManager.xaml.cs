@@ -2,7 +2,7 @@ using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.Core;
 using JALRANIX.BIT.COBie.API;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
 using System;
 using System.Collections.Generic;

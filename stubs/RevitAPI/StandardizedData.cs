@@ -7,8 +7,8 @@ namespace Autodesk.Revit.DB
 {
     public partial class Element
     {
-        /// <summary>A family instance's symbol; InvalidElementId for an element without a type.</summary>
-        public ElementId GetTypeId() => (this as FamilyInstance)?.Symbol?.Id ?? ElementId.InvalidElementId;
+        /// <summary>An instance's symbol, a system's type; InvalidElementId for an element without a type.</summary>
+        public ElementId GetTypeId() => (this as FamilyInstance)?.Symbol?.Id ?? (this as MEPSystem)?.SystemType?.Id ?? ElementId.InvalidElementId;
     }
 
     public partial class FamilySymbol : ElementType

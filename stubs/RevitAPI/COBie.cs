@@ -128,6 +128,12 @@ namespace Autodesk.Revit.DB
 
     public partial class ProjectInfo
     {
+        /// <summary>The project information is of the Project Information category, so parameters bound to it reach it.</summary>
+        public ProjectInfo()
+        {
+            Category = new Category(BuiltInCategory.OST_ProjectInformation);
+        }
+
         public string BuildingName { get; set; } = string.Empty;
     }
 

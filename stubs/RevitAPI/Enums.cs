@@ -30,6 +30,18 @@ namespace Autodesk.Revit.DB
         OST_SpecialityEquipment = -2900097,
         OST_StructuralColumns = -2900110,
         OST_StructuralFoundation = -2900114,
+        // The categories that COBie's category service adds by number (newer Revit categories and a
+        // fabrication one); the numbers are the code's, the names the stand-in's.
+        OST_TemporaryStructure = -2000985,
+        OST_Signage = -2001036,
+        OST_Hardscape = -2001043,
+        OST_FoodServiceEquipment = -2001049,
+        OST_MedicalEquipment = -2001052,
+        OST_AudioVisualDevices = -2001055,
+        OST_VerticalCirculation = -2001058,
+        OST_FabricationPipeworkInsulation = -2008195,
+        OST_FireProtection = -2008232,
+        OST_MechanicalControlDevices = -2008234,
         // COBie's own.
         OST_AreaRein = -2950001,
         OST_Assemblies = -2950002,

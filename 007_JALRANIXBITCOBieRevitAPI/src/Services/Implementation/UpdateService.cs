@@ -41,6 +41,8 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     string.Format(CobieResources.ProgressSteps_SettingField, fd.SheetName, fd.FieldName));
                 switch (fd.SheetType)
                 {
+                    // The fields of every sheet (created by, created on, external ids) come under All.
+                    case CobieSheets.All:
                     case CobieSheets.Contact:
                         switch (fd.FieldType)
                         {
@@ -300,7 +302,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
         private IEnumerable<Element> GetElements(FieldData fd, Hierarchy objs, bool cobieOnly, bool ungroup, ParameterMap parameterMap, SettingManager settings, [Localizable(false)] string blankParamName = "")
         {
             List<BuiltInCategory> bics;
-            if (fd.SheetType == CobieSheets.Contact)
+            if (fd.SheetType == CobieSheets.Contact || fd.SheetType == CobieSheets.All)
             {
                 if (objs == Hierarchy.Type)
                 {

@@ -655,9 +655,10 @@ namespace JALRANIX.BIT.COBie.API
 		}
 		public enum AreaUnit
 		{
-			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4, hectares = 5,
+			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4,
 			ModelUnits = Default, projectUnit = Default, SquareFoot = SqFt, squareFeet = SqFt, SquareMile = SqMi, mailes = SqMi,
-			SquareMeter = SqMeter, squareMeters = SqMeter, SquareKilometer = SqKm,
+			// The export's "hectares" converts to square kilometres (square metres / 1,000,000).
+			SquareMeter = SqMeter, squareMeters = SqMeter, SquareKilometer = SqKm, hectares = SqKm,
 		}
 		public enum VolumeUnit
 		{

@@ -128,6 +128,19 @@ namespace BIT.Tests.COBieRevit
             Assert.Equal("Level 1", first.LookupParameter("COBie.Floor.Name").AsString());
         }
 
+        [Theory]
+        [InlineData(UnitTypes.Area, AreaUnit.SqKm, 1e6 / 0.09290304, 1)]
+        [InlineData(UnitTypes.Area, AreaUnit.Default, 10, 10)]
+        [InlineData(UnitTypes.Linear, LinearUnit.mm, 1, 304.8)]
+        public void ValuesAreExportedInTheUnitsTheSettingsName(UnitTypes type, object unit, double internalValue, double expected)
+        {
+            var settings = new SettingManager();
+            if (unit is AreaUnit area) settings.Area = area;
+            if (unit is LinearUnit linear) settings.Linear = linear;
+
+            Assert.Equal(expected, UtilityRevit.GetConvertedUnit(type, internalValue, new Document(), settings), 4);
+        }
+
         [Fact]
         public void ZoneManagerSavesTheSpacesOfItsZonesInTheStoredZoneXml()
         {

@@ -55,8 +55,10 @@ namespace Autodesk.Revit.DB
         /// <summary>An instance's symbol, a system's type; InvalidElementId for an element without a type.</summary>
         public ElementId GetTypeId() => (this as FamilyInstance)?.Symbol?.Id ?? (this as MEPSystem)?.SystemType?.Id ?? ElementId.InvalidElementId;
 
-        /// <summary>Revit's form: a GUID and the element id in eight hex digits.</summary>
+        /// <summary>Revit's form: a GUID and the element id in eight hex digits; kept in the model file, new for a copy.</summary>
         public string UniqueId => _uniqueId ??= Guid.NewGuid() + "-" + Id.IntegerValue.ToString("x8");
+
+        internal void ForgetUniqueId() => _uniqueId = null;
 
         /// <summary>The level of a level-based element; a room's or area's is its level.</summary>
         public ElementId LevelId
@@ -369,6 +371,7 @@ namespace Autodesk.Revit.DB
                 destinationDocument.AddElement(copy);
                 destinationDocument.Modify(() => destinationDocument.Remove(copy));
                 copy.Read(json);
+                copy.ForgetUniqueId();
                 copied.Add(copy.Id);
             }
 

@@ -184,6 +184,7 @@ namespace Autodesk.Revit.DB
         internal JObject Write() => new JObject
         {
             ["Class"] = GetType().Name,
+            ["UniqueId"] = UniqueId,
             ["Id"] = Id.IntegerValue,
             ["Name"] = _name,
             ["Category"] = Category == null ? null : (int?)Category.Id.IntegerValue,
@@ -199,6 +200,7 @@ namespace Autodesk.Revit.DB
         internal void Read(JObject json)
         {
             _name = (string)json["Name"] ?? string.Empty;
+            _uniqueId = (string)json["UniqueId"] ?? _uniqueId;
             if (json["Category"] is JValue { Type: JTokenType.Integer } category)
             {
                 Category = Document.Settings.Categories.get_Item((BuiltInCategory)(int)category);

@@ -675,8 +675,6 @@ namespace JALRANIX.BIT.COBie.API
 		public enum AreaUnit
 		{
 			Default = 0, SqFt = 1, SqMi = 2, SqMeter = 3, SqKm = 4,
-			// No other value means hectares.
-			hectares = 5,
 			ModelUnits = Default,
 			projectUnit = Default,
 			SquareFoot = SqFt,
@@ -686,6 +684,8 @@ namespace JALRANIX.BIT.COBie.API
 			SquareMeter = SqMeter,
 			squareMeters = SqMeter,
 			SquareKilometer = SqKm,
+			// The export's "hectares" converts to square kilometres (square metres / 1,000,000).
+			hectares = SqKm,
 		}
 		public enum VolumeUnit
 		{

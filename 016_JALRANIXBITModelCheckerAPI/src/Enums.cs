@@ -251,9 +251,11 @@ namespace JALRANIX.BIT.ModelChecker.API
             Not
         }
 
+        /// <summary>What is done with a run file once its run is complete.</summary>
         public enum AutomatedRunCleanupOptions
         {
-            None = 0
+            None = 0,
+            DeleteRunFile = 1
         }
 
         public static string GetConditionDisplay(Conditions condition)

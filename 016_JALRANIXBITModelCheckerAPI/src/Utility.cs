@@ -137,7 +137,7 @@ namespace JALRANIX.BIT.ModelChecker.API
         /// <param name="orString">The camel case string</param>
         /// <returns>The camel case string with spaces</returns>
         [NotNull]
-        public static string ExpandByCapitals([NotNull] string orString)
+        public static string ExpandByCapitals([NotNull] this string orString)
         {
             if (orString == null) throw new ArgumentNullException("orString");
 

@@ -165,7 +165,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
         /// </summary>
         /// <param name="e"></param>
         /// <returns>Location hash string</returns>
-        [return: NotNull]
+        [NotNull]
         [Localizable(false)]
         public static string GetLocationHash([NotNull] Element e)
         {

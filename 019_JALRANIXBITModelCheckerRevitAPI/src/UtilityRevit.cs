@@ -11,7 +11,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
     using Autodesk.Revit.DB;
     using ModelChecker.API;
     using ModelChecker.API.DataModel;
-    using ModelChecker.API.Enums;
+    using static ModelChecker.API.Enums;
     using ModelChecker.API.Localization;
     using JetBrains.Annotations;
     using Common.API.Localization;

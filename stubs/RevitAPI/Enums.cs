@@ -25,7 +25,12 @@ namespace Autodesk.Revit.DB
         OST_MEPSpaces = -2003600,
         OST_DuctSystem = -2008015,
         OST_PipingSystem = -2008043,
-        OST_ElectricalCircuit = -2001046
+        OST_ElectricalCircuit = -2001046,
+        OST_Lines = -2000051,
+        OST_Grids = -2000220,
+        OST_RasterImages = -2000560,
+        OST_Mass = -2003400,
+        OST_StairsRailingBaluster = -2000127
     }
 
     public enum BuiltInParameterGroup
@@ -143,7 +148,14 @@ namespace Autodesk.Revit.DB
 
     public enum BuiltInParameter
     {
-        INVALID = -1
+        INVALID = -1,
+        KEYNOTE_PARAM = -1002500,
+        KEYNOTE_NUMBER = -1002501,
+        BASEPOINT_NORTHSOUTH_PARAM = -1001401,
+        BASEPOINT_EASTWEST_PARAM = -1001400,
+        BASEPOINT_ELEVATION_PARAM = -1001402,
+        BASEPOINT_ANGLETON_PARAM = -1001403,
+        VIEWER_SHEET_NUMBER = -1007401
     }
 
     public enum TransactionStatus

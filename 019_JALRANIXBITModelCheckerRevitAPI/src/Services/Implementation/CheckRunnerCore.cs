@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using JALRANIX.BIT.ModelChecker.API;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JALRANIX.BIT.ModelChecker.API.Localization;
 using JALRANIX.BIT.ModelChecker.API.Services;
 using Autodesk.Revit.DB;
@@ -14,6 +14,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using JetBrains.Annotations;
 using Conditions = JALRANIX.BIT.ModelChecker.API.Enums.Conditions;
+using Categories = JALRANIX.BIT.ModelChecker.API.Enums.Categories;
 
 namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation;
 

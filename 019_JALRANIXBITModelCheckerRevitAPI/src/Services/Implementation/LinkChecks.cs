@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 
 using JALRANIX.BIT.ModelChecker.API.DataModel;
 using JALRANIX.BIT.ModelChecker.API.Services;
-using JALRANIX.BIT.ModelChecker.API.SharedData;
+using static JALRANIX.BIT.ModelChecker.API.SharedData;
 
 using JetBrains.Annotations;
 
@@ -40,10 +40,10 @@ public class LinkChecks : ILinkChecks
 		{
 			// Each check starts as Pass and stays Pass even when items are listed or an exception
 			// is caught; findings and failures go only into CheckResult.
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Only element instances are listed, with invalid categories excluded, in any view.
-			foreach (Element e in ObjectRetrieval.GetAllByCategory(BuiltInCategory.OST_RasterImages, ObjectRetrieval.ObjectHeirarchy.InstanceOnly, _doc, includeInvalidCategories: false, checkProject: true, viewOption: ObjectRetrieval.ViewOption.Any))
+			foreach (Element e in ObjectRetrieval.GetAllByCategory(BuiltInCategory.OST_RasterImages, ObjectRetrieval.ObjectHeirarchy.InstanceOnly, _doc, invert: false, includeGrouped: true, viewOpt: ObjectRetrieval.ViewOption.Any))
 			{
 				ElementData checkItem = new ElementDataRevit
 				{
@@ -57,7 +57,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in raster images: {ex}", show: true, functionName: "RasterImages");
+			Log.AddLine($"Exception in raster images: {ex}", true, "RasterImages");
 			// The full exception text, not just its message, goes into the localized warning.
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_RasterImageCheckFailed, ex);
 		}
@@ -71,7 +71,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Lists link types, not placed instances, so a CAD file placed several times appears
 			// once.
@@ -89,7 +89,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in CAD links: {ex}", show: true, functionName: "LinkedCad");
+			Log.AddLine($"Exception in CAD links: {ex}", true, "LinkedCad");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_LinkedCadFailed, ex);
 		}
 	}
@@ -102,7 +102,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// The multiclass filter narrows the collector before the LINQ step, which then looks
 			// up each element's type.
@@ -124,7 +124,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in pinned links: {ex}", show: true, functionName: "PinnedLinks");
+			Log.AddLine($"Exception in pinned links: {ex}", true, "PinnedLinks");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_PinnedLinksFailed, ex);
 		}
 	}
@@ -137,7 +137,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			foreach (RevitLinkType link in new FilteredElementCollector(_doc).OfClass(typeof(RevitLinkType)).Cast<RevitLinkType>())
 			{
@@ -160,7 +160,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in link method: {ex}", show: true, functionName: "LinkMethod");
+			Log.AddLine($"Exception in link method: {ex}", true, "LinkMethod");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_LinkMethodFailed, ex);
 		}
 	}
@@ -173,7 +173,7 @@ public class LinkChecks : ILinkChecks
 	{
 		try
 		{
-			ck.ResultCondition = API.Enums.ResultConditions.Pass;
+			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Only non-linked imports whose type name ends in ".skp" are listed; the name is
 			// lowercased first, so ".SKP" also matches.
@@ -191,7 +191,7 @@ public class LinkChecks : ILinkChecks
 		}
 		catch (Exception ex)
 		{
-			Log.AddLine($"Exception in import sketchup: {ex}", show: true, functionName: "ImportedSkp");
+			Log.AddLine($"Exception in import sketchup: {ex}", true, "ImportedSkp");
 			ck.CheckResult.ErrorMessage = string.Format(ResourceStrings.Warning_ImportedSketchupFailed, ex);
 		}
 	}

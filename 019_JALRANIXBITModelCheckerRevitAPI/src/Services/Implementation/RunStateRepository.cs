@@ -7,7 +7,6 @@ using JALRANIX.BIT.ModelChecker.API.Services;
 using JALRANIX.BIT.ModelChecker.API.Services.Implementation;
 
 using Autodesk.Revit.DB;
-using XSManagerModelChecker = JALRANIX.BIT.ModelChecker.Revit.API.XS.ModelChecker;
 
 namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
 {

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
-using JALRANIX.BIT.ModelChecker.API.SharedData;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.SharedData;
 using JetBrains.Annotations;
 using JALRANIX.BIT.ModelChecker.API.Localization;
 using JALRANIX.BIT.ModelChecker.API.DataModel.PrebuiltChecks;
-using JALRANIX.BIT.ModelChecker.API.Helpers;
 using JALRANIX.BIT.ModelChecker.API.Services;
 using Autodesk.Revit.DB;
 using ElementData = JALRANIX.BIT.ModelChecker.API.DataModel.ElementData;

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using JALRANIX.BIT.ModelChecker.API;
+using JALRANIX.BIT.ModelChecker.API.DataModel;
+using JALRANIX.BIT.ModelChecker.API.DataModel.PrebuiltChecks;
+using JALRANIX.BIT.ModelChecker.API.Services.Implementation;
+using JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation;
+using Xunit;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
+using Filter = JALRANIX.BIT.ModelChecker.API.DataModel.Filter;
+using Categories = JALRANIX.BIT.ModelChecker.API.Enums.Categories;
+
+namespace BIT.Tests.ModelCheckerRevit
+{
+    public class CheckRunnerTests
+    {
+        private static readonly InternalDefinition FireRating = new InternalDefinition("Fire Rating", SpecTypeId.String.Text);
+
+        /// <summary>
+        /// A check set with a custom check that fails on walls without a fire rating and the
+        /// prebuilt check of the file name.
+        /// </summary>
+        private static CheckSet NewCheckSet()
+        {
+            var cs = new CheckSet { Title = "Walls", Author = "QA", Description = "Fire ratings", LastUpdate = new DateTime(2026, 2, 1) };
+            var heading = new Heading("Architecture", cs, "Walls", "");
+            var section = new Section(heading) { Name = "A1", Title = "Walls" };
+            heading.AddSection(section);
+            cs.Headings.Add(heading);
+
+            var custom = new Check(cs) { Name = "Unrated walls", CheckType = CheckTypes.Custom, ResultCondition = ResultConditions.FailMatchingElements };
+            custom.Filters.Add(new Filter(custom, "") { Category = Categories.Category, Property = "OST_Walls", Condition = Conditions.Equals, Value = "True" });
+            custom.Filters.Add(new Filter(custom, "") { Category = Categories.Parameter, Property = "Fire Rating", Condition = Conditions.HasNoValue, Value = "True" });
+            section.AddCheck(custom);
+            section.AddCheck(new Check(cs) { Name = "File name", CheckType = CheckTypes.FileName, PrebuiltOptions = new OptionsFileName { FileNamePattern = "^TWR-" } });
+            return cs;
+        }
+
+        /// <summary>A model with two unrated walls, a rated one and an unrated door.</summary>
+        private static Document NewModel(Application app, string path, out int[] unrated)
+        {
+            var doc = new Document(false, app) { PathName = path };
+            Element Add(BuiltInCategory category, string rating)
+            {
+                var e = doc.AddElement(new Wall { Category = doc.Settings.Categories.get_Item(category), Name = "Basic Wall" });
+                e.AddParameter(FireRating, rating);
+                return e;
+            }
+
+            unrated = new[] { Add(BuiltInCategory.OST_Walls, null).Id.IntegerValue, Add(BuiltInCategory.OST_Walls, "").Id.IntegerValue };
+            Add(BuiltInCategory.OST_Walls, "60");
+            Add(BuiltInCategory.OST_Doors, null);
+            return doc;
+        }
+
+        private static Check CheckNamed(FileReport report, string name) => report.GetAllChecks().Single(x => x.Name == name);
+
+        [Fact]
+        public void DocumentRunGivesThePassesAndFailuresTheModelHolds()
+        {
+            var doc = NewModel(new Application(), "/models/TWR-01.rvt", out var unrated);
+
+            var run = new DocumentCheckRunner(doc).RunChecks(false, NewCheckSet());
+
+            var report = run.FileResults.Single();
+            Assert.Equal("/models/TWR-01.rvt", report.RevitFile);
+            var custom = CheckNamed(report, "Unrated walls");
+            Assert.Equal(CheckResults.Fail, custom.CheckResult.Result);
+            Assert.Equal(unrated, custom.CheckResult.ListItems.Cast<ElementDataRevit>().Select(x => x.ID));
+            Assert.Equal(CheckResults.Pass, CheckNamed(report, "File name").CheckResult.Result);
+        }
+
+        [Fact]
+        public void BatchRunReportsEachFileAndListsOneThatCantBeOpened()
+        {
+            using (var temp = new TempFolder())
+            {
+                var app = new Application();
+                var current = NewModel(app, temp.File("TWR-01.rvt"), out _);
+                var other = NewModel(new Application(), "", out _);
+                other.SaveAs(temp.File("Annex.rvt"));
+                var files = new[] { current.PathName, temp.File("Annex.rvt"), temp.File("Missing.rvt") }
+                    .Select(x => new FileCheckSetting(x)).ToList();
+
+                var run = new BatchCheckRunner(app).RunChecks(files, NewCheckSet(), out var errors);
+
+                Assert.Equal(new[] { current.PathName, temp.File("Annex.rvt") }, run.FileResults.Select(x => x.RevitFile));
+                Assert.Equal(CheckResults.Fail, CheckNamed(run.FileResults[1], "File name").CheckResult.Result);
+                Assert.Contains(temp.File("Missing.rvt"), Assert.Single(errors).Message);
+                // The model the run opened is closed again; the one open before stays open.
+                Assert.Equal(new[] { current }, app.Documents.Cast<Document>());
+            }
+        }
+
+        [Fact]
+        public void CheckSetLocationRunStateAndReportRunStoredInTheModelReadBackFromItsFile()
+        {
+            using (var temp = new TempFolder())
+            {
+                var app = new Application();
+                var doc = NewModel(app, "", out _);
+                var checkSet = NewCheckSet();
+                var run = new DocumentCheckRunner(doc).RunChecks(false, checkSet);
+                var runState = Utility.GetRunStateFromCheckSet(checkSet);
+                runState.StructureItems[0].IsChecked = false;
+                var service = new CheckSetService(new PreBuiltOptionsService());
+
+                new CheckSetLocationRepository(doc).SaveCheckSetLocation("/checks/walls.xml");
+                new RunStateRepository(doc).SaveRunState(runState);
+                new ReportRunRepository(doc, service).SaveRun(run);
+                doc.SaveAs(temp.File("Stored.rvt"));
+                var read = app.OpenDocumentFile(temp.File("Stored.rvt"));
+
+                Assert.Equal("/checks/walls.xml", new CheckSetLocationRepository(read).GetCurrentCheckSetLocation());
+                var state = new RunStateRepository(read).GetRunState();
+                Assert.Equal(runState.StructureItems.Select(x => (x.ID, x.IsChecked)), state.StructureItems.Select(x => (x.ID, x.IsChecked)));
+                var stored = new ReportRunRepository(read, service).GetStoredRuns().Single().FileResults.Single();
+                Assert.Equal(2, stored.GetAllChecks().Single(x => x.Name == "Unrated walls").CheckResult.ListItems.Count);
+            }
+        }
+
+        [Fact]
+        public void AutomatedRunRunsTheModelsCheckSetStoresTheRunExportsAndLogsAnUnreadableRunFile()
+        {
+            using (var temp = new TempFolder())
+            {
+                NewModel(new Application(), "", out _).SaveAs(temp.File("TWR-01.rvt"));
+                var service = new CheckSetService(new PreBuiltOptionsService());
+                service.SaveCheckSet(NewCheckSet(), temp.File("walls.xml"));
+                Directory.CreateDirectory(temp.File("runs"));
+                File.WriteAllText(temp.File("runs/a.xml"),
+                    $"<AutomatedRun Cleanup=\"DeleteRunFile\"><Model Path=\"{temp.File("TWR-01.rvt")}\">" +
+                    $"<CheckSet Path=\"{temp.File("walls.xml")}\" ExportExcel=\"true\" ExcelExportPath=\"{temp.File("Tower.xlsx")}\" /></Model></AutomatedRun>");
+                File.WriteAllText(temp.File("runs/b.xml"), "<AutomatedRun><Model>");
+                var log = new AutomatedRunLogger(temp.Path);
+                var app = new Application();
+
+                new AutomationHandler(app, new AutomatedRunRepository(log, temp.File("runs")), new ResultExporterExcel(), new ResultExporterHtml(), log, service).RunAutomation();
+
+                var model = app.OpenDocumentFile(temp.File("TWR-01.rvt"));
+                var stored = new ReportRunRepository(model, service).GetStoredRuns().Single().FileResults.Single();
+                Assert.Equal(CheckResults.Fail, stored.GetAllChecks().Single(x => x.Name == "Unrated walls").CheckResult.Result);
+                Assert.Single(Directory.GetFiles(temp.Path, "Tower *.xlsx"));
+                Assert.Equal(new[] { temp.File("runs/b.xml") }, Directory.GetFiles(temp.File("runs")));
+                Assert.Contains("b.xml could not be read", File.ReadAllText(temp.File("AutomatedRun.log")));
+            }
+        }
+    }
+}

@@ -74,6 +74,84 @@ namespace BIT.Tests.ModelCheckerRevit
         }
 
         [Fact]
+        public void RunWithLinksChecksTheLinkedModelAndPrebuiltChecksReadTheModel()
+        {
+            using (var temp = new TempFolder())
+            {
+                NewModel(new Application(), "", out _).SaveAs(temp.File("Annex.rvt"));
+                var doc = NewModel(new Application(), temp.File("TWR-01.rvt"), out _);
+                using (var t = new Transaction(doc, "Model"))
+                {
+                    t.Start();
+                    var link = RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(temp.File("Annex.rvt")), new RevitLinkOptions(false));
+                    RevitLinkInstance.Create(doc, link.ElementId);
+                    doc.EnableWorksharing("Shared Levels and Grids", "Workset1");
+                    doc.PostFailure(new FailureMessage("Highlighted walls overlap."));
+                    doc.AddElement(new ViewPlan { Name = "Level 1" });
+                    t.Commit();
+                }
+
+                var cs = NewCheckSet();
+                var section = cs.Headings.Single(x => x.HeaderValue == "Architecture").Sections.Single();
+                section.AddCheck(new Check(cs) { Name = "Worksets", CheckType = CheckTypes.Worksets, PrebuiltOptions = new OptionsWorksets() });
+                section.AddCheck(new Check(cs) { Name = "Warnings", CheckType = CheckTypes.Warnings, PrebuiltOptions = new OptionsWarnings { ShowList = true } });
+                section.AddCheck(new Check(cs) { Name = "Views", CheckType = CheckTypes.ViewsNotOnSheets });
+                section.AddCheck(new Check(cs) { Name = "Pinned", CheckType = CheckTypes.PinnedLinks });
+
+                var run = new DocumentCheckRunner(doc).RunChecks(true, cs);
+
+                Assert.Equal(new[] { doc.PathName, temp.File("Annex.rvt") }, run.FileResults.Select(x => x.RevitFile));
+                string Names(string check) => string.Join("|", CheckNamed(run.FileResults[0], check).CheckResult.ListItems.Cast<ElementDataRevit>().Select(x => x.Name));
+                Assert.Equal("Shared Levels and Grids|Workset1", Names("Worksets"));
+                Assert.Equal("Highlighted walls overlap.", Names("Warnings"));
+                Assert.Equal("Floor Plan - Level 1", Names("Views"));
+                Assert.Equal("Annex.rvt", Names("Pinned"));
+                Assert.Equal(CheckResults.Fail, CheckNamed(run.FileResults[1], "File name").CheckResult.Result);
+            }
+        }
+
+        /// <summary>Each kind of filter matches the elements on the level, phase, family, workset or class it names.</summary>
+        [Fact]
+        public void FilterServiceMatchesByLevelPhaseFamilyWorksetAndClass()
+        {
+            var doc = new Document();
+            Element desk, chair, wall;
+            using (var t = new Transaction(doc, "Model"))
+            {
+                t.Start();
+                doc.EnableWorksharing("Shared Levels and Grids", "Workset1");
+                var worksets = new FilteredWorksetCollector(doc).ToList();
+                var l1 = doc.AddElement(new Level { Name = "L1", Elevation = 0 });
+                var l2 = doc.AddElement(new Level { Name = "L2", Elevation = 10 });
+                var existing = doc.AddElement(new Phase { Name = "Existing" });
+                var newPhase = doc.AddElement(new Phase { Name = "New Construction" });
+                var family = doc.AddElement(new Family { Name = "Desk", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Furniture) });
+                var symbol = doc.AddElement(new FamilySymbol(family) { Name = "Desk 1" });
+                desk = doc.AddElement(new FamilyInstance(symbol) { LevelId = l1.Id, CreatedPhaseId = existing.Id, DemolishedPhaseId = newPhase.Id, WorksetId = worksets[1].Id });
+                chair = doc.AddElement(new FamilyInstance(doc.AddElement(new FamilySymbol(doc.AddElement(new Family { Name = "Chair" })))) { LevelId = l2.Id, CreatedPhaseId = newPhase.Id, WorksetId = worksets[0].Id });
+                wall = doc.AddElement(new Wall { LevelId = l2.Id, CreatedPhaseId = existing.Id });
+                t.Commit();
+            }
+
+            var service = new RevitFilterService(doc);
+            Filter F(Categories category, string property, Conditions condition, string value) =>
+                new Filter(null, "") { Category = category, Property = property, Condition = condition, Value = value };
+            int[] Ids(ElementFilter filter) => new FilteredElementCollector(doc).WhereElementIsNotElementType().WherePasses(filter).Select(x => x.Id.IntegerValue).ToArray();
+
+            Assert.Equal(new[] { chair.Id.IntegerValue, wall.Id.IntegerValue }, Ids(service.GetLevelFilter(F(Categories.Level, "Elevation", Conditions.GreaterThan, "5"))));
+            Assert.Equal(new[] { desk.Id.IntegerValue, wall.Id.IntegerValue }, Ids(service.GetPhaseFilter(F(Categories.PhaseCreated, "Name", Conditions.Equals, "Existing"))));
+            Assert.Equal(new[] { desk.Id.IntegerValue }, Ids(service.GetPhaseFilter(F(Categories.PhaseDemolished, "Name", Conditions.Begins, "New"))));
+            Assert.Equal(new[] { wall.Id.IntegerValue }, Ids(service.GetPhaseStatusFilter(F(Categories.PhaseStatus, "New Construction", Conditions.Equals, "Existing"))));
+            Assert.Equal(new[] { desk.Id.IntegerValue }, Ids(service.GetFamilyFilter(F(Categories.Family, "Name", Conditions.Equals, "Desk"))));
+            Assert.Equal(new[] { chair.Id.IntegerValue }, Ids(service.GetWorksetFilter(F(Categories.Workset, "Name", Conditions.Contains, "Levels"))));
+            Assert.Equal(new[] { wall.Id.IntegerValue }, Ids(service.GetApiTypeFilter(F(Categories.TypeOf, "Full Class Name", Conditions.Equals, "Autodesk.Revit.DB.Wall"))));
+            var unknown = F(Categories.Category, "Nothing", Conditions.Equals, "True");
+            unknown.Check = new Check();
+            Assert.Null(service.GetCategoryFilter(unknown));
+            Assert.Contains("Nothing", unknown.Check.CheckResult.ErrorMessage);
+        }
+
+        [Fact]
         public void BatchRunReportsEachFileAndListsOneThatCantBeOpened()
         {
             using (var temp = new TempFolder())

@@ -1,6 +1,6 @@
-// Stand-in for WPF's PresentationFramework, which Mono lacks: what the Model Checker's report storage
-// and exporters reach at run time: the value converters' interface and attribute, and a designer that
-// is never in design mode.
+// Stand-in for WPF's PresentationFramework, which Mono lacks: what the Model Checker's check results
+// and report exporters reach at run time: the value converters' interface and attribute, and a designer
+// that is never in design mode. (Views sort by their sort descriptions: see Spatial.cs.)
 using System.Globalization;
 
 namespace System.Windows.Data

@@ -460,14 +460,25 @@ namespace Autodesk.Revit.DB
         PanelSchedule = 119
     }
 
-    /// <summary>A view; the sheet it is placed on sets its sheet number.</summary>
+    /// <summary>
+    /// A view; the sheet it is placed on sets its sheet number. The constructors without parameters
+    /// are those of a view read from a model file, which brings its parameters.
+    /// </summary>
     public partial class View : Element
     {
-        public View(ViewType viewType, bool isTemplate = false)
+        public View(ViewType viewType, bool isTemplate = false) : this(viewType)
         {
-            ViewType = viewType;
             IsTemplate = isTemplate;
             AddParameter(new InternalDefinition("Sheet Number", SpecTypeId.String.Text, BuiltInParameter.VIEWER_SHEET_NUMBER));
+        }
+
+        private protected View(ViewType viewType)
+        {
+            ViewType = viewType;
+        }
+
+        private View() : this(ViewType.Undefined)
+        {
         }
 
         public ViewType ViewType { get; }
@@ -484,37 +495,57 @@ namespace Autodesk.Revit.DB
 
     public partial class ViewPlan : View
     {
-        public ViewPlan(ViewType viewType = ViewType.FloorPlan) : base(viewType)
+        public ViewPlan(ViewType viewType = ViewType.FloorPlan) : base(viewType, false)
+        {
+        }
+
+        private ViewPlan() : base(ViewType.FloorPlan)
         {
         }
     }
 
     public partial class ViewSection : View
     {
-        public ViewSection(ViewType viewType = ViewType.Section) : base(viewType)
+        public ViewSection(ViewType viewType = ViewType.Section) : base(viewType, false)
+        {
+        }
+
+        private ViewSection() : base(ViewType.Section)
         {
         }
     }
 
     public partial class View3D : View
     {
-        public View3D() : base(ViewType.ThreeD)
+        public View3D(bool isTemplate = false) : base(ViewType.ThreeD, isTemplate)
+        {
+        }
+
+        private View3D() : base(ViewType.ThreeD)
         {
         }
     }
 
     public partial class ViewSchedule : View
     {
-        public ViewSchedule() : base(ViewType.Schedule)
+        public ViewSchedule(bool isTemplate = false) : base(ViewType.Schedule, isTemplate)
+        {
+        }
+
+        private ViewSchedule() : base(ViewType.Schedule)
         {
         }
     }
 
     public partial class ViewSheet : View
     {
-        public ViewSheet(string sheetNumber) : base(ViewType.DrawingSheet)
+        public ViewSheet(string sheetNumber) : base(ViewType.DrawingSheet, false)
         {
             SheetNumber = sheetNumber;
+        }
+
+        private ViewSheet() : base(ViewType.DrawingSheet)
+        {
         }
 
         public string SheetNumber { get; }
@@ -547,6 +578,10 @@ namespace Autodesk.Revit.DB
         public ViewFamilyType(ViewFamily viewFamily)
         {
             ViewFamily = viewFamily;
+        }
+
+        private ViewFamilyType()
+        {
         }
 
         public ViewFamily ViewFamily { get; }
@@ -715,6 +750,10 @@ namespace Autodesk.Revit.DB
             IsLinked = isLinked;
         }
 
+        private ImportInstance()
+        {
+        }
+
         public bool IsLinked { get; }
     }
 
@@ -850,12 +889,18 @@ namespace Autodesk.Revit.DB
         public static AreaVolumeSettings GetAreaVolumeSettings(Document document) => document.AreaVolumeSettings;
     }
 
-    /// <summary>The project base point or the survey point, with its coordinates in parameters.</summary>
+    /// <summary>
+    /// The project base point or the survey point, with its coordinates in parameters; only the
+    /// project base point has an angle to true north.
+    /// </summary>
     public partial class BasePoint : Element
     {
+        private BasePoint()
+        {
+        }
+
         public BasePoint(bool isShared, double northSouth = 0, double eastWest = 0, double elevation = 0, double angle = 0)
         {
-            IsShared = isShared;
             AddParameter(new InternalDefinition("N/S", SpecTypeId.Length, BuiltInParameter.BASEPOINT_NORTHSOUTH_PARAM), northSouth);
             AddParameter(new InternalDefinition("E/W", SpecTypeId.Length, BuiltInParameter.BASEPOINT_EASTWEST_PARAM), eastWest);
             AddParameter(new InternalDefinition("Elev", SpecTypeId.Length, BuiltInParameter.BASEPOINT_ELEVATION_PARAM), elevation);
@@ -865,7 +910,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public bool IsShared { get; }
+        public bool IsShared => get_Parameter(BuiltInParameter.BASEPOINT_ANGLETON_PARAM) == null;
     }
 
     public partial class Phase : Element
@@ -1005,6 +1050,10 @@ namespace Autodesk.Revit.DB
         public WallType(WallKind kind = WallKind.Basic)
         {
             Kind = kind;
+        }
+
+        private WallType()
+        {
         }
 
         public WallKind Kind { get; }

@@ -132,7 +132,7 @@ namespace Autodesk.Revit.DB
         public Category Parent { get; internal set; }
     }
 
-    public partial class WallType : ElementType
+    public partial class WallType : HostObjAttributes
     {
     }
 
@@ -255,7 +255,7 @@ namespace Autodesk.Revit.DB
             _categories = new HashSet<BuiltInCategory>(categories);
         }
 
-        internal override bool Passes(Element element) => element.Category != null && _categories.Contains(element.Category.BuiltInCategory);
+        internal override bool Passes(Element element) => (element.Category != null && _categories.Contains(element.Category.BuiltInCategory)) != Inverted;
     }
 
     public partial class FilteredElementCollector : IDisposable

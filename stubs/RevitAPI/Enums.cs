@@ -215,7 +215,9 @@ namespace Autodesk.Revit.DB
         OST_VPWindows = -2900132,
         OST_WallSweep = -2900133,
         OST_Wire = -2900134,
-        OST_WireTags = -2900135
+        OST_WireTags = -2900135,
+        OST_Grids = -2000220,
+        OST_RasterImages = -2000560
     }
 
     public enum BuiltInParameterGroup
@@ -352,6 +354,13 @@ namespace Autodesk.Revit.DB
         UNIFORMAT_CODE = -1900015,
         WALL_BASE_CONSTRAINT = -1900016,
         WINDOW_TYPE_ID = -1900017,
+        KEYNOTE_PARAM = -1002500,
+        KEYNOTE_NUMBER = -1002501,
+        BASEPOINT_NORTHSOUTH_PARAM = -1001401,
+        BASEPOINT_EASTWEST_PARAM = -1001400,
+        BASEPOINT_ELEVATION_PARAM = -1001402,
+        BASEPOINT_ANGLETON_PARAM = -1001403,
+        VIEWER_SHEET_NUMBER = -1007401
     }
 
     public enum TransactionStatus

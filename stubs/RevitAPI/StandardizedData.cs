@@ -7,8 +7,8 @@ namespace Autodesk.Revit.DB
 {
     public partial class Element
     {
-        /// <summary>An instance's symbol, a system's type; InvalidElementId for an element without a type.</summary>
-        public ElementId GetTypeId() => (this as FamilyInstance)?.Symbol?.Id ?? (this as MEPSystem)?.SystemType?.Id ?? ElementId.InvalidElementId;
+        /// <summary>An instance's symbol, a system's type, else the type it was given (ModelChecker.cs: ChangeTypeId).</summary>
+        public ElementId GetTypeId() => (this as FamilyInstance)?.Symbol?.Id ?? (this as MEPSystem)?.SystemType?.Id ?? _typeId;
     }
 
     public partial class FamilySymbol : ElementType

@@ -43,7 +43,7 @@ public class LinkChecks : ILinkChecks
 			ck.ResultCondition = ModelChecker.API.Enums.ResultConditions.Pass;
 
 			// Only element instances are listed, with invalid categories excluded, in any view.
-			foreach (Element e in ObjectRetrieval.GetAllByCategory(BuiltInCategory.OST_RasterImages, ObjectRetrieval.ObjectHeirarchy.InstanceOnly, _doc, includeInvalidCategories: false, checkProject: true, viewOption: ObjectRetrieval.ViewOption.Any))
+			foreach (Element e in ObjectRetrieval.GetAllByCategory(BuiltInCategory.OST_RasterImages, ObjectRetrieval.ObjectHeirarchy.InstanceOnly, _doc, invert: false, includeGrouped: true, viewOpt: ObjectRetrieval.ViewOption.Any))
 			{
 				ElementData checkItem = new ElementDataRevit
 				{

@@ -162,7 +162,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
             // numbered 2000 or higher, sorted by display title. A new enum member below 2000
             // appears in the list automatically.
             PrebuiltCheckOptions = new ObservableCollection<PrebuiltCheck>(((CheckTypes[])Enum.GetValues(typeof(CheckTypes)))
-                                                                           .Where(x => x != CheckTypes.NotSet && (int)x < 2000)
+                                                                           .Where(x => x != CheckTypes.NotSet && (int)x < 2000).Distinct()
                                                                            .Select(x => new PrebuiltCheck(x))
                                                                            .OrderBy(x => x.CheckTitle));
 
@@ -185,7 +185,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
         {
             // A set with no path, or one that lives in the template folder, is never overwritten
             // in place; Save falls back to the Save As dialog instead.
-            if (string.IsNullOrEmpty(ActiveCheckSet.FilePath) || Utility.IsPathInTemplateFolder(ActiveCheckSet.FilePath))
+            if (string.IsNullOrEmpty(ActiveCheckSet.FilePath) || API.Utility.IsPathInTemplateFolder(ActiveCheckSet.FilePath))
             {
                 SaveAs();
                 return;
@@ -194,7 +194,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
             try
             {
                 _checkSetService.SaveCheckSet(ActiveCheckSet, null);
-                UIUtility.RecentManager.AddRecent(UIUtility.GetConfigFromDb(ActiveCheckSet));
+                Core.UIUtility.RecentManager.AddRecent(Core.UIUtility.GetConfigFromDb(ActiveCheckSet));
             }
             catch (Exception e)
             {
@@ -235,7 +235,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
             try
             {
                 _checkSetService.SaveCheckSet(ActiveCheckSet, sd.FileName);
-                UIUtility.RecentManager.AddRecent(UIUtility.GetConfigFromDb(ActiveCheckSet));
+                Core.UIUtility.RecentManager.AddRecent(Core.UIUtility.GetConfigFromDb(ActiveCheckSet));
             }
             catch( Exception e )
             {
@@ -369,7 +369,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
             cs.CleanAll();
             IsEditing = false;
             IsEditingPrebuilt = false;
-            UIUtility.RecentManager.AddRecent(UIUtility.GetConfigFromDb(cs));
+            Core.UIUtility.RecentManager.AddRecent(Core.UIUtility.GetConfigFromDb(cs));
         }
 
         public void New()

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
+using JALRANIX.BIT.Common.Core;
 using JALRANIX.BIT.ModelChecker.Core;
 
 namespace JALRANIX.BIT.ModelChecker.Configurator

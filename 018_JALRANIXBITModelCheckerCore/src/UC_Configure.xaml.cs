@@ -89,7 +89,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
         {
             // With no text boxes found there is nothing to reject, so an empty detail pane always
             // counts as valid.
-            var fields = UIUtility.FindVisualChildren<TextBox>(IcConfigDetail);
+            var fields = Common.Core.UIUtility.FindVisualChildren<TextBox>(IcConfigDetail);
             if (fields is null)
                 return true;
 
@@ -328,7 +328,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
 
             // Handing the wheel event to the parent lets the surrounding view keep scrolling once
             // the tree itself can scroll no further.
-            UIUtility.PassScrollingEventToParent(tv, UIElement.MouseWheelEvent, e);
+            Common.Core.UIUtility.PassScrollingEventToParent(tv, UIElement.MouseWheelEvent, e);
         }
 
         #endregion

@@ -46,29 +46,29 @@ namespace JALRANIX.BIT.ModelChecker.Core
 
         private void Exec_Help(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.ShowHelp();
+            Common.Core.UIUtility.ShowHelp();
         }
 
         private void Exec_Training(object sender, ExecutedRoutedEventArgs e)
         {
             // The three link commands each pass the application's short title along with the
             // address. The help and about commands open their content without it.
-            UIUtility.AttemptStartLink("https://www.youtube.com/playlist?list=PL0RZIBv0pCftzo9ntWSwTfVbUE3d96etu", CommonResources.Application_Title_MC_Short);
+            Common.Core.UIUtility.AttemptStartLink("https://www.youtube.com/playlist?list=PL0RZIBv0pCftzo9ntWSwTfVbUE3d96etu", CommonResources.Application_Title_MC_Short);
         }
 
         private void Exec_WhatsNew(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.AttemptStartLink("https://tools.example/history-suite.php", CommonResources.Application_Title_MC_Short);
+            Common.Core.UIUtility.AttemptStartLink("https://tools.example/history-suite.php", CommonResources.Application_Title_MC_Short);
         }
 
         private void Exec_AdditionalResources(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.AttemptStartLink("http://tools.example/modelchecker.php", CommonResources.Application_Title_MC_Short);
+            Common.Core.UIUtility.AttemptStartLink("http://tools.example/modelchecker.php", CommonResources.Application_Title_MC_Short);
         }
 
         private void Exec_About(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.ShowAbout();
+            Common.Core.UIUtility.ShowAbout();
         }
     }
 }

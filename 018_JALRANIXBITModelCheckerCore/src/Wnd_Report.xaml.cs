@@ -272,7 +272,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
 
         private void exec_Help(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.ShowHelp();
+            Common.Core.UIUtility.ShowHelp();
         }
 
         private void exec_Expand(object sender, ExecutedRoutedEventArgs e)
@@ -345,7 +345,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
             if (!(sender is TreeView tv)) return;
 
             // make sure the ScrollViewer catches scrolling command
-            UIUtility.PassScrollingEventToParent(tv, MouseWheelEvent, e);
+            Common.Core.UIUtility.PassScrollingEventToParent(tv, MouseWheelEvent, e);
         }
 
         #region Events

@@ -197,6 +197,6 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 
 		private void Cancel(object args) { SendDialogClose(false); }
 
-		private static void Help(object args) => UIUtility.ShowHelp();
+		private static void Help(object args) => Common.Core.UIUtility.ShowHelp();
 	}
 }

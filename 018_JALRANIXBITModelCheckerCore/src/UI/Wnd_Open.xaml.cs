@@ -35,7 +35,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 		{
             if (sender is ListBox listBox)
             {
-                UIUtility.PassScrollingEventToParent(listBox, ListBox.MouseWheelEvent, e);
+                Common.Core.UIUtility.PassScrollingEventToParent(listBox, ListBox.MouseWheelEvent, e);
             }
         }
 

@@ -1,6 +1,6 @@
 using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.ModelChecker.API.DataModel;
-using JALRANIX.BIT.ModelChecker.API.Enums;
+using static JALRANIX.BIT.ModelChecker.API.Enums;
 using JALRANIX.BIT.ModelChecker.API.Localization;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -232,6 +232,8 @@ namespace JALRANIX.BIT.ModelChecker.Core.Wizard
 
                     // ReSharper disable once IntroduceOptionalParameters.Local
                     _buildingCheck = new Check(null);
+                    // A built check: the DONE page and the runner tell it by this type.
+                    _buildingCheck.CheckType = CheckTypes.UserBuilt;
                     _buildingCheck.ResultCondition = (ResultConditions)((PageQuestions)CurrentPage).SelectedOption.AnswerArgs;
                     break;
 

@@ -133,12 +133,13 @@ namespace JALRANIX.BIT.ModelChecker.API
             RegExDoesNotMatch = 17,
             DoesNotMatch = RegExDoesNotMatch,
             DuplicateValues = 18,
-            FamilyAndTypeName = 19,
             IsType = 20,
             IsNotType = 21,
             IsTheSameAs = 22,
             IsNotTheSameAs = 23,
-            SetEquals = 24
+            /// <summary>A category filter names its category (the runner's inclusion filter); the wizard calls it FamilyAndTypeName.</summary>
+            SetEquals = 24,
+            FamilyAndTypeName = SetEquals
         }
 
         /// <summary>How a check's found items give its result.</summary>

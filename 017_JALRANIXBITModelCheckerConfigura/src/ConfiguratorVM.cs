@@ -449,6 +449,8 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
                 // The draft is moved from its detached set to the active one and placed among the
                 // unused checks.
                 AdvancedCheck.SetNewCheckSet(ActiveCheckSet);
+                // Typed as a custom check, which the runner and the model tell by this type.
+                AdvancedCheck.CheckType = CheckTypes.Custom;
                 ActiveCheckSet.AddCheckToUnused(AdvancedCheck);
                 AdvancedCheck.Clean();
                 IsEditing = true;
@@ -560,9 +562,9 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
         {
             if (check == null) throw new ArgumentNullException(nameof(check));
 
-            // A check with CheckType NotSet is a custom check and is edited on tab 1; any other
-            // check is built-in and is edited on tab 3.
-            if( check.CheckType == CheckTypes.NotSet )
+            // A custom check (CheckType Custom, or NotSet before it was added) is edited on tab 1;
+            // any other check is built-in and is edited on tab 3.
+            if( check.CheckType == CheckTypes.NotSet || check.CheckType == CheckTypes.Custom )
             {
                 AdvancedCheck = check;
                 IsEditing = true;

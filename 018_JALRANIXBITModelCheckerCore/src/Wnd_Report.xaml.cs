@@ -299,6 +299,13 @@ namespace JALRANIX.BIT.ModelChecker.Core
             ShowElement?.Invoke(elemId);
         }
 
+        private void BtnShowElement_Click(object sender, RoutedEventArgs e)
+        {
+            // The button sits in a listed element's row.
+            if (sender is FrameworkElement { DataContext: ElementDataRevit element })
+                UC_Report_ShowElement(element.ID);
+        }
+
         private void MiExpandBranch_Click(object sender, RoutedEventArgs e)
         {
             // The sender is the MenuItem; its DataContext comes from the TreeViewItem the context

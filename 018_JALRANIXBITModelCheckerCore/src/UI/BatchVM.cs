@@ -79,6 +79,8 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 			FileList = new ObservableCollection<FileCheckSetting>();
 
 			// Add the currently open document, typically an rvt project, if available
+			// The current model is the one "Add Current" adds back.
+			CurrentFilePath = currentFile;
 			var doc = currentFile;
 			if (!string.IsNullOrEmpty(doc))
 			{

@@ -180,6 +180,26 @@ namespace BIT.Tests.ModelCheckerViews
             Assert.Equal(ResultConditions.CountOnly, built.ResultCondition);
         }
 
+        [Fact]
+        public void RunOptionsAddTheCurrentModelBackAndRunTheListedFiles()
+        {
+            var vm = new BatchVM(@"C:\Models\Tower.rvt", new List<string> { @"C:\Models\Link.rvt" });
+            bool? closed = null;
+            vm.CloseDialog += result => closed = result;
+
+            // As the row's X button does.
+            vm.FileList.Remove(vm.FileList[0]);
+            Assert.True(vm.CmdAddCurrent.CanExecute(null));
+            vm.CmdAddCurrent.Execute(null);
+            Assert.False(vm.CmdAddCurrent.CanExecute(null));
+            vm.CmdAllLinks.Execute(null);
+            vm.CmdRun.Execute(null);
+
+            Assert.True(closed);
+            Assert.Equal(new[] { @"C:\Models\Link.rvt", @"C:\Models\Tower.rvt" }, vm.FileList.Select(x => x.FilePath));
+            Assert.All(vm.FileList, x => Assert.True(x.CheckLinks));
+        }
+
         private class Auth : IAvtAuthService
         {
             public bool Stored;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -74,6 +75,32 @@ namespace BIT.Tests.ModelCheckerViews
                 Assert.True(Find(next, "Rated").RunCheck);
                 Assert.True(Find(next, "Tagged").RunCheck);
                 Assert.False(Find(next, "Doors rated").RunCheck);
+            }
+        }
+
+        [Fact]
+        public void OpenListsTheCompanyAndPublicCheckSetsAndClosesOnTheChosenOne()
+        {
+            using (var site = new PublicSite())
+            {
+                Directory.CreateDirectory(site.Temp.File("company"));
+                Service.SaveCheckSet(new CheckSet { Title = "Company set" }, site.Temp.File("company/company.xml"));
+                File.WriteAllText(site.Temp.File("configurations.json"), "[{\"Title\":\"Public set\",\"ApplicationCode\":\"MC\",\"FilePath\":\"" + site.Server.BaseUrl + "public.xml\"}]");
+                var settings = new SettingsModelChecker { ShowPublicDbs = true };
+                settings.LocalDbFolders.Add(site.Temp.File("company"));
+
+                var vm = new OpenVM(Service, new ConfigurationService(), "Model Checker", settings);
+                bool? closed = null;
+                vm.CloseDialog += result => closed = result;
+                for (var i = 0; i < 500 && vm.PublicChecksets.Count == 0; i++) Thread.Sleep(10);
+
+                Assert.Equal("Company set", vm.LocalChecksets.Single().Title);
+                vm.SelectedCompany = vm.LocalChecksets[0];
+                vm.SelectedPublic = vm.PublicChecksets.Single(x => x.Title == "Public set");
+                Assert.Same(vm.SelectedPublic, vm.SelectedDb);
+                Assert.Null(vm.SelectedCompany);
+                vm.CmdOk.Execute(null);
+                Assert.True(closed);
             }
         }
 

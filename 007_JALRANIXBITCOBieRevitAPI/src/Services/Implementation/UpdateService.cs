@@ -1,7 +1,6 @@
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
-using JALRANIX.BIT.COBie.Revit.API.Services.Abstraction;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -42,6 +41,8 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     string.Format(CobieResources.ProgressSteps_SettingField, fd.SheetName, fd.FieldName));
                 switch (fd.SheetType)
                 {
+                    // The fields of every sheet (created by, created on, external ids) come under All.
+                    case CobieSheets.All:
                     case CobieSheets.Contact:
                         switch (fd.FieldType)
                         {
@@ -301,7 +302,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
         private IEnumerable<Element> GetElements(FieldData fd, Hierarchy objs, bool cobieOnly, bool ungroup, ParameterMap parameterMap, SettingManager settings, [Localizable(false)] string blankParamName = "")
         {
             List<BuiltInCategory> bics;
-            if (fd.SheetType == CobieSheets.Contact)
+            if (fd.SheetType == CobieSheets.Contact || fd.SheetType == CobieSheets.All)
             {
                 if (objs == Hierarchy.Type)
                 {

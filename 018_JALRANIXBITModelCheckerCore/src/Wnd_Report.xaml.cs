@@ -272,7 +272,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
 
         private void exec_Help(object sender, ExecutedRoutedEventArgs e)
         {
-            UIUtility.ShowHelp();
+            Common.Core.UIUtility.ShowHelp();
         }
 
         private void exec_Expand(object sender, ExecutedRoutedEventArgs e)
@@ -297,6 +297,13 @@ namespace JALRANIX.BIT.ModelChecker.Core
         {
             // The null-conditional call lets the window run when nobody subscribes to ShowElement.
             ShowElement?.Invoke(elemId);
+        }
+
+        private void BtnShowElement_Click(object sender, RoutedEventArgs e)
+        {
+            // The button sits in a listed element's row.
+            if (sender is FrameworkElement { DataContext: ElementDataRevit element })
+                UC_Report_ShowElement(element.ID);
         }
 
         private void MiExpandBranch_Click(object sender, RoutedEventArgs e)
@@ -345,7 +352,7 @@ namespace JALRANIX.BIT.ModelChecker.Core
             if (!(sender is TreeView tv)) return;
 
             // make sure the ScrollViewer catches scrolling command
-            UIUtility.PassScrollingEventToParent(tv, MouseWheelEvent, e);
+            Common.Core.UIUtility.PassScrollingEventToParent(tv, MouseWheelEvent, e);
         }
 
         #region Events

@@ -93,7 +93,7 @@ namespace System.Windows.Data
 
         public void Refresh() => _items = Sorted(_source.Cast<object>().Where(Passes));
 
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public IEnumerator GetEnumerator() => Sorted(_items).GetEnumerator();
 
         public bool Contains(object item) => _items.Contains(item);
 

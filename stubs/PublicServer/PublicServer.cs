@@ -1,6 +1,9 @@
 // Stand-in for the vendor's server, which is not reachable here: it serves the files of one folder
 // over HTTP on this machine, such as the list of public configurations (configurations.json) and
 // the public databases that the list names. Point BITSettings.PublicConfigurationsUrl at it.
+// It stands in for the Model Checker's cloud report service and its sign-in too, with
+// SettingsModelChecker.ReportServiceUrl pointing at it: models/{model id}/reports.json (a model's
+// report summaries), reports/{report id}.json (one report) and auth/token.json (the sign-in's token).
 using System;
 using System.IO;
 using System.Net;

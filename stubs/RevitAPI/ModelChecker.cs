@@ -105,8 +105,8 @@ namespace Autodesk.Revit.DB
             return new FailureMessageKey();
         }
 
-        /// <summary>Only models stored in the cloud have a cloud URN; the stand-in's models are files.</summary>
-        public string GetCloudModelUrn() => string.Empty;
+        /// <summary>Only models stored in the cloud have a cloud URN (see ModelCheckerStart.cs).</summary>
+        public string GetCloudModelUrn() => CloudModelUrn;
 
         /// <summary>Opens a loadable family of the project as a family document of its own.</summary>
         public Document EditFamily(Family loadedFamily)

@@ -27,7 +27,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
     public class AutomatedRunRepository : IAutomatedRunRepository
     {
         /// <summary>The automation folder under the Model Checker's folder of the user's settings.</summary>
-        public static readonly string DefaultFolder = Path.Combine(
+        public static string DefaultFolder { get; set; } = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Model Checker", "Automation");
 
         [NotNull] private readonly string _folder;

@@ -34,7 +34,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.ExCommands
                 var options = CreateViewModel(doc, checkSetService);
                 if (options == null)
                 {
-                    AutodeskMessagebox.Show(CommonResources.Application_Title_MC_Short, MCResources.Warning_ConfigNotLoaded, CommonResources.Error_ConfigNotFound);
+                    AutodeskMessagebox.Show(CommonResources.Application_Title_MC_Short, MCResources.Warning_ConfigNotLoaded, string.Empty);
                     return Result.Cancelled;
                 }
 

@@ -61,9 +61,17 @@ namespace JALRANIX.BIT.ModelChecker.Revit.ExCommands
             return vm;
         }
 
-        /// <summary>Shows a report; an element shown from it is selected and shown in the model.</summary>
+        /// <summary>
+        /// Shows a report, at its first file as the report list does; an element shown from it is
+        /// selected and shown in the model.
+        /// </summary>
         public static void ShowReport(UIApplication uiApp, ReportRun run)
         {
+            if (run.ActiveResult == null && run.FileResults.Count > 0)
+            {
+                run.ActiveResult = run.FileResults[0];
+            }
+
             var wnd = new Wnd_Report(run);
             new WindowInteropHelper(wnd).Owner = uiApp.MainWindowHandle;
             wnd.ShowElement += id => ShowElement(uiApp.ActiveUIDocument, id);

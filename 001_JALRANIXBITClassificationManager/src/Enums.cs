@@ -35,7 +35,13 @@ namespace JALRANIX.BIT.ClassificationManager.API
             // Names that Standardized Data's callers give the same values
             Component = TypeCategory,
             System = SystemCategory,
-            Space = SpaceCategory
+            Space = SpaceCategory,
+            // The project information, which is the COBie facility
+            Type = FacilityCategory,
+
+            // Names that the older Classification Manager's Revit services (003) give the same values
+            Universal = TypeCategory,
+            Project = FacilityCategory
         }
 
         public enum GenericTabs
@@ -81,7 +87,11 @@ namespace JALRANIX.BIT.ClassificationManager.API
 
             // Names that the older Classification Manager views (002) give the same values
             Zone = Facility,
-            Unknown = Invalid
+            Unknown = Invalid,
+
+            // Names that the older Classification Manager's Revit services (003) give the same values
+            None = Contact,
+            Project = Facility
         }
 
         /// <summary>

@@ -20,9 +20,6 @@ namespace Autodesk.Revit.DB
     public partial class Element
     {
         internal ElementId _typeId = ElementId.InvalidElementId;
-        private ElementId _levelId;
-
-        public virtual ElementId GetTypeId() => _typeId;
 
         public ElementId ChangeTypeId(ElementId typeId)
         {
@@ -32,18 +29,8 @@ namespace Autodesk.Revit.DB
             return Id;
         }
 
-        /// <summary>A spatial element is on its level; other elements on the level they are given.</summary>
-        public ElementId LevelId
-        {
-            get => _levelId ?? (this as SpatialElement)?.Level?.Id ?? ElementId.InvalidElementId;
-            set => _levelId = value;
-        }
-
-        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
-        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public bool Pinned { get; set; }
-        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
         public DesignOption DesignOption { get; set; }
         public WorksetId WorksetId { get; set; } = WorksetId.InvalidWorksetId;
@@ -80,7 +67,6 @@ namespace Autodesk.Revit.DB
 
         public bool IsWorkshared { get; private set; }
         public Guid WorksharingCentralGUID { get; private set; } = Guid.Empty;
-        public bool IsLinked { get; internal set; }
 
         internal List<Workset> Worksets => _worksets;
         internal AreaVolumeSettings AreaVolumeSettings => _areaVolumeSettings ??= new AreaVolumeSettings();
@@ -136,8 +122,6 @@ namespace Autodesk.Revit.DB
 
             SaveAs(fileName);
         }
-
-        internal void RemoveElement(Element element) => _elements.Remove(element);
     }
 
     public partial class ElementType
@@ -146,18 +130,20 @@ namespace Autodesk.Revit.DB
 
     // ----- Filters -----
 
+    /// <summary>A filter passes the elements it matches, or, inverted, the others.</summary>
     public abstract partial class ElementFilter
     {
-        protected ElementFilter(bool inverted = false)
+        public bool Inverted { get; protected set; }
+
+        public bool PassesFilter(Element element) => Passes(element);
+    }
+
+    public partial class ElementMulticategoryFilter
+    {
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : this(categories)
         {
             Inverted = inverted;
         }
-
-        public bool Inverted { get; }
-
-        public bool PassesFilter(Element element) => Passes(element) != Inverted;
-
-        internal abstract bool Passes(Element element);
     }
 
     public partial class ElementCategoryFilter : ElementFilter
@@ -168,114 +154,111 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public ElementCategoryFilter(ElementId categoryId, bool inverted = false) : base(inverted)
+        public ElementCategoryFilter(ElementId categoryId, bool inverted = false)
         {
+            Inverted = inverted;
             _categoryId = categoryId;
         }
 
-        internal override bool Passes(Element element) => element.Category?.Id == _categoryId;
-    }
-
-    public partial class ElementMulticategoryFilter : ElementFilter
-    {
-        private readonly List<ElementId> _categories;
-
-        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted = false) : base(inverted)
-        {
-            _categories = categories.Select(x => new ElementId(x)).ToList();
-        }
-
-        internal override bool Passes(Element element) => element.Category != null && _categories.Contains(element.Category.Id);
+        internal override bool Passes(Element element) => (element.Category?.Id == _categoryId) != Inverted;
     }
 
     public partial class ElementClassFilter : ElementFilter
     {
         private readonly Type _type;
 
-        public ElementClassFilter(Type type, bool inverted = false) : base(inverted)
+        public ElementClassFilter(Type type, bool inverted = false)
         {
+            Inverted = inverted;
             _type = type;
         }
 
-        internal override bool Passes(Element element) => _type.IsInstanceOfType(element);
+        internal override bool Passes(Element element) => (_type.IsInstanceOfType(element)) != Inverted;
     }
 
     public partial class ElementMulticlassFilter : ElementFilter
     {
         private readonly List<Type> _types;
 
-        public ElementMulticlassFilter(IList<Type> types, bool inverted = false) : base(inverted)
+        public ElementMulticlassFilter(IList<Type> types, bool inverted = false)
         {
+            Inverted = inverted;
             _types = types.ToList();
         }
 
-        internal override bool Passes(Element element) => _types.Any(x => x.IsInstanceOfType(element));
+        internal override bool Passes(Element element) => (_types.Any(x => x.IsInstanceOfType(element))) != Inverted;
     }
 
     public partial class ElementIsElementTypeFilter : ElementFilter
     {
-        public ElementIsElementTypeFilter(bool inverted = false) : base(inverted)
+        public ElementIsElementTypeFilter(bool inverted = false)
         {
+            Inverted = inverted;
         }
 
-        internal override bool Passes(Element element) => element is ElementType;
+        internal override bool Passes(Element element) => (element is ElementType) != Inverted;
     }
 
     public partial class ElementIsCurveDrivenFilter : ElementFilter
     {
-        public ElementIsCurveDrivenFilter(bool inverted = false) : base(inverted)
+        public ElementIsCurveDrivenFilter(bool inverted = false)
         {
+            Inverted = inverted;
         }
 
-        internal override bool Passes(Element element) => element.Location is LocationCurve;
+        internal override bool Passes(Element element) => (element.Location is LocationCurve) != Inverted;
     }
 
     public partial class ElementLevelFilter : ElementFilter
     {
         private readonly ElementId _levelId;
 
-        public ElementLevelFilter(ElementId levelId, bool inverted = false) : base(inverted)
+        public ElementLevelFilter(ElementId levelId, bool inverted = false)
         {
+            Inverted = inverted;
             _levelId = levelId;
         }
 
-        internal override bool Passes(Element element) => element.LevelId == _levelId;
+        internal override bool Passes(Element element) => (element.LevelId == _levelId) != Inverted;
     }
 
     public partial class ElementOwnerViewFilter : ElementFilter
     {
         private readonly ElementId _viewId;
 
-        public ElementOwnerViewFilter(ElementId viewId, bool inverted = false) : base(inverted)
+        public ElementOwnerViewFilter(ElementId viewId, bool inverted = false)
         {
+            Inverted = inverted;
             _viewId = viewId;
         }
 
-        internal override bool Passes(Element element) => element.OwnerViewId == _viewId;
+        internal override bool Passes(Element element) => (element.OwnerViewId == _viewId) != Inverted;
     }
 
     public partial class ElementDesignOptionFilter : ElementFilter
     {
         private readonly ElementId _designOptionId;
 
-        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted = false) : base(inverted)
+        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted = false)
         {
+            Inverted = inverted;
             _designOptionId = designOptionId;
         }
 
-        internal override bool Passes(Element element) => element.DesignOption?.Id == _designOptionId;
+        internal override bool Passes(Element element) => (element.DesignOption?.Id == _designOptionId) != Inverted;
     }
 
     public partial class ElementWorksetFilter : ElementFilter
     {
         private readonly WorksetId _worksetId;
 
-        public ElementWorksetFilter(WorksetId worksetId, bool inverted = false) : base(inverted)
+        public ElementWorksetFilter(WorksetId worksetId, bool inverted = false)
         {
+            Inverted = inverted;
             _worksetId = worksetId;
         }
 
-        internal override bool Passes(Element element) => element.WorksetId == _worksetId;
+        internal override bool Passes(Element element) => (element.WorksetId == _worksetId) != Inverted;
     }
 
     public enum ElementOnPhaseStatus
@@ -303,13 +286,14 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public ElementPhaseStatusFilter(ElementId phaseId, ICollection<ElementOnPhaseStatus> phaseStatuses, bool inverted = false) : base(inverted)
+        public ElementPhaseStatusFilter(ElementId phaseId, ICollection<ElementOnPhaseStatus> phaseStatuses, bool inverted = false)
         {
+            Inverted = inverted;
             _phaseId = phaseId;
             _statuses = phaseStatuses.ToList();
         }
 
-        internal override bool Passes(Element element) => _statuses.Contains(element.GetPhaseStatus(_phaseId));
+        internal override bool Passes(Element element) => (_statuses.Contains(element.GetPhaseStatus(_phaseId))) != Inverted;
     }
 
     public partial class Element
@@ -333,76 +317,67 @@ namespace Autodesk.Revit.DB
     {
         private readonly ElementId _familyId;
 
-        public FamilySymbolFilter(ElementId familyId) : base(false)
+        public FamilySymbolFilter(ElementId familyId)
         {
             _familyId = familyId;
         }
 
-        internal override bool Passes(Element element) => element is FamilySymbol symbol && symbol.Family?.Id == _familyId;
+        internal override bool Passes(Element element) => (element is FamilySymbol symbol && symbol.Family?.Id == _familyId) != Inverted;
     }
 
     public partial class FamilyInstanceFilter : ElementFilter
     {
         private readonly ElementId _symbolId;
 
-        public FamilyInstanceFilter(Document document, ElementId familySymbolId) : base(false)
+        public FamilyInstanceFilter(Document document, ElementId familySymbolId)
         {
             _symbolId = familySymbolId;
         }
 
-        internal override bool Passes(Element element) => element is FamilyInstance instance && instance.GetTypeId() == _symbolId;
+        internal override bool Passes(Element element) => (element is FamilyInstance instance && instance.GetTypeId() == _symbolId) != Inverted;
     }
 
     public partial class ElementStructuralTypeFilter : ElementFilter
     {
         private readonly StructuralType _structuralType;
 
-        public ElementStructuralTypeFilter(StructuralType structuralType, bool inverted = false) : base(inverted)
+        public ElementStructuralTypeFilter(StructuralType structuralType, bool inverted = false)
         {
+            Inverted = inverted;
             _structuralType = structuralType;
         }
 
-        internal override bool Passes(Element element) => element is FamilyInstance instance && instance.StructuralType == _structuralType;
+        internal override bool Passes(Element element) => (element is FamilyInstance instance && instance.StructuralType == _structuralType) != Inverted;
     }
 
     public partial class LogicalAndFilter : ElementFilter
     {
         private readonly List<ElementFilter> _filters;
 
-        public LogicalAndFilter(IList<ElementFilter> filters, bool inverted = false) : base(inverted)
+        public LogicalAndFilter(IList<ElementFilter> filters, bool inverted = false)
         {
+            Inverted = inverted;
             _filters = filters.ToList();
         }
 
-        internal override bool Passes(Element element) => _filters.All(x => x.PassesFilter(element));
+        internal override bool Passes(Element element) => (_filters.All(x => x.PassesFilter(element))) != Inverted;
     }
 
     public partial class LogicalOrFilter : ElementFilter
     {
         private readonly List<ElementFilter> _filters;
 
-        public LogicalOrFilter(IList<ElementFilter> filters, bool inverted = false) : base(inverted)
+        public LogicalOrFilter(IList<ElementFilter> filters, bool inverted = false)
         {
+            Inverted = inverted;
             _filters = filters.ToList();
         }
 
-        internal override bool Passes(Element element) => _filters.Any(x => x.PassesFilter(element));
+        internal override bool Passes(Element element) => (_filters.Any(x => x.PassesFilter(element))) != Inverted;
     }
 
     public partial class FilteredElementCollector
     {
-        public FilteredElementCollector WherePasses(ElementFilter filter)
-        {
-            _elements = _elements.Where(filter.PassesFilter);
-            return this;
-        }
-
-        public FilteredElementCollector WhereElementIsViewIndependent()
-        {
-            _elements = _elements.Where(x => !x.ViewSpecific);
-            return this;
-        }
-
         public FilteredElementCollector WhereElementIsCurveDriven()
         {
             _elements = _elements.Where(x => x.Location is LocationCurve);
@@ -425,30 +400,14 @@ namespace Autodesk.Revit.DB
             Document == null ? Enumerable.Empty<ElementId>() : Document.Elements.OfType<FamilySymbol>().Where(x => x.Family == this).Select(x => x.Id));
     }
 
-    public partial class FamilySymbol : ElementType
+    public partial class FamilyInstance
     {
-        public FamilySymbol(Family family)
+        /// <summary>An instance of a family type hosted by another element.</summary>
+        public FamilyInstance(FamilySymbol symbol, Element host) : this(symbol)
         {
-            Family = family;
-            FamilyName = family?.Name ?? string.Empty;
-            Category = family?.Category;
-        }
-
-        public Family Family { get; }
-    }
-
-    public partial class FamilyInstance : Element
-    {
-        /// <summary>An instance of a family type, hosted by another element or not.</summary>
-        public FamilyInstance(FamilySymbol symbol, Element host = null)
-        {
-            Symbol = symbol;
             Host = host;
-            Category = symbol?.Category;
-            _typeId = symbol?.Id ?? ElementId.InvalidElementId;
         }
 
-        public FamilySymbol Symbol { get; }
         public Element Host { get; }
         public StructuralType StructuralType { get; set; }
         public bool Mirrored { get; set; }
@@ -458,18 +417,6 @@ namespace Autodesk.Revit.DB
         public bool HandFlipped { get; set; }
         public bool CanFlipWorkPlane { get; set; }
         public bool IsWorkPlaneFlipped { get; set; }
-
-        /// <summary>The room that holds the instance's point.</summary>
-        public Room Room => Location is LocationPoint point && Document != null
-            ? Document.Elements.OfType<Room>().FirstOrDefault(x => x.IsPointInRoom(point.Point))
-            : null;
-
-        /// <summary>The space that holds the instance's point.</summary>
-        public Space Space => Location is LocationPoint point && Document != null
-            ? Document.Elements.OfType<Space>().FirstOrDefault(x => x.IsPointInSpace(point.Point))
-            : null;
-
-        public override ElementId GetTypeId() => Symbol?.Id ?? base.GetTypeId();
     }
 
     // ----- Views -----
@@ -513,14 +460,25 @@ namespace Autodesk.Revit.DB
         PanelSchedule = 119
     }
 
-    /// <summary>A view; the sheet it is placed on sets its sheet number.</summary>
+    /// <summary>
+    /// A view; the sheet it is placed on sets its sheet number. The constructors without parameters
+    /// are those of a view read from a model file, which brings its parameters.
+    /// </summary>
     public partial class View : Element
     {
-        public View(ViewType viewType, bool isTemplate = false)
+        public View(ViewType viewType, bool isTemplate = false) : this(viewType)
         {
-            ViewType = viewType;
             IsTemplate = isTemplate;
             AddParameter(new InternalDefinition("Sheet Number", SpecTypeId.String.Text, BuiltInParameter.VIEWER_SHEET_NUMBER));
+        }
+
+        private protected View(ViewType viewType)
+        {
+            ViewType = viewType;
+        }
+
+        private View() : this(ViewType.Undefined)
+        {
         }
 
         public ViewType ViewType { get; }
@@ -537,37 +495,57 @@ namespace Autodesk.Revit.DB
 
     public partial class ViewPlan : View
     {
-        public ViewPlan(ViewType viewType = ViewType.FloorPlan) : base(viewType)
+        public ViewPlan(ViewType viewType = ViewType.FloorPlan) : base(viewType, false)
+        {
+        }
+
+        private ViewPlan() : base(ViewType.FloorPlan)
         {
         }
     }
 
     public partial class ViewSection : View
     {
-        public ViewSection(ViewType viewType = ViewType.Section) : base(viewType)
+        public ViewSection(ViewType viewType = ViewType.Section) : base(viewType, false)
+        {
+        }
+
+        private ViewSection() : base(ViewType.Section)
         {
         }
     }
 
     public partial class View3D : View
     {
-        public View3D() : base(ViewType.ThreeD)
+        public View3D(bool isTemplate = false) : base(ViewType.ThreeD, isTemplate)
+        {
+        }
+
+        private View3D() : base(ViewType.ThreeD)
         {
         }
     }
 
     public partial class ViewSchedule : View
     {
-        public ViewSchedule() : base(ViewType.Schedule)
+        public ViewSchedule(bool isTemplate = false) : base(ViewType.Schedule, isTemplate)
+        {
+        }
+
+        private ViewSchedule() : base(ViewType.Schedule)
         {
         }
     }
 
     public partial class ViewSheet : View
     {
-        public ViewSheet(string sheetNumber) : base(ViewType.DrawingSheet)
+        public ViewSheet(string sheetNumber) : base(ViewType.DrawingSheet, false)
         {
             SheetNumber = sheetNumber;
+        }
+
+        private ViewSheet() : base(ViewType.DrawingSheet)
+        {
         }
 
         public string SheetNumber { get; }
@@ -590,7 +568,7 @@ namespace Autodesk.Revit.DB
             number.Set(sheet.SheetNumber);
             number.IsReadOnly = true;
             var viewport = document.AddElement(new Viewport { OwnerViewId = sheet.Id });
-            document.Modify(() => document.RemoveElement(viewport));
+            document.Modify(() => document.Remove(viewport));
             return viewport;
         }
     }
@@ -600,6 +578,10 @@ namespace Autodesk.Revit.DB
         public ViewFamilyType(ViewFamily viewFamily)
         {
             ViewFamily = viewFamily;
+        }
+
+        private ViewFamilyType()
+        {
         }
 
         public ViewFamily ViewFamily { get; }
@@ -738,7 +720,7 @@ namespace Autodesk.Revit.DB
             var linked = document.Application.OpenDocumentFile(fileName);
             linked.IsLinked = true;
             var type = document.AddElement(new RevitLinkType { PathName = fileName, Name = Path.GetFileName(fileName) });
-            document.Modify(() => document.RemoveElement(type));
+            document.Modify(() => document.Remove(type));
             return new LinkLoadResult(type.Id);
         }
     }
@@ -750,7 +732,7 @@ namespace Autodesk.Revit.DB
             var instance = document.AddElement(new RevitLinkInstance());
             instance._typeId = revitLinkTypeId;
             instance.Name = document.GetElement(revitLinkTypeId).Name;
-            document.Modify(() => document.RemoveElement(instance));
+            document.Modify(() => document.Remove(instance));
             return instance;
         }
     }
@@ -766,6 +748,10 @@ namespace Autodesk.Revit.DB
         {
             _typeId = type?.Id ?? ElementId.InvalidElementId;
             IsLinked = isLinked;
+        }
+
+        private ImportInstance()
+        {
         }
 
         public bool IsLinked { get; }
@@ -903,12 +889,18 @@ namespace Autodesk.Revit.DB
         public static AreaVolumeSettings GetAreaVolumeSettings(Document document) => document.AreaVolumeSettings;
     }
 
-    /// <summary>The project base point or the survey point, with its coordinates in parameters.</summary>
+    /// <summary>
+    /// The project base point or the survey point, with its coordinates in parameters; only the
+    /// project base point has an angle to true north.
+    /// </summary>
     public partial class BasePoint : Element
     {
+        private BasePoint()
+        {
+        }
+
         public BasePoint(bool isShared, double northSouth = 0, double eastWest = 0, double elevation = 0, double angle = 0)
         {
-            IsShared = isShared;
             AddParameter(new InternalDefinition("N/S", SpecTypeId.Length, BuiltInParameter.BASEPOINT_NORTHSOUTH_PARAM), northSouth);
             AddParameter(new InternalDefinition("E/W", SpecTypeId.Length, BuiltInParameter.BASEPOINT_EASTWEST_PARAM), eastWest);
             AddParameter(new InternalDefinition("Elev", SpecTypeId.Length, BuiltInParameter.BASEPOINT_ELEVATION_PARAM), elevation);
@@ -918,7 +910,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public bool IsShared { get; }
+        public bool IsShared => get_Parameter(BuiltInParameter.BASEPOINT_ANGLETON_PARAM) == null;
     }
 
     public partial class Phase : Element
@@ -946,7 +938,6 @@ namespace Autodesk.Revit.DB
             Parent = parent;
         }
 
-        public Category Parent { get; }
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
 
         internal Category NewSubcategory(string name)
@@ -1054,11 +1045,15 @@ namespace Autodesk.Revit.DB
         Stacked
     }
 
-    public partial class WallType : HostObjAttributes
+    public partial class WallType
     {
         public WallType(WallKind kind = WallKind.Basic)
         {
             Kind = kind;
+        }
+
+        private WallType()
+        {
         }
 
         public WallKind Kind { get; }
@@ -1158,7 +1153,7 @@ namespace Autodesk.Revit.DB
         public static DataStorage Create(Document document)
         {
             var storage = document.AddElement(new DataStorage());
-            document.Modify(() => document.RemoveElement(storage));
+            document.Modify(() => document.Remove(storage));
             return storage;
         }
     }
@@ -1237,11 +1232,6 @@ namespace Autodesk.Revit.DB
         public double Rotation { get; set; }
     }
 
-    public partial class Level
-    {
-        public double Elevation { get; set; }
-    }
-
     public partial class SpatialElementBoundaryOptions
     {
     }
@@ -1260,8 +1250,6 @@ namespace Autodesk.Revit.DB
 
     public partial class SpatialElement
     {
-        public double Area { get; set; }
-
         /// <summary>The loops of the element's boundary; a room's box gives one loop of four sides.</summary>
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) =>
             Box is (XYZ min, XYZ max)
@@ -1307,23 +1295,8 @@ namespace Autodesk.Revit.DB.Architecture
 
 namespace Autodesk.Revit.DB.Mechanical
 {
-    /// <summary>A space covers the box between two corners, as a room does.</summary>
-    public partial class Space : SpatialElement
+    public partial class Space
     {
-        private readonly XYZ _min;
-        private readonly XYZ _max;
-
-        public Space(XYZ min = null, XYZ max = null)
-        {
-            Category = new Category(BuiltInCategory.OST_MEPSpaces);
-            _min = min;
-            _max = max;
-        }
-
-        public bool IsPointInSpace(XYZ point) =>
-            _min != null && _max != null &&
-            point.X >= _min.X && point.X <= _max.X && point.Y >= _min.Y && point.Y <= _max.Y && point.Z >= _min.Z && point.Z <= _max.Z;
-
         internal override (XYZ, XYZ)? Box => _min != null && _max != null ? (_min, _max) : null;
     }
 }

@@ -20,8 +20,10 @@ namespace Autodesk.Revit.DB
 
         internal Dictionary<Guid, Entity> Entities => _entities;
 
-        /// <summary>Revit's form: a GUID and the element id in eight hex digits.</summary>
+        /// <summary>Revit's form: a GUID and the element id in eight hex digits; kept in the model file, new for a copy.</summary>
         public string UniqueId => _uniqueId ??= Guid.NewGuid() + "-" + Id.IntegerValue.ToString("x8");
+
+        internal void ForgetUniqueId() => _uniqueId = null;
 
         /// <summary>The level of a level-based element; a room's or area's is its level.</summary>
         public ElementId LevelId
@@ -93,6 +95,12 @@ namespace Autodesk.Revit.DB
 
     public partial class ProjectInfo
     {
+        /// <summary>The project information is of the Project Information category, so parameters bound to it reach it.</summary>
+        public ProjectInfo()
+        {
+            Category = new Category(BuiltInCategory.OST_ProjectInformation);
+        }
+
         public string BuildingName { get; set; } = string.Empty;
     }
 
@@ -328,6 +336,7 @@ namespace Autodesk.Revit.DB
                 destinationDocument.AddElement(copy);
                 destinationDocument.Modify(() => destinationDocument.Remove(copy));
                 copy.Read(json);
+                copy.ForgetUniqueId();
                 copied.Add(copy.Id);
             }
 

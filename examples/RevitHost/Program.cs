@@ -1,6 +1,6 @@
 // Does Revit's part for the suite, on the Revit stand-in: reads an .addin manifest, loads each application
-// it names and starts it, prints the ribbon they built, opens a document, raises the document-opened and
-// idling events, and shuts the applications down.
+// it names and starts it, prints the ribbon they built, opens a document (a model file or an empty project),
+// raises the document-opened and idling events, and shuts the applications down.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,9 +17,9 @@ namespace RevitHost
     {
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length < 1 || args.Length > 2)
             {
-                Console.Error.WriteLine("usage: mono RevitHost.exe <manifest.addin>");
+                Console.Error.WriteLine("usage: mono RevitHost.exe <manifest.addin> [model.rvt]");
                 return 2;
             }
 
@@ -49,10 +49,9 @@ namespace RevitHost
                 }
             }
 
-            // The document: an empty project. (Opening a model file given on the command line goes here, through
-            // Application.OpenDocumentFile, once the stand-in reads model files.)
+            // The document: the model file given on the command line, or else an empty project.
             var revitApplication = new Application();
-            var document = new Document(false, revitApplication);
+            var document = args.Length == 2 ? revitApplication.OpenDocumentFile(Path.GetFullPath(args[1])) : new Document(false, revitApplication);
             // Revit's application over the active document: the sender of Idling, and what external events run with.
             var uiApplication = new UIApplication(revitApplication, document);
             uiControlledApplication.ControlledApplication.RaiseDocumentOpened(document);

@@ -340,6 +340,8 @@ namespace Autodesk.Revit.DB
         UNIFORMAT_CODE = -1900015,
         WALL_BASE_CONSTRAINT = -1900016,
         WINDOW_TYPE_ID = -1900017,
+        ROOM_HEIGHT = -1900018,
+        FLOOR_HEIGHTABOVELEVEL_PARAM = -1900019,
     }
 
     public enum TransactionStatus

@@ -73,6 +73,7 @@ namespace Autodesk.Revit.DB
             }
 
             _document.OpenTransaction = null;
+            _document.OpenGroup?.Log.AddRange(_document.UndoLog);
             _document.UndoLog.Clear();
         }
 

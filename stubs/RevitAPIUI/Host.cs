@@ -112,7 +112,11 @@ namespace Autodesk.Revit.UI
         Cancel,
         Yes,
         No,
-        Close
+        Close,
+        CommandLink1 = 1001,
+        CommandLink2,
+        CommandLink3,
+        CommandLink4
     }
 
     /// <summary>

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-using JALRANIX.BIT.COBie.API.SharedData;
+using static JALRANIX.BIT.COBie.API.SharedData;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.Core.QC;
 using JALRANIX.BIT.COBie.Revit.API.Services.Implementation;

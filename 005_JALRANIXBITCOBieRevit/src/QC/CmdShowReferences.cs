@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
-using JALRANIX.BIT.COBie.API.SharedData;
+using static JALRANIX.BIT.COBie.API.SharedData;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.Core.QC;
 using JALRANIX.BIT.Common.API.Localization;

@@ -4,7 +4,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using JALRANIX.BIT.COBie.API.SharedData;
+using static JALRANIX.BIT.COBie.API.SharedData;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.Core.QC;
 using JALRANIX.BIT.COBie.Revit.API.Services.Implementation;

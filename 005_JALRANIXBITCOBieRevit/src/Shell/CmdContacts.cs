@@ -4,7 +4,6 @@ using JALRANIX.BIT.COBie.API.DataModel;
 using JALRANIX.BIT.COBie.API.Services;
 using JALRANIX.BIT.COBie.Core;
 using JALRANIX.BIT.COBie.Core.Contacts;
-using JALRANIX.BIT.COBie.Core.DataModel;
 using JALRANIX.BIT.COBie.Revit.API;
 
 using Autodesk.Revit.Attributes;

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using JALRANIX.BIT.COBie.API;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Exceptions;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.API.Services;
@@ -818,7 +818,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                                 }
                             }
 
-                            ExportObjectModel systemExportObj = new ExportObjectModel(new Dictionary<ColumnTypes, string>
+                            ExportObjectModel itemExportObj = new ExportObjectModel(new Dictionary<ColumnTypes, string>
                             {
                                 {ColumnTypes.Name, componentName},
                                 {ColumnTypes.CreatedBy, sysCreatedBy},
@@ -831,7 +831,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                                 {ColumnTypes.ComponentNames, ExportValueUtilities.GetExportParameterValue(comp, "COBie.Component.Name", docParameterMap, settings, ref errorParams)},
                                 {ColumnTypes.Description, sysDescription},
                             });
-                            sheet.ExportObjects.Add(systemExportObj);
+                            sheet.ExportObjects.Add(itemExportObj);
                         }
 
                         //Get attributes

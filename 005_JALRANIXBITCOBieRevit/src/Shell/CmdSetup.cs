@@ -7,7 +7,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 	using System.Windows.Interop;
 	using JALRANIX.BIT.COBie.API;
 	using JALRANIX.BIT.COBie.API.DataModel;
-	using JALRANIX.BIT.COBie.API.Enums;
+	using static JALRANIX.BIT.COBie.API.Enums;
 	using JALRANIX.BIT.COBie.API.Localization;
 	using JALRANIX.BIT.COBie.API.Services;
 	using JALRANIX.BIT.COBie.Core.Settings;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Interop;
 using JALRANIX.BIT.COBie.API.DataModel;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.Core;
 using JALRANIX.BIT.COBie.Core.Contacts;

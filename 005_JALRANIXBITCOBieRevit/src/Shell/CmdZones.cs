@@ -7,7 +7,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
-using JALRANIX.BIT.COBie.API.Enums;
+using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.Common.Core;
 using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.COBie.API.Localization;

@@ -13,7 +13,6 @@ using JALRANIX.BIT.COBie.API.Localization;
 using JALRANIX.BIT.COBie.API.Services;
 using JALRANIX.BIT.COBie.Core.Zone_Manager;
 using JALRANIX.BIT.COBie.Revit.API;
-using JALRANIX.BIT.COBie.Revit.Views;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;

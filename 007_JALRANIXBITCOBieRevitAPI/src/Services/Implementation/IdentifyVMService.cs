@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using JALRANIX.BIT.COBie.API.DataModel;
+using JALRANIX.BIT.COBie.API.Services;
+
+namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
+{
+    /// <summary>
+    /// Fills the select dialog's view model from the document: the categories that the given root
+    /// parameters are mapped to, their types and the instances of each type, checked as their
+    /// COBie / COBie.Type flags stand (unset flags count as checked).
+    /// </summary>
+    public class IdentifyVMService : IIdentifyVMService
+    {
+        private readonly Document _doc;
+
+        public IdentifyVMService(Document doc)
+        {
+            _doc = doc ?? throw new ArgumentNullException(nameof(doc));
+        }
+
+        public IdentifyVM GetIdentifyVM(ParameterMap map, List<string> parameterNames)
+        {
+            var vm = new IdentifyVM();
+            var categoryIds = map.Mappings.Where(x => parameterNames.Contains(x.RootParameterName)).SelectMany(x => x.BICategories).Distinct();
+            string instanceFlag = map.GetSingleParamName("COBie");
+            string typeFlag = map.GetSingleParamName("COBie.Type");
+
+            foreach (int id in categoryIds)
+            {
+                var category = _doc.Settings.Categories.get_Item((BuiltInCategory)id);
+                var cat = new CategoryDataModify(category?.Name ?? ((BuiltInCategory)id).ToString(), id, ((BuiltInCategory)id).ToString());
+                var instances = new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsNotElementType().ToList();
+                foreach (var eType in new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsElementType())
+                {
+                    var type = new TypeData(eType.Name, eType.Id.IntegerValue) { IsChecked = IsFlagged(eType, typeFlag) };
+                    foreach (var inst in instances.Where(x => x.GetTypeId() == eType.Id))
+                    {
+                        var room = (inst as FamilyInstance)?.Room;
+                        type.Instances.Add(new InstanceData(inst.Name, inst.Id.IntegerValue)
+                        {
+                            IsChecked = IsFlagged(inst, instanceFlag),
+                            Mark = inst.get_Parameter(BuiltInParameter.ALL_MODEL_MARK)?.AsString() ?? string.Empty,
+                            RoomNumber = room?.Number ?? string.Empty,
+                            RoomName = room?.Name ?? string.Empty
+                        });
+                    }
+                    cat.Types.Add(type);
+                }
+                vm.Categories.Add(cat);
+            }
+
+            return vm;
+        }
+
+        private static bool IsFlagged(Element element, string flagName)
+        {
+            var param = element.LookupParameter(flagName);
+            return param == null || !param.HasValue || param.StorageType != StorageType.Integer || param.AsInteger() == 1;
+        }
+    }
+}

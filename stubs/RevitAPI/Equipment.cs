@@ -125,7 +125,7 @@ namespace Autodesk.Revit.DB
                 var element = document.GetElement(id);
                 if (element == null)
                 {
-                    var type = typeof(Element).Assembly.GetType((string)item["Class"] ?? string.Empty) ?? typeof(Element);
+                    var type = typeof(Element).Assembly.GetType((string)item["Class"] ?? string.Empty) ?? typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + item["Class"]) ?? typeof(Element);
                     element = document.AddElement((Element)Activator.CreateInstance(type, true));
                     element.Id = id;
                 }
@@ -185,6 +185,7 @@ namespace Autodesk.Revit.DB
         internal JObject Write() => new JObject
         {
             ["Class"] = GetType().FullName,
+            ["UniqueId"] = UniqueId,
             ["Id"] = Id.IntegerValue,
             ["Name"] = _name,
             ["Category"] = Category == null ? null : (int?)Category.Id.IntegerValue,
@@ -200,6 +201,7 @@ namespace Autodesk.Revit.DB
         internal void Read(JObject json)
         {
             _name = (string)json["Name"] ?? string.Empty;
+            _uniqueId = (string)json["UniqueId"] ?? _uniqueId;
             if (json["Category"] is JValue { Type: JTokenType.Integer } category)
             {
                 Category = Document.Settings.Categories.get_Item((BuiltInCategory)(int)category);

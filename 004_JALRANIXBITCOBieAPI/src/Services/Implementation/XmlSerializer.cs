@@ -438,10 +438,13 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
                 c.AllFields.Add(new ContactField(Enums.ColumnTypes.ExternalId, id.ToString()));
 
 
-            // A missing creation time is set to the current time in invariant format.
+            // A missing or empty creation time is set to the current time in invariant format.
             if (c.CreationTime == null)
+            {
+                c.AllFields.Remove(c.AllFields.FirstOrDefault(x => x.DataType == Enums.ColumnTypes.CreatedOn));
                 c.AllFields.Add(new ContactField(Enums.ColumnTypes.CreatedOn,
                     DateTime.Now.ToString(CultureInfo.InvariantCulture)));
+            }
 
             return c;
         }

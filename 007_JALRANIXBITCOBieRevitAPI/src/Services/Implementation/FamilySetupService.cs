@@ -78,7 +78,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     // Find the family parameter for the given mapping
                     var param = doc.FamilyManager.get_Parameter(pm.RootParameterName);
 
-                    bool instanceParam = pm.SheetType == CobieSheets.Zone || pm.SheetType == CobieSheets.System ? !pm.RootParameterName.ToLower().Contains("type") : pm.SheetType == CobieSheets.Type;
+                    bool instanceParam = pm.SheetType == CobieSheets.Zone || pm.SheetType == CobieSheets.System ? !pm.RootParameterName.ToLower().Contains("type") : pm.SheetType != CobieSheets.Type;
                     // Create the parameter if it doesn't exist
                     if (param == null)
                     {
@@ -216,8 +216,11 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             string documentName = string.IsNullOrEmpty(famDoc.PathName) ? CommonResources.DefaultText_UnsavedFile : Path.GetFileNameWithoutExtension(famDoc.PathName);
             switch (fd.FieldType)
             {
+                // The type sheet's fields are its Name and Category (FieldsVM), the names the component sheet gives them TypeName and AssetType.
+                case ColumnTypes.Name:
                 case ColumnTypes.TypeName:
                     return ConstructName(typ, settings.NamingType, famDoc);
+                case ColumnTypes.Category:
                 case ColumnTypes.AssetType:
                     return ExportValueUtilities.GetExportCategory(typ, settings, famDoc);
                 case ColumnTypes.Manufacturer:

@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using JALRANIX.BIT.COBie.API.Services.Implementation;
+using OfficeOpenXml;
 using JALRANIX.BIT.COBie.API.DataModel;
 using JALRANIX.BIT.COBie.Revit.API;
 using JALRANIX.BIT.COBie.Revit.API.Services.Implementation;
@@ -111,6 +116,86 @@ namespace BIT.Tests.COBieCommands
             Assert.False(typeName.IsInstance);
             Assert.All(doc.FamilyManager.Types.Cast<FamilyType>(), x => Assert.False(string.IsNullOrEmpty(x.AsString(typeName))));
             Assert.Equal(string.Empty, doc.Application.SharedParametersFilename);
+        }
+
+        /// <summary>
+        /// Runs one of the export command's sheet builders (what Execute runs per sheet once its window
+        /// closes) without attributes or coordinates; returns the validation results.
+        /// </summary>
+        private static List<ValidationResult> Collect(CmdExport cmd, string builder, SheetModel sheet, Document doc, SettingsAndMap repo)
+        {
+            var method = typeof(CmdExport).GetMethod(builder, BindingFlags.NonPublic | BindingFlags.Instance);
+            var validation = new List<ValidationResult>();
+            object[] args = builder == "CollectTypes"
+                ? new object[] { sheet, doc, repo.Settings, repo.Map, false, validation }
+                : new object[] { sheet, doc, repo.Map, repo.Settings, false, false, validation };
+            Assert.Null(method.Invoke(cmd, args));
+            return (List<ValidationResult>)args[args.Length - 1];
+        }
+
+        private sealed class SettingsAndMap
+        {
+            public SettingManager Settings;
+            public ParameterMap Map;
+        }
+
+        private static List<string> Column(ExcelWorksheet sheet, string header)
+        {
+            int col = Enumerable.Range(1, sheet.Dimension.Columns).First(c => (string)sheet.Cells[1, c].Value == header);
+            return Enumerable.Range(2, sheet.Dimension.Rows - 1).Select(r => sheet.Cells[r, col].Text).ToList();
+        }
+
+        [Fact]
+        public void ExportWritesFloorsSpacesTypesAndComponentsUnderTheTemplatesHeadersAndReportsMissingNames()
+        {
+            var doc = new Document();
+            new ModelSetupService().SetupModel(doc, out _);
+            var level = Add(doc, new Level(), BuiltInCategory.OST_Levels, "Level 0");
+            var office = Add(doc, new Room(new XYZ(0, 0, 0), new XYZ(10, 10, 3)), BuiltInCategory.OST_Rooms, "Office");
+            var store = Add(doc, new Room(new XYZ(10, 0, 0), new XYZ(20, 10, 3)), BuiltInCategory.OST_Rooms, "Store");
+            office.Level = store.Level = level;
+            var family = Add(doc, new Family(), BuiltInCategory.OST_Doors, "Single");
+            var type = Add(doc, new FamilySymbol(family), BuiltInCategory.OST_Doors, "900x2100");
+            var doors = new[] { doc.AddElement(new FamilyInstance(type)), doc.AddElement(new FamilyInstance(type)) };
+            using (var t = new Transaction(doc, "Names"))
+            {
+                t.Start();
+                foreach (var e in new Element[] { level, office, store }.Concat(doors)) e.LookupParameter("COBie").Set(1);
+                type.LookupParameter("COBie.Type").Set(1);
+                level.LookupParameter("COBie.Floor.Name").Set("Ground");
+                office.LookupParameter("COBie.Space.Name").Set("101");
+                type.LookupParameter("COBie.Type.Name").Set("Door 900");
+                doors[0].LookupParameter("COBie.Component.Name").Set("D1");
+                doors[1].LookupParameter("COBie.Component.Name").Set("D2");
+                t.Commit();
+            }
+
+            var repository = doc.GetDocumentRepository();
+            var repo = new SettingsAndMap { Settings = repository.Settings, Map = repository.ParameterMap };
+            var cmd = new CmdExport();
+            var sheets = new[] { CobieSheets.Floor, CobieSheets.Space, CobieSheets.Type, CobieSheets.Component }.Select(x => new SheetModel(x) { Export = true }).ToList();
+            var validation = new[] { "CollectFloors", "CollectSpaces", "CollectTypes", "CollectComponents" }
+                .SelectMany((b, i) => Collect(cmd, b, sheets[i], doc, repo)).ToList();
+
+            var missing = Assert.Single(validation);
+            Assert.Equal(new[] { store.Id.IntegerValue }, missing.RelatedElements);
+            Assert.Contains("COBie.Space.Name", missing.Message);
+
+            using (var folder = new TempFolder())
+            {
+                var template = Path.Combine(Path.GetDirectoryName(typeof(CmdExport).Assembly.Location), "Resources", "COBie.Extension.Template.USA.xlsx");
+                new CobieExporter(template).Export(new ExportModel(new ExportSettings { FilePath = folder.File("out.xlsx") }, sheets), out _);
+                using (var package = new ExcelPackage(new FileInfo(folder.File("out.xlsx"))))
+                {
+                    var book = package.Workbook.Worksheets;
+                    Assert.Equal(new[] { "Ground" }, Column(book[GetSpreadsheetTabName(CobieSheets.Floor)], "Name"));
+                    Assert.Equal(new[] { "101", "n/a" }, Column(book[GetSpreadsheetTabName(CobieSheets.Space)], "Name"));
+                    Assert.Equal(new[] { "Ground", "Ground" }, Column(book[GetSpreadsheetTabName(CobieSheets.Space)], "FloorName"));
+                    Assert.Equal(new[] { "Door 900" }, Column(book[GetSpreadsheetTabName(CobieSheets.Type)], "Name"));
+                    Assert.Equal(new[] { "D1", "D2" }, Column(book[GetSpreadsheetTabName(CobieSheets.Component)], "Name"));
+                    Assert.Equal(new[] { "Door 900", "Door 900" }, Column(book[GetSpreadsheetTabName(CobieSheets.Component)], "TypeName"));
+                }
+            }
         }
     }
 }

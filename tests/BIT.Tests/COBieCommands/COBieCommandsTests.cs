@@ -197,5 +197,18 @@ namespace BIT.Tests.COBieCommands
                 }
             }
         }
+
+        [Fact]
+        public void QCApplicationPutsItsFourCommandsOnTheAddInsTab()
+        {
+            var revit = new Autodesk.Revit.UI.UIControlledApplication();
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, new JALRANIX.BIT.COBie.Revit.QC.QCApp().OnStartup(revit));
+
+            var panel = Assert.Single(revit.GetRibbonPanels("Add-Ins"));
+            Assert.Equal("COBie QC Tools", panel.Name);
+            var commands = panel.GetItems().Cast<Autodesk.Revit.UI.PushButton>().Select(x => typeof(CmdExport).Assembly.GetType(x.ClassName)).ToList();
+            Assert.Equal(4, commands.Count);
+            Assert.All(commands, x => Assert.True(typeof(Autodesk.Revit.UI.IExternalCommand).IsAssignableFrom(x)));
+        }
     }
 }

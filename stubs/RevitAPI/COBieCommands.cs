@@ -223,11 +223,19 @@ namespace Autodesk.Revit.DB
 
     public partial class FormatOptions
     {
-        /// <summary>The unit's symbol, e.g. "ft" for feet; feet and fractional inches have none.</summary>
-        public ForgeTypeId GetSymbolTypeId() =>
-            CanHaveSymbol() ? new ForgeTypeId("autodesk.unit.symbol:" + UnitUtils.GetLabel(_unit) + "-1.0.1") : new ForgeTypeId(string.Empty);
+        /// <summary>The symbol of each unit that has one.</summary>
+        private static readonly Dictionary<ForgeTypeId, string> Symbols = new Dictionary<ForgeTypeId, string>
+        {
+            { UnitTypeId.Feet, "ft" }, { UnitTypeId.Inches, "in" }, { UnitTypeId.Meters, "m" }, { UnitTypeId.Centimeters, "cm" },
+            { UnitTypeId.Millimeters, "mm" }, { UnitTypeId.SquareFeet, "ft²" }, { UnitTypeId.SquareMeters, "m²" },
+            { UnitTypeId.CubicFeet, "ft³" }, { UnitTypeId.CubicMeters, "m³" }, { UnitTypeId.Degrees, "°" }
+        };
 
-        public bool CanHaveSymbol() => _unit != UnitTypeId.FeetFractionalInches;
+        /// <summary>The unit's symbol, e.g. "ft" for feet; none for a unit without one.</summary>
+        public ForgeTypeId GetSymbolTypeId() =>
+            new ForgeTypeId(CanHaveSymbol() ? "autodesk.unit.symbol:" + Symbols[_unit] + "-1.0.1" : string.Empty);
+
+        public bool CanHaveSymbol() => Symbols.ContainsKey(_unit);
     }
 
     public static partial class LabelUtils

@@ -125,7 +125,7 @@ namespace Autodesk.Revit.DB
                 var element = document.GetElement(id);
                 if (element == null)
                 {
-                    var type = typeof(Element).Assembly.GetType((string)item["Class"] ?? string.Empty) ?? typeof(Element);
+                    var type = typeof(Element).Assembly.GetType((string)item["Class"] ?? string.Empty) ?? typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + item["Class"]) ?? typeof(Element);
                     element = document.AddElement((Element)Activator.CreateInstance(type, true));
                     element.Id = id;
                 }

@@ -51,14 +51,6 @@ namespace Autodesk.Revit.DB
                 : null;
     }
 
-    public partial class Parameter
-    {
-        /// <summary>A built-in parameter's id is its number; another parameter's comes from its name.</summary>
-        public ElementId Id => Definition is InternalDefinition { BuiltInParameter: not BuiltInParameter.INVALID } d
-            ? new ElementId((int)d.BuiltInParameter)
-            : new ElementId(Math.Abs(Definition.Name.GetHashCode()));
-    }
-
     public partial class Document
     {
         private readonly List<FailureMessage> _warnings = new List<FailureMessage>();
@@ -1021,15 +1013,17 @@ namespace Autodesk.Revit.DB
 
     public partial class HostObjAttributes : ElementType
     {
-        private CompoundStructure _structure;
+        private protected CompoundStructure _structure;
 
-        public CompoundStructure GetCompoundStructure() => _structure;
+        /// <summary>A copy of the type's layers; a type without layers throws.</summary>
+        public CompoundStructure GetCompoundStructure() =>
+            _structure?.Copy() ?? throw new Exceptions.InvalidOperationException("The type has no compound structure.");
 
         public void SetCompoundStructure(CompoundStructure structure)
         {
             var old = _structure;
             Document?.Modify(() => _structure = old);
-            _structure = structure;
+            _structure = structure.Copy();
         }
     }
 

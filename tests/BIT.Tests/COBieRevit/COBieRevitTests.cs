@@ -15,6 +15,7 @@ using static JALRANIX.BIT.COBie.API.Enums;
 
 namespace BIT.Tests.COBieRevit
 {
+    [Collection("ServiceContainer")]
     public class COBieRevitTests
     {
         private static Contact NewContact(string email) =>

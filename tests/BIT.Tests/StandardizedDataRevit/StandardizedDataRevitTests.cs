@@ -170,6 +170,27 @@ namespace BIT.Tests.StandardizedDataRevit
         }
 
         [Fact]
+        public async Task AssignWritesKeyAndDescriptionToTheCOBieCategoryParameterOfTheDocumentsSettings()
+        {
+            using (var env = new Env())
+            {
+                CMApp.EventAssign = ExternalEvent.Create(new ExtEventAssign(new ApplyService(new CobieDataService()), env.Notes));
+                var doc = new Document();
+                new JALRANIX.BIT.COBie.Revit.API.Services.Implementation.ModelSetupService().SetupModel(doc, out _);
+                var family = doc.AddElement(new Family { Name = "Box", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) });
+                var type = doc.AddElement(new FamilySymbol(family) { Name = "Small" });
+                var box = doc.AddElement(new FamilyInstance(type));
+                var manager = await env.Show(Open(doc, box), new CmdPickLists());
+
+                manager.SetCOBieParameters = true;
+                Apply(manager, "P1");
+
+                Assert.Equal("P1 : Doors", type.LookupParameter("COBie.Type.Category").AsString());
+                Assert.Empty(env.Notes.Messages);
+            }
+        }
+
+        [Fact]
         public async Task AssignInAFamilyWritesEveryType()
         {
             using (var env = new Env())

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace BIT.Tests.COBie
 {
+    [Collection("ServiceContainer")]
     public class CobieApiTests
     {
         private readonly FakeCategories _categories = new FakeCategories();

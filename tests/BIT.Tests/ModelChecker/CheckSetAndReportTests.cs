@@ -11,6 +11,7 @@ using static JALRANIX.BIT.ModelChecker.API.Enums;
 
 namespace BIT.Tests.ModelChecker
 {
+    [Collection("ServiceContainer")]
     public class CheckSetAndReportTests
     {
         /// <summary>

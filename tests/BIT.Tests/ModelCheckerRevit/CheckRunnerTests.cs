@@ -15,6 +15,7 @@ using Categories = JALRANIX.BIT.ModelChecker.API.Enums.Categories;
 
 namespace BIT.Tests.ModelCheckerRevit
 {
+    [Collection("ServiceContainer")]
     public class CheckRunnerTests
     {
         private static readonly InternalDefinition FireRating = new InternalDefinition("Fire Rating", SpecTypeId.String.Text);

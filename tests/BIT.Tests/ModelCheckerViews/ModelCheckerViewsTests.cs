@@ -20,6 +20,7 @@ using static JALRANIX.BIT.ModelChecker.API.Enums;
 
 namespace BIT.Tests.ModelCheckerViews
 {
+    [Collection("ServiceContainer")]
     public class ModelCheckerViewsTests
     {
         static ModelCheckerViewsTests()

@@ -267,8 +267,8 @@ namespace JALRANIX.BIT.EquipmentData.API.Services.Implementation
                 .FirstOrDefault(x => x.Id.ToString() == paramId);
             if (prototype == null)
             {
-                throw new InvalidDataException(EquipmentDataResources
-                    .Error_ParameterNotInSharedParameterFile);
+                throw new InvalidDataException(string.Format(EquipmentDataResources
+                    .Error_ParameterNotInSharedParameterFile, paramId));
             }
 
             var subCatIsInstanceStr = XmlUtility.GetAttributeValue(subCategoryNode, _atNameSubcategoryInstance);

@@ -249,7 +249,7 @@ namespace JALRANIX.BIT.ModelChecker.API
             And = 0,
             Or,
             Exclude,
-            Not
+            Not = Exclude
         }
 
         /// <summary>What is done with a run file once its run is complete.</summary>

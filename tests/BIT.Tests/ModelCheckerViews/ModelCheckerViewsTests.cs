@@ -209,6 +209,19 @@ namespace BIT.Tests.ModelCheckerViews
         }
 
         [Fact]
+        public void ConfiguratorStartsOnANewCheckSetThatNewAndTheWizardWorkOn()
+        {
+            var vm = JALRANIX.BIT.ModelChecker.Revit.ExCommands.CmdConfigurator.CreateViewModel();
+            vm.New();
+            Choose(vm.Wizard, "START", o => (ResultConditions)o.AnswerArgs == ResultConditions.Count);
+            Choose(vm.Wizard, "S100", o => o.NextPageId == "M240");
+            Choose(vm.Wizard, "M240", o => Equals(o.AnswerArgs, WizardEnums.CoordinationOptions.InPlace));
+            vm.Wizard.Finish();
+
+            Assert.Equal(JALRANIX.BIT.ModelChecker.API.Localization.MCResources.Wizard_Checks_InPlace_Name, vm.ActiveCheckSet.UnusedSection.Checks.Single().Name);
+        }
+
+        [Fact]
         public void RunOptionsAddTheCurrentModelBackAndRunTheListedFiles()
         {
             var vm = new BatchVM(@"C:\Models\Tower.rvt", new List<string> { @"C:\Models\Link.rvt" });

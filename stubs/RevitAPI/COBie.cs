@@ -378,8 +378,8 @@ namespace Autodesk.Revit.DB.Mechanical
     /// <summary>A space covers the box between two corners, as the stand-in's rooms do.</summary>
     public partial class Space : SpatialElement
     {
-        private readonly XYZ _min;
-        private readonly XYZ _max;
+        private XYZ _min;
+        private XYZ _max;
 
         public Space(XYZ min = null, XYZ max = null)
         {

@@ -13,7 +13,13 @@
 //   "Elements": [                        // every element, the project information and owner family too
 //     { "Class": "Autodesk.Revit.DB.ProjectInfo", "Id": 1000, "Name": "", "Category": -2003101,
 //       "Parameters": [ { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Value": "21" } ],
-//       "Entities": [ { "Schema": "…", "Name": "SchemaName", "Fields": { "ConfigPath": "C:\\a.xml" } } ] } ]
+//       "Entities": [ { "Schema": "…", "Name": "SchemaName", "Fields": { "ConfigPath": "C:\\a.xml" } } ] },
+//     { "Class": "Autodesk.Revit.DB.Architecture.Room", "Id": 1002, …,   // rooms, spaces and areas also:
+//       "Number": "101", "Level": 1001, "Area": 120.5,                    // the level's element id
+//       "Box": [ 0, 0, 0, 10, 12, 3 ] },                                  // rooms and spaces: min and max corner
+//     { "Class": "Autodesk.Revit.DB.FamilySymbol", …, "Family": 1003 },  // the family's element id
+//     { "Class": "Autodesk.Revit.DB.FamilyInstance", …, "Symbol": 1004,  // the symbol's element id
+//       "Point": [ 5, 6, 0 ] } ]                                          // the location point, if any
 // }
 // DataType is the shared parameter file's name of the spec (TEXT, INTEGER, YESNO, LENGTH…) or its
 // ForgeTypeId; a value is a string, an integer, a number, or an element id as an integer.
@@ -119,7 +125,8 @@ namespace Autodesk.Revit.DB
                 PathName = fileName,
                 Title = Path.GetFileNameWithoutExtension(fileName)
             };
-            foreach (JObject item in json["Elements"] ?? new JArray())
+            var elements = (JArray)json["Elements"] ?? new JArray();
+            foreach (JObject item in elements)
             {
                 var id = new ElementId((int)item["Id"]);
                 var element = document.GetElement(id);
@@ -131,6 +138,12 @@ namespace Autodesk.Revit.DB
                 }
 
                 element.Read(item);
+            }
+
+            // The members that name other elements are read once every element is there.
+            foreach (JObject item in elements)
+            {
+                document.GetElement(new ElementId((int)item["Id"])).ReadMembers(item);
             }
 
             document._nextId = Math.Max(document._nextId, document._elements.Select(x => x.Id.IntegerValue + 1).DefaultIfEmpty(0).Max());
@@ -182,7 +195,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        internal JObject Write() => new JObject
+        internal JObject Write() => WithMembers(new JObject
         {
             ["Class"] = GetType().FullName,
             ["UniqueId"] = UniqueId,
@@ -196,7 +209,31 @@ namespace Autodesk.Revit.DB
                 return json;
             })),
             ["Entities"] = new JArray(_entities.Values.Select(x => x.Write()))
-        };
+        });
+
+        private JObject WithMembers(JObject json)
+        {
+            WriteMembers(json);
+            return json;
+        }
+
+        /// <summary>Writes what an element of this class holds beside its name, category, parameters and storage.</summary>
+        internal virtual void WriteMembers(JObject json)
+        {
+        }
+
+        /// <summary>Reads what WriteMembers wrote; the other elements of the file are there already.</summary>
+        internal virtual void ReadMembers(JObject json)
+        {
+        }
+
+        internal static JArray WritePoints(params XYZ[] points) => new JArray(points.SelectMany(x => new[] { x.X, x.Y, x.Z }));
+
+        internal static XYZ ReadPoint(JToken json, int index) =>
+            json is JArray values ? new XYZ((double)values[index * 3], (double)values[index * 3 + 1], (double)values[index * 3 + 2]) : null;
+
+        internal T ReadElement<T>(JToken json) where T : Element =>
+            json is JValue { Type: JTokenType.Integer } id ? Document.GetElement(new ElementId((int)id)) as T : null;
 
         internal void Read(JObject json)
         {
@@ -217,6 +254,63 @@ namespace Autodesk.Revit.DB
             {
                 var entity = Entity.Read(item);
                 _entities[entity.Schema.GUID] = entity;
+            }
+        }
+    }
+
+    public partial class SpatialElement
+    {
+        internal override void WriteMembers(JObject json)
+        {
+            json["Number"] = _number;
+            json["Level"] = Level?.Id.IntegerValue;
+            json["Area"] = Area;
+            if (Box is (XYZ min, XYZ max))
+            {
+                json["Box"] = WritePoints(min, max);
+            }
+        }
+
+        internal override void ReadMembers(JObject json)
+        {
+            _number = (string)json["Number"] ?? string.Empty;
+            Level = ReadElement<Level>(json["Level"]);
+            Area = (double?)json["Area"] ?? 0;
+        }
+    }
+
+    public partial class FamilySymbol
+    {
+        private FamilySymbol()
+        {
+        }
+
+        internal override void WriteMembers(JObject json) => json["Family"] = Family?.Id.IntegerValue;
+
+        internal override void ReadMembers(JObject json) => Family = ReadElement<Family>(json["Family"]);
+    }
+
+    public partial class FamilyInstance
+    {
+        private FamilyInstance()
+        {
+        }
+
+        internal override void WriteMembers(JObject json)
+        {
+            json["Symbol"] = Symbol?.Id.IntegerValue;
+            if (Location is LocationPoint location)
+            {
+                json["Point"] = WritePoints(location.Point);
+            }
+        }
+
+        internal override void ReadMembers(JObject json)
+        {
+            Symbol = ReadElement<FamilySymbol>(json["Symbol"]);
+            if (ReadPoint(json["Point"], 0) is XYZ point)
+            {
+                Location = new LocationPoint(point);
             }
         }
     }
@@ -273,6 +367,40 @@ namespace Autodesk.Revit.DB
             }
 
             CurrentType = _types.FirstOrDefault(x => x.Name == (string)json["CurrentType"]) ?? _types.FirstOrDefault();
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Architecture
+{
+    public partial class Room
+    {
+        private Room() : this(null, null)
+        {
+        }
+
+        internal override void ReadMembers(JObject json)
+        {
+            base.ReadMembers(json);
+            _min = ReadPoint(json["Box"], 0);
+            _max = ReadPoint(json["Box"], 1);
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public partial class Space
+    {
+        private Space() : this(null, null)
+        {
+        }
+
+        internal override void ReadMembers(JObject json)
+        {
+            base.ReadMembers(json);
+            _min = ReadPoint(json["Box"], 0);
+            _max = ReadPoint(json["Box"], 1);
         }
     }
 }

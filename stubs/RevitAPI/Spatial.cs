@@ -82,8 +82,8 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public partial class Room : SpatialElement
     {
-        private readonly XYZ _min;
-        private readonly XYZ _max;
+        private XYZ _min;
+        private XYZ _max;
 
         /// <summary>A room that covers the box between two corners; without them it covers nothing.</summary>
         public Room(XYZ min = null, XYZ max = null)

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
             Category = family?.Category;
         }
 
-        public Family Family { get; }
+        public Family Family { get; private set; }
     }
 
     public partial class FamilyInstance : Element
@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
             Category = symbol?.Category;
         }
 
-        public FamilySymbol Symbol { get; }
+        public FamilySymbol Symbol { get; private set; }
     }
 
     public partial class MEPSystem : Element

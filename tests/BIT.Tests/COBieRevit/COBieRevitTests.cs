@@ -168,6 +168,40 @@ namespace BIT.Tests.COBieRevit
             Assert.Equal("a-1", ((XmlElement)stored.SelectSingleNode("Space")).GetAttribute("ID"));
         }
 
+        [Fact]
+        public void AReopenedModelKeepsItsRoomsSpaceAndDoorsAndItsZonesFindThem()
+        {
+            using (var temp = new TempFolder())
+            {
+                var doc = new Document();
+                var level = doc.AddElement(new Level { Name = "Level 1" });
+                doc.AddElement(new Autodesk.Revit.DB.Architecture.Room(new XYZ(0, 0, 0), new XYZ(10, 10, 3)) { Name = "101 Office", Number = "101", Level = level, Area = 100 });
+                doc.AddElement(new Autodesk.Revit.DB.Architecture.Room(new XYZ(10, 0, 0), new XYZ(20, 10, 3)) { Name = "102 Store", Number = "102", Level = level, Area = 100 });
+                doc.AddElement(new Autodesk.Revit.DB.Mechanical.Space(new XYZ(0, 0, 0), new XYZ(20, 10, 3)) { Name = "S1 Supply", Number = "S1", Level = level, Area = 200 });
+                var symbol = doc.AddElement(new FamilySymbol(Add(doc, new Family(), BuiltInCategory.OST_Doors, "Single Door")) { Name = "900 x 2100" });
+                doc.AddElement(new FamilyInstance(symbol) { Location = new LocationPoint(new XYZ(5, 5, 0)) });
+                doc.AddElement(new FamilyInstance(symbol) { Location = new LocationPoint(new XYZ(15, 5, 0)) });
+                var repository = new DataRepositoryExtensibleStorage(doc);
+                var vm = new ZoneManagerVM(new JALRANIX.BIT.COBie.Revit.Zone_Manager.ZoneConnector(doc, repository), false);
+                var zone = new ZoneData("Zone1", "") { Category = "Circulation", CreatedBy = "owner@acme.com" };
+                vm.Zones.Add(zone);
+                vm.AllSpaces.Where(x => x.Number != "102").ToList().ForEach(zone.Spaces.Add);
+                vm.SaveTempData();
+                repository.SaveZoneData(vm.TempSaveData);
+                doc.SaveAs(temp.File("Model.rvt"));
+
+                var read = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(temp.File("Model.rvt"));
+                var reopened = new ZoneManagerVM(new JALRANIX.BIT.COBie.Revit.Zone_Manager.ZoneConnector(read, new DataRepositoryExtensibleStorage(read)), false);
+
+                Assert.Equal(new[] { ("Office", "101", true, level.Id.IntegerValue, true), ("Store", "102", true, level.Id.IntegerValue, true), ("Supply", "S1", false, level.Id.IntegerValue, true) },
+                    reopened.AllSpaces.Select(x => (x.Name, x.Number, x.IsRoom, x.LevelID, x.HasValidOutline)));
+                Assert.Equal(new[] { "101", "S1" }, reopened.Zones.Single().Spaces.Select(x => x.Number));
+                var doors = new FilteredElementCollector(read).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>();
+                Assert.Equal(new[] { ("Single Door", "900 x 2100", "101", "S1"), ("Single Door", "900 x 2100", "102", "S1") },
+                    doors.Select(x => (x.Symbol.Family.Name, x.Symbol.Name, x.Room.Number, x.Space.Number)));
+            }
+        }
+
         /// <summary>
         /// The model side of the zone manager, over a fixed list of rooms and spaces and no stored zones
         /// (a proxy, since the connector's preview names WPF types that the tests don't load).

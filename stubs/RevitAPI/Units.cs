@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
             { "TEXT", String.Text }, { "MULTILINETEXT", String.MultilineText }, { "URL", String.Url },
             { "INTEGER", Int.Integer }, { "NUMBER", Number }, { "LENGTH", Length }, { "AREA", Area },
             { "VOLUME", Volume }, { "ANGLE", Angle }, { "YESNO", Boolean.YesNo }, { "MATERIAL", Reference.Material },
-            { "IMAGE", Reference.Image }
+            { "IMAGE", Reference.Image }, { "CURRENCY", Currency }
         };
 
         internal static ForgeTypeId FromFileName(string name) =>

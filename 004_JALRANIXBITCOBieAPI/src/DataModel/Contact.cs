@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using JALRANIX.BIT.Common.API;
@@ -42,12 +43,14 @@ namespace JALRANIX.BIT.COBie.API.DataModel
                 new ContactField(Enums.ColumnTypes.Zip, zip),
                 new ContactField(Enums.ColumnTypes.Country, country),
             };
+            this.WatchEmail();
         }
 
         private Contact(Guid id)
         {
             this.ID = id;
             this.AllFields = new ObservableCollection<ContactField>();
+            this.WatchEmail();
         }
 
         public Guid ID { get; }
@@ -95,6 +98,24 @@ namespace JALRANIX.BIT.COBie.API.DataModel
             var c = new Contact(this.ID) { HasValidationError = this.HasValidationError, ValidationText = this.ValidationText };
             foreach (var f in this.AllFields) { c.AllFields.Add(new ContactField(f.DataType, f.Value)); }
             return c;
+        }
+
+        /// <summary>
+        /// Tells of a change of <see cref="EmailText"/> when the e-mail field's value or the list of fields changes.
+        /// </summary>
+        private void WatchEmail()
+        {
+            foreach (var f in this.AllFields) { f.PropertyChanged += this.Field_PropertyChanged; }
+            this.AllFields.CollectionChanged += (s, e) =>
+            {
+                foreach (ContactField f in e.NewItems ?? new ContactField[0]) { f.PropertyChanged += this.Field_PropertyChanged; }
+                this.OnPropertyChanged(nameof(EmailText));
+            };
+        }
+
+        private void Field_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (((ContactField)sender).DataType == Enums.ColumnTypes.Email && e.PropertyName == nameof(ContactField.Value)) { this.OnPropertyChanged(nameof(EmailText)); }
         }
 
         private ContactField GetField(Enums.ColumnTypes type) { return this.AllFields.FirstOrDefault(x => x.DataType == type); }

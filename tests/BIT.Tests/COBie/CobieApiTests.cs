@@ -91,7 +91,11 @@ namespace BIT.Tests.COBie
             Assert.Contains(Enums.GetDisplayValue(Enums.ColumnTypes.Company), contact.ValidationText);
             Assert.Contains(CobieResources.Warning_Contact_InvalidEmail, contact.ValidationText);
 
+            // The contacts list shows the new contact by its e-mail as it is typed.
+            var changed = new List<string>();
+            contact.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             foreach (var f in contact.AllFields) { f.Value = "x@y.z"; }
+            Assert.Equal(new[] { nameof(Contact.EmailText) }, changed);
             Assert.True(vm.SaveCurrent());
             Assert.Same(vm, saved);
             Assert.False(vm.IsDirty || contact.HasValidationError);

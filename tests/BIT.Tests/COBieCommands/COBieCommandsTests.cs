@@ -128,6 +128,8 @@ namespace BIT.Tests.COBieCommands
             var validation = new List<ValidationResult>();
             object[] args = builder == "CollectTypes"
                 ? new object[] { sheet, doc, repo.Settings, repo.Map, false, validation }
+                : builder == "CollectFacility"
+                ? new object[] { sheet, doc, repo.Settings, false, repo.Map, validation }
                 : new object[] { sheet, doc, repo.Map, repo.Settings, false, false, validation };
             Assert.Null(method.Invoke(cmd, args));
             return (List<ValidationResult>)args[args.Length - 1];
@@ -196,6 +198,71 @@ namespace BIT.Tests.COBieCommands
                     Assert.Equal(new[] { "Door 900", "Door 900" }, Column(book[GetSpreadsheetTabName(CobieSheets.Component)], "TypeName"));
                 }
             }
+        }
+
+        [Fact]
+        public void ExportOfAProjectThatSetupAndUpdatePreparedFindsTheFacilitysCreatorAndDate()
+        {
+            var doc = new Document();
+            new ModelSetupService().SetupModel(doc, out _);
+            var type = Add(doc, new FamilySymbol(Add(doc, new Family(), BuiltInCategory.OST_Doors, "Single")), BuiltInCategory.OST_Doors, "900x2100");
+            type.AddParameter(new InternalDefinition("Cost", SpecTypeId.Currency, BuiltInParameter.ALL_MODEL_COST), 250.0);
+            var repository = doc.GetDocumentRepository();
+            var fields = new FieldsVM(new[] { NewContact("owner@acme.com") }, true, false) { COBieElementsOnly = false };
+            foreach (var field in fields.AllFields)
+            {
+                bool wanted = field.SheetType == CobieSheets.All && (field.FieldType == ColumnTypes.CreatedBy || field.FieldType == ColumnTypes.CreatedOn) || field.FieldType == ColumnTypes.ReplacementCost;
+                field.SetAll = wanted;
+                field.SetNone = !wanted;
+            }
+
+            var parameterErrors = new List<string>();
+            using (var t = new Transaction(doc, "Update"))
+            {
+                t.Start();
+                new UpdateService(doc, new RoomLocationService()).UpdateModel(fields, repository.ParameterMap, repository.Settings, parameterErrors, new List<string>());
+                t.Commit();
+            }
+
+            Assert.Empty(parameterErrors);
+            Assert.Equal(250.0, type.LookupParameter("COBie.Type.ReplacementCost").AsDouble());
+            var sheet = new SheetModel(CobieSheets.Facility) { Export = true };
+            // Collect asserts that no parameter is reported missing.
+            Collect(new CmdExport(), "CollectFacility", sheet, doc, new SettingsAndMap { Settings = repository.Settings, Map = repository.ParameterMap });
+            using (var folder = new TempFolder())
+            {
+                var template = Path.Combine(Path.GetDirectoryName(typeof(CmdExport).Assembly.Location), "Resources", "COBie.Extension.Template.USA.xlsx");
+                new CobieExporter(template).Export(new ExportModel(new ExportSettings { FilePath = folder.File("out.xlsx") }, new List<SheetModel> { sheet }), out _);
+                using (var package = new ExcelPackage(new FileInfo(folder.File("out.xlsx"))))
+                {
+                    var facility = package.Workbook.Worksheets[GetSpreadsheetTabName(CobieSheets.Facility)];
+                    Assert.Equal(new[] { "owner@acme.com" }, Column(facility, "CreatedBy"));
+                    Assert.True(DateTime.TryParse(Column(facility, "CreatedOn").Single(), out _));
+                }
+            }
+        }
+
+        [Fact]
+        public void SelectListsAndFlagsRoomsAndSpacesThatHaveNoType()
+        {
+            var doc = new Document();
+            new ModelSetupService().SetupModel(doc, out _);
+            var office = doc.AddElement(new Room { Name = "Office" });
+            var store = doc.AddElement(new Room { Name = "Store" });
+            var space = doc.AddElement(new Autodesk.Revit.DB.Mechanical.Space { Name = "Supply" });
+            var map = doc.GetDocumentRepository().ParameterMap;
+
+            var vm = new IdentifyVMService(doc).GetIdentifyVM(map, CmdSelect.FlagParameters);
+            var rooms = vm.Categories.Single(x => x.BicId == (int)BuiltInCategory.OST_Rooms).Types.Single();
+            Assert.Equal(new[] { "Office", "Store" }, rooms.Instances.Select(x => x.ElemName));
+            Assert.Equal("Supply", vm.Categories.Single(x => x.BicId == (int)BuiltInCategory.OST_MEPSpaces).Types.Single().Instances.Single().ElemName);
+            rooms.Instances[1].IsChecked = false;
+
+            var result = new SetExportElementsService(doc).SetCurrentElements(vm, map);
+
+            Assert.Empty(result.TypeErrors);
+            Assert.Empty(result.StorageTypeErrors);
+            Assert.Equal(new[] { 1, 0, 1 }, new Element[] { office, store, space }.Select(x => x.LookupParameter("COBie").AsInteger()));
         }
 
         [Fact]

@@ -33,9 +33,17 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 var category = _doc.Settings.Categories.get_Item((BuiltInCategory)id);
                 var cat = new CategoryDataModify(category?.Name ?? ((BuiltInCategory)id).ToString(), id, ((BuiltInCategory)id).ToString());
                 var instances = new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsNotElementType().ToList();
-                foreach (var eType in new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsElementType())
+                var types = new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsElementType()
+                    .Select(x => (x.Name, x.Id, IsChecked: IsFlagged(x, typeFlag))).ToList();
+                // Rooms, spaces and the other instances without a type stand under one entry with the invalid id.
+                if (instances.Any(x => x.GetTypeId() == ElementId.InvalidElementId))
                 {
-                    var type = new TypeData(eType.Name, eType.Id.IntegerValue) { IsChecked = IsFlagged(eType, typeFlag) };
+                    types.Add((cat.CategoryName, ElementId.InvalidElementId, true));
+                }
+
+                foreach (var eType in types)
+                {
+                    var type = new TypeData(eType.Name, eType.Id.IntegerValue) { IsChecked = eType.IsChecked };
                     foreach (var inst in instances.Where(x => x.GetTypeId() == eType.Id))
                     {
                         var room = (inst as FamilyInstance)?.Room;

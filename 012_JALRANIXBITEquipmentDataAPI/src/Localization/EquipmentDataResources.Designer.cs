@@ -86,7 +86,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The configuration could not be loaded.
+        ///   Looks up a localized string similar to The configuration could not be loaded: {0}.
         /// </summary>
         public static string Error_ConfigLoadFailed {
             get {
@@ -113,7 +113,8 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The family multi-processing encountered some errors..
+        ///   Looks up a localized string similar to The family multi-processing encountered some errors:
+        ///{0}.
         /// </summary>
         public static string Error_FamilyProcessingFailed_Description {
             get {
@@ -131,7 +132,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to get family types..
+        ///   Looks up a localized string similar to Unable to get family types: {0}.
         /// </summary>
         public static string Error_FamilySetupFailed_Description {
             get {
@@ -158,7 +159,8 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to determine the types of some of the families..
+        ///   Looks up a localized string similar to Unable to determine the types of some of the families:
+        ///{0}.
         /// </summary>
         public static string Error_GetTypesFailed_Description {
             get {
@@ -239,7 +241,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Data returned from the selected classifier system could not be read..
+        ///   Looks up a localized string similar to Data returned from the selected classifier system could not be read ({0} errors)..
         /// </summary>
         public static string Error_ParsingSystemGroupsFailed {
             get {
@@ -248,7 +250,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unable to read the equipment data configuration..
+        ///   Looks up a localized string similar to Unable to read the equipment data configuration: {0}.
         /// </summary>
         public static string Error_ReadConfigurationFailed_Description {
             get {
@@ -329,7 +331,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The selected classification system could not be found..
+        ///   Looks up a localized string similar to The selected classification system '{0}' could not be found in {1}..
         /// </summary>
         public static string Error_SystemNotFound {
             get {
@@ -635,7 +637,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Populating families....
+        ///   Looks up a localized string similar to Populating family {0}....
         /// </summary>
         public static string Progress_PopulatingFamily {
             get {
@@ -644,7 +646,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Processing families....
+        ///   Looks up a localized string similar to Processing family {0}....
         /// </summary>
         public static string Progress_ProcessingFamily {
             get {

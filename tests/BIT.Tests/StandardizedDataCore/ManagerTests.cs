@@ -152,6 +152,8 @@ namespace BIT.Tests.StandardizedDataCore
                 string b = Directory.CreateDirectory(env.Temp.File("B")).FullName;
                 string codes = Path.Combine(b, "Codes.xlsx");
                 File.Move(ClassificationDatabaseTests.WriteWorkbook(env.Temp), codes);
+                // A folder deleted in the Options is no longer listed by the pick-list browser of the same manager.
+                File.Copy(codes, Path.Combine(a, "Old.xlsx"));
                 var manager = env.Service(s => s.LocalDbFolders.AddRange(new[] { a, b })).GetManager();
                 var pickList = manager.DBs.Last();
                 Assert.True(pickList.IsDefault);

@@ -11,6 +11,7 @@ namespace JALRANIX.BIT.Common.API.Services.Implementation
     public class SettingsService : ISettingsService
     {
         private readonly string _filePath;
+        private BITSettings _settings;
 
         /// <param name="filePath">The settings file; by default BIT\Settings.json in the user's application data.</param>
         public SettingsService(string filePath = null)
@@ -18,20 +19,29 @@ namespace JALRANIX.BIT.Common.API.Services.Implementation
             _filePath = filePath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "JALRANIX", "BIT", "Settings.json");
         }
 
+        /// <summary>
+        /// The one settings object of the file, read on first use, that all tools share and change in place.
+        /// </summary>
         public BITSettings GetSettings()
         {
+            if (_settings != null)
+            {
+                return _settings;
+            }
+
             // A missing file gives the defaults; they are written the first time settings are saved.
             if (!File.Exists(_filePath))
             {
-                return new BITSettings();
+                return _settings = new BITSettings();
             }
 
-            return JsonConvert.DeserializeObject<BITSettings>(File.ReadAllText(_filePath)) ?? new BITSettings();
+            return _settings = JsonConvert.DeserializeObject<BITSettings>(File.ReadAllText(_filePath)) ?? new BITSettings();
         }
 
         public void SaveSettings(BITSettings settings)
         {
             if (settings == null) throw new ArgumentNullException(nameof(settings));
+            _settings = settings;
             Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
             File.WriteAllText(_filePath, JsonConvert.SerializeObject(settings, Formatting.Indented));
         }

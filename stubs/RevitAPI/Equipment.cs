@@ -276,6 +276,12 @@ namespace Autodesk.Revit.DB
             _number = (string)json["Number"] ?? string.Empty;
             Level = ReadElement<Level>(json["Level"]);
             Area = (double?)json["Area"] ?? 0;
+            SetBox(ReadPoint(json["Box"], 0), ReadPoint(json["Box"], 1));
+        }
+
+        /// <summary>Rooms and spaces cover the box between two corners.</summary>
+        internal virtual void SetBox(XYZ min, XYZ max)
+        {
         }
     }
 
@@ -379,12 +385,7 @@ namespace Autodesk.Revit.DB.Architecture
         {
         }
 
-        internal override void ReadMembers(JObject json)
-        {
-            base.ReadMembers(json);
-            _min = ReadPoint(json["Box"], 0);
-            _max = ReadPoint(json["Box"], 1);
-        }
+        internal override void SetBox(XYZ min, XYZ max) => (_min, _max) = (min, max);
     }
 }
 
@@ -396,12 +397,7 @@ namespace Autodesk.Revit.DB.Mechanical
         {
         }
 
-        internal override void ReadMembers(JObject json)
-        {
-            base.ReadMembers(json);
-            _min = ReadPoint(json["Box"], 0);
-            _max = ReadPoint(json["Box"], 1);
-        }
+        internal override void SetBox(XYZ min, XYZ max) => (_min, _max) = (min, max);
     }
 }
 

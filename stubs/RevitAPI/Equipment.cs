@@ -125,8 +125,8 @@ namespace Autodesk.Revit.DB
                 PathName = fileName,
                 Title = Path.GetFileNameWithoutExtension(fileName)
             };
-            var elements = (JArray)json["Elements"] ?? new JArray();
-            foreach (JObject item in elements)
+            var read = new List<(Element, JObject)>();
+            foreach (JObject item in json["Elements"] ?? new JArray())
             {
                 var id = new ElementId((int)item["Id"]);
                 var element = document.GetElement(id);
@@ -138,12 +138,13 @@ namespace Autodesk.Revit.DB
                 }
 
                 element.Read(item);
+                read.Add((element, item));
             }
 
             // The members that name other elements are read once every element is there.
-            foreach (JObject item in elements)
+            foreach (var (element, item) in read)
             {
-                document.GetElement(new ElementId((int)item["Id"])).ReadMembers(item);
+                element.ReadMembers(item);
             }
 
             document._nextId = Math.Max(document._nextId, document._elements.Select(x => x.Id.IntegerValue + 1).DefaultIfEmpty(0).Max());

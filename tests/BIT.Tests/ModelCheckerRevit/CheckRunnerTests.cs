@@ -78,17 +78,13 @@ namespace BIT.Tests.ModelCheckerRevit
         public void ExclusionFilterLeavesTheExcludedElementsOutOfTheFailures()
         {
             var doc = NewModel(new Application(), "/models/TWR-01.rvt", out var unrated);
-            var cs = new CheckSet();
+            var cs = NewCheckSet();
             var custom = new Check(cs) { Name = "Walls not rated 60", CheckType = CheckTypes.Custom, ResultCondition = ResultConditions.FailMatchingElements };
             custom.Filters.Add(new Filter(custom, "") { Category = Categories.Category, Property = "OST_Walls", Condition = Conditions.Equals, Value = "True" });
             // As the wizard writes an exclusion: the filters after it form the excluded group.
             custom.Filters.Add(new Filter(custom, "") { Category = Categories.Category, Property = "OST_Walls", Condition = Conditions.Equals, Value = "True", Operator = Operators.Not });
             custom.Filters.Add(new Filter(custom, "") { Category = Categories.Parameter, Property = "Fire Rating", Condition = Conditions.Equals, Value = "60" });
-            var heading = new Heading("Architecture", cs, "Walls", "");
-            var section = new Section(heading) { Name = "A1" };
-            heading.AddSection(section);
-            cs.Headings.Add(heading);
-            section.AddCheck(custom);
+            cs.Headings.Single(x => x.HeaderValue == "Architecture").Sections.Single().AddCheck(custom);
 
             var check = CheckNamed(new DocumentCheckRunner(doc).RunChecks(false, cs).FileResults.Single(), "Walls not rated 60");
 

@@ -10,6 +10,8 @@
 //   "Types": [                           // family documents: the types and their values by parameter name
 //     { "Name": "Pump 1", "Values": { "Code": "21" } } ],
 //   "CurrentType": "Pump 1",
+//   "Bindings": [                        // projects: the bound parameters, read before the elements
+//     { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Instance": true, "Categories": [ -2000160 ] } ],
 //   "Elements": [                        // every element, the project information and owner family too
 //     { "Class": "Autodesk.Revit.DB.ProjectInfo", "Id": 1000, "Name": "", "Category": -2003101,
 //       "Parameters": [ { "Name": "Code", "Guid": "…", "DataType": "TEXT", "Value": "21" } ],
@@ -19,7 +21,9 @@
 //       "Box": [ 0, 0, 0, 10, 12, 3 ] },                                  // rooms and spaces: min and max corner
 //     { "Class": "Autodesk.Revit.DB.FamilySymbol", …, "Family": 1003 },  // the family's element id
 //     { "Class": "Autodesk.Revit.DB.FamilyInstance", …, "Symbol": 1004,  // the symbol's element id
-//       "Point": [ 5, 6, 0 ] } ]                                          // the location point, if any
+//       "Point": [ 5, 6, 0 ] },                                           // the location point, if any
+//     { "Class": "Autodesk.Revit.DB.RevitLinkType", …, "Path": "C:\\Linked.rvt" },  // opened as a linked model
+//     { "Class": "Autodesk.Revit.DB.RevitLinkInstance", …, "TypeId": 1005 } ]        // every element: its type's id
 // }
 // DataType is the shared parameter file's name of the spec (TEXT, INTEGER, YESNO, LENGTH…) or its
 // ForgeTypeId; a value is a string, an integer, a number, or an element id as an integer.
@@ -111,6 +115,7 @@ namespace Autodesk.Revit.DB
                 FamilyManager.Write(json);
             }
 
+            json["Bindings"] = ParameterBindings.Write();
             json["Elements"] = new JArray(_elements.Select(x => x.Write()));
             File.WriteAllText(fileName, json.ToString());
             PathName = fileName;
@@ -125,6 +130,7 @@ namespace Autodesk.Revit.DB
                 PathName = fileName,
                 Title = Path.GetFileNameWithoutExtension(fileName)
             };
+            document.ParameterBindings.Read(json);
             var read = new List<(Element, JObject)>();
             foreach (JObject item in json["Elements"] ?? new JArray())
             {
@@ -149,6 +155,13 @@ namespace Autodesk.Revit.DB
 
             document._nextId = Math.Max(document._nextId, document._elements.Select(x => x.Id.IntegerValue + 1).DefaultIfEmpty(0).Max());
             document.FamilyManager?.Read(json);
+
+            // The linked models are opened as linked documents, as creating the link does.
+            foreach (var link in document._elements.OfType<RevitLinkType>().Where(x => File.Exists(x.PathName)))
+            {
+                application.OpenDocumentFile(link.PathName).IsLinked = true;
+            }
+
             return document;
         }
 
@@ -203,6 +216,7 @@ namespace Autodesk.Revit.DB
             ["Id"] = Id.IntegerValue,
             ["Name"] = _name,
             ["Category"] = Category == null ? null : (int?)Category.Id.IntegerValue,
+            ["TypeId"] = _typeId.IntegerValue,
             ["Parameters"] = new JArray(_parameters.Select(x =>
             {
                 var json = Document.WriteDefinition(x.Definition);
@@ -240,6 +254,7 @@ namespace Autodesk.Revit.DB
         {
             _name = (string)json["Name"] ?? string.Empty;
             _uniqueId = (string)json["UniqueId"] ?? _uniqueId;
+            _typeId = new ElementId((int?)json["TypeId"] ?? -1);
             if (json["Category"] is JValue { Type: JTokenType.Integer } category)
             {
                 Category = Document.Settings.Categories.get_Item((BuiltInCategory)(int)category);
@@ -247,7 +262,9 @@ namespace Autodesk.Revit.DB
 
             foreach (JObject item in json["Parameters"] ?? new JArray())
             {
+                // A bound parameter keeps its binding's definition, so that binding does not add it again.
                 var definition = Document.ReadDefinition(item);
+                definition = Document.ParameterBindings.Bindings.Select(x => x.Key).FirstOrDefault(x => Definition.Same(x, definition)) ?? definition;
                 AddParameter(definition, Document.ReadValue(item["Value"], definition.StorageType));
             }
 
@@ -325,6 +342,39 @@ namespace Autodesk.Revit.DB
     public partial class Parameter
     {
         internal object Value => _value;
+    }
+
+    public partial class BindingMap
+    {
+        internal JArray Write() => new JArray(_items.Select(x =>
+        {
+            var json = Document.WriteDefinition(x.Key);
+            json["Instance"] = x.Value is InstanceBinding;
+            json["Categories"] = new JArray(x.Value.Categories.Cast<Category>().Select(c => c.Id.IntegerValue));
+            return json;
+        }));
+
+        internal void Read(JObject json)
+        {
+            foreach (JObject item in json["Bindings"] ?? new JArray())
+            {
+                var categories = new CategorySet();
+                foreach (var id in item["Categories"] ?? new JArray())
+                {
+                    categories.Insert(_document.Settings.Categories.get_Item((BuiltInCategory)(int)id));
+                }
+
+                var binding = (bool?)item["Instance"] ?? true ? new InstanceBinding(categories) : (ElementBinding)new TypeBinding(categories);
+                _items.Add(new KeyValuePair<Definition, ElementBinding>(Document.ReadDefinition(item), binding));
+            }
+        }
+    }
+
+    public partial class RevitLinkType
+    {
+        internal override void WriteMembers(JObject json) => json["Path"] = PathName;
+
+        internal override void ReadMembers(JObject json) => PathName = (string)json["Path"];
     }
 
     public partial class FamilyManager

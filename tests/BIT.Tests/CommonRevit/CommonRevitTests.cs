@@ -109,6 +109,40 @@ namespace BIT.Tests.CommonRevit
         }
 
         [Fact]
+        public void AReopenedModelKeepsItsBoundParametersAndOpensItsLinks()
+        {
+            using (var temp = new TempFolder())
+            {
+                File.WriteAllText(temp.File("shared.txt"), SharedParameters);
+                var app = new Application { SharedParametersFilename = temp.File("shared.txt") };
+                var file = app.OpenSharedParameterFile();
+                var service = new SharedParameterBindingService();
+                new Document(false, app).SaveAs(temp.File("Annex.rvt"));
+                var project = new Document(false, app);
+                var rooms = new CategorySet();
+                rooms.Insert(project.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
+                InTransaction(project, () =>
+                {
+                    service.BindToProject(project, file, new[] { Setting(true) }, rooms);
+                    var room = project.AddElement(new Autodesk.Revit.DB.Architecture.Room(new XYZ(0, 0, 0), new XYZ(10, 10, 3)) { Category = rooms.Cast<Category>().Single() });
+                    room.get_Parameter(NameId).Set("R-101");
+                    var link = RevitLinkType.Create(project, ModelPathUtils.ConvertUserVisiblePathToModelPath(temp.File("Annex.rvt")), new RevitLinkOptions(false));
+                    RevitLinkInstance.Create(project, link.ElementId);
+                });
+                project.SaveAs(temp.File("Model.rvt"));
+
+                var reopenedApp = new Application();
+                var read = reopenedApp.OpenDocumentFile(temp.File("Model.rvt"));
+                Assert.True(service.ProjectHasBoundParameter(read, file.Groups.get_Item("Rooms").Definitions.get_Item("Room Code"), rooms));
+                var parameter = Assert.Single(new FilteredElementCollector(read).OfClass(typeof(Autodesk.Revit.DB.Architecture.Room)).Single().GetParameters("Room Code"));
+                Assert.Equal("R-101", parameter.AsString());
+                var linked = new FilteredElementCollector(read).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>().Single().GetLinkDocument();
+                Assert.Equal(temp.File("Annex.rvt"), linked.PathName);
+                Assert.True(linked.IsLinked);
+            }
+        }
+
+        [Fact]
         public void ALengthIsShownInTheChosenUnitAndStoredInInternalUnits()
         {
             var meters = new DisplayUnitService().GetValidDisplayUnits(SpecTypeId.Length.TypeId).Single(x => x.EnumValue == UnitTypeId.Meters.TypeId);

@@ -66,7 +66,9 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                     return famErrors;
                 }
 
-                var files = Directory.GetFiles(vm.FamilyPath, "*.rfa", SearchOption.AllDirectories).ToList();
+                // The backups of earlier runs ("PreCOBie <date time>" folders) are not set up again.
+                var files = Directory.GetFiles(vm.FamilyPath, "*.rfa", SearchOption.AllDirectories)
+                    .Where(f => !f.Substring(vm.FamilyPath.Length).Split(Path.DirectorySeparatorChar).Any(d => d.StartsWith("PreCOBie "))).ToList();
                 var invalid = service.GetInvalidFiles(files);
                 errors.AddRange(invalid);
                 files = files.Where(f => !invalid.Any(x => x.EndsWith(Path.GetFileName(f)))).ToList();

@@ -118,6 +118,35 @@ namespace BIT.Tests.COBieCommands
             Assert.Equal(string.Empty, doc.Application.SharedParametersFilename);
         }
 
+        [Fact]
+        public void FamilySetupOnAFolderFillsBlankCostsAndLeavesEarlierBackupsAlone()
+        {
+            using (var temp = new TempFolder())
+            {
+                // A door family with the built-in cost, which the COBie cost takes, and a type whose cost is 1200.
+                File.WriteAllText(temp.File("Single.rfa"), "{ \"Family\": true, \"Parameters\": [ { \"Name\": \"Cost\", \"DataType\": \"CURRENCY\", \"BuiltIn\": \"ALL_MODEL_COST\" } ], " +
+                    "\"Types\": [ { \"Name\": \"900x2100\", \"Values\": { \"Cost\": 1200.0 } } ], \"Elements\": [ { \"Class\": \"Autodesk.Revit.DB.Family\", \"Id\": 1001, \"Category\": -2000023 } ] }");
+                var vm = new FamilyProcessVM(false) { FamilyPath = temp.Path };
+                foreach (var field in vm.Fields.AllFields)
+                {
+                    field.SetToDefault();
+                    field.SetNone = field.FieldType != ColumnTypes.ReplacementCost;
+                }
+
+                Assert.Empty(CmdFamilySetup.SetupFamilies(new Autodesk.Revit.ApplicationServices.Application(), null, vm));
+                var backup = Directory.GetDirectories(temp.Path).Single();
+                Directory.Move(backup, temp.File("PreCOBie 2026_01_01 09_00"));
+                var backupText = File.ReadAllText(temp.File("PreCOBie 2026_01_01 09_00/Single.rfa"));
+                Assert.Empty(CmdFamilySetup.SetupFamilies(new Autodesk.Revit.ApplicationServices.Application(), null, vm));
+
+                var setUp = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(temp.File("Single.rfa"));
+                var cost = setUp.FamilyManager.get_Parameter("COBie.Type.ReplacementCost");
+                Assert.Equal(1200, setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsDouble(cost));
+                Assert.Equal(backupText, File.ReadAllText(temp.File("PreCOBie 2026_01_01 09_00/Single.rfa")));
+                Assert.Equal(2, Directory.GetDirectories(temp.Path).Length);
+            }
+        }
+
         /// <summary>
         /// Runs one of the export command's sheet builders (what Execute runs per sheet once its window
         /// closes) without attributes or coordinates; returns the validation results.
@@ -253,16 +282,24 @@ namespace BIT.Tests.COBieCommands
             var map = doc.GetDocumentRepository().ParameterMap;
 
             var vm = new IdentifyVMService(doc).GetIdentifyVM(map, CmdSelect.FlagParameters);
-            var rooms = vm.Categories.Single(x => x.BicId == (int)BuiltInCategory.OST_Rooms).Types.Single();
+            TypeData Entry(IdentifyVM select, BuiltInCategory category) => select.Categories.Single(x => x.BicId == (int)category).Types.Single();
+            var rooms = Entry(vm, BuiltInCategory.OST_Rooms);
             Assert.Equal(new[] { "Office", "Store" }, rooms.Instances.Select(x => x.ElemName));
-            Assert.Equal("Supply", vm.Categories.Single(x => x.BicId == (int)BuiltInCategory.OST_MEPSpaces).Types.Single().Instances.Single().ElemName);
+            Assert.Equal("Supply", Entry(vm, BuiltInCategory.OST_MEPSpaces).Instances.Single().ElemName);
             rooms.Instances[1].IsChecked = false;
+            Assert.False(rooms.IsChecked);
+            rooms.IsChecked = true;
+            Assert.All(rooms.Instances, x => Assert.True(x.IsChecked));
+            rooms.Instances[1].IsChecked = false;
+            Entry(vm, BuiltInCategory.OST_MEPSpaces).IsChecked = false;
 
             var result = new SetExportElementsService(doc).SetCurrentElements(vm, map);
 
             Assert.Empty(result.TypeErrors);
             Assert.Empty(result.StorageTypeErrors);
-            Assert.Equal(new[] { 1, 0, 1 }, new Element[] { office, store, space }.Select(x => x.LookupParameter("COBie").AsInteger()));
+            Assert.Equal(new[] { 1, 0, 0 }, new Element[] { office, store, space }.Select(x => x.LookupParameter("COBie").AsInteger()));
+            var reopened = new IdentifyVMService(doc).GetIdentifyVM(map, CmdSelect.FlagParameters);
+            Assert.False(Entry(reopened, BuiltInCategory.OST_Rooms).IsChecked || Entry(reopened, BuiltInCategory.OST_MEPSpaces).IsChecked);
         }
 
         [Fact]

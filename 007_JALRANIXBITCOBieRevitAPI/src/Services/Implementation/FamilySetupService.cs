@@ -122,7 +122,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                                 {
                                     case StorageType.Double:
                                         var value = x.AsDouble(param);
-                                        return value.HasValue && Math.Abs(value.Value) < 0.0001;
+                                        return !value.HasValue || Math.Abs(value.Value) < 0.0001;
                                     case StorageType.String:
                                         return string.IsNullOrEmpty(x.AsString(param));
                                     default:

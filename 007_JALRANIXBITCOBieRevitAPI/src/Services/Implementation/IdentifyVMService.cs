@@ -35,7 +35,8 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 var instances = new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsNotElementType().ToList();
                 var types = new FilteredElementCollector(_doc).OfCategory((BuiltInCategory)id).WhereElementIsElementType()
                     .Select(x => (x.Name, x.Id, IsChecked: IsFlagged(x, typeFlag))).ToList();
-                // Rooms, spaces and the other instances without a type stand under one entry with the invalid id.
+                // Rooms, spaces and the other instances without a type stand under one entry with the invalid id,
+                // whose box stands for its instances.
                 if (instances.Any(x => x.GetTypeId() == ElementId.InvalidElementId))
                 {
                     types.Add((cat.CategoryName, ElementId.InvalidElementId, true));
@@ -55,12 +56,44 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                             RoomName = room?.Name ?? string.Empty
                         });
                     }
+                    if (eType.Id == ElementId.InvalidElementId)
+                    {
+                        StandForInstances(type);
+                    }
                     cat.Types.Add(type);
                 }
                 vm.Categories.Add(cat);
             }
 
             return vm;
+        }
+
+        /// <summary>
+        /// The entry shows ticked when all its instances are; ticking or unticking it ticks or unticks them.
+        /// </summary>
+        private static void StandForInstances(TypeData type)
+        {
+            bool changing = false;
+            void Change(Action change)
+            {
+                if (changing) return;
+                changing = true;
+                change();
+                changing = false;
+            }
+
+            type.IsChecked = type.Instances.All(x => x.IsChecked);
+            type.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(TypeData.IsChecked))
+                {
+                    Change(() => type.Instances.ToList().ForEach(x => x.IsChecked = type.IsChecked));
+                }
+            };
+            foreach (var instance in type.Instances)
+            {
+                instance.CheckChange += _ => Change(() => type.IsChecked = type.Instances.All(x => x.IsChecked));
+            }
         }
 
         private static bool IsFlagged(Element element, string flagName)

@@ -46,10 +46,10 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
                 throw new InvalidOperationException(EquipmentDataResources.Error_OnlyFamilyDocuments);
             }
             
+            // The types are listed afresh, so each call lists each type once.
+            family.Types.Clear();
             foreach (FamilyType type in doc.FamilyManager.Types)
             {
-                // Types are appended, so calling this twice on the same FamilyData lists each type
-                // twice.
                 family.Types.Add(new TypeData(type.Name));
             }
 

@@ -209,6 +209,22 @@ namespace BIT.Tests.EquipmentData
         }
 
         [Fact]
+        public void PopulatingAFamilysTypesAgainListsEachTypeOnce()
+        {
+            using (var temp = new TempFolder())
+            {
+                var app = new Application();
+                var family = Family(app, temp, "Pump A", false, "Small", "Large");
+                var service = new FamilyTypeService(app);
+
+                service.PopulateTypes(family);
+                service.PopulateTypes(family);
+
+                Assert.Equal(new[] { "Project1", "Small", "Large" }, family.Types.Select(x => x.Name));
+            }
+        }
+
+        [Fact]
         public void SetupWritesEachTypesValuesAndTheConfigurationPathIntoClosedAndOpenFamilies()
         {
             using (var temp = new TempFolder())

@@ -212,6 +212,9 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                         break;
                     case Pages.ParameterValue:
                         if (CurrentConfig == null) { throw new InvalidOperationException("Could not get parameter values when configuration is null"); }
+                        // The settings are built afresh, so going back and then forward again
+                        // lists each row once, for the value chosen now.
+                        _otherParameterVM.ParameterSettings.Clear();
                         foreach (FamilyData family in _familiesVM.Families)
                         {
                             // Makes one setting for each family, type and other parameter whose
@@ -223,8 +226,6 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                                 // Each setting starts from its default value, so any earlier edits
                                 // are dropped.
                                 familyParameterSetting.ParameterSetting.Value = familyParameterSetting.ParameterSetting.DefaultValue;
-                                // Settings are appended and never cleared. Going back and then
-                                // forward again adds the same rows a second time.
                                 _otherParameterVM.ParameterSettings.Add(familyParameterSetting);
                             }
                         }

@@ -81,9 +81,8 @@ namespace BIT.Tests.ModelCheckerRevit
             var cs = NewCheckSet();
             var custom = new Check(cs) { Name = "Walls not rated 60", CheckType = CheckTypes.Custom, ResultCondition = ResultConditions.FailMatchingElements };
             custom.Filters.Add(new Filter(custom, "") { Category = Categories.Category, Property = "OST_Walls", Condition = Conditions.Equals, Value = "True" });
-            // As the wizard writes an exclusion: the filters after it form the excluded group.
-            custom.Filters.Add(new Filter(custom, "") { Category = Categories.Category, Property = "OST_Walls", Condition = Conditions.Equals, Value = "True", Operator = Operators.Not });
-            custom.Filters.Add(new Filter(custom, "") { Category = Categories.Parameter, Property = "Fire Rating", Condition = Conditions.Equals, Value = "60" });
+            // As the wizard writes a parameter exclusion: one rule, which starts the excluded group.
+            custom.Filters.Add(new Filter(custom, "") { Category = Categories.ParameterInformation, Property = "Fire Rating", Condition = Conditions.Equals, Value = "60", Operator = Operators.Not });
             cs.Headings.Single(x => x.HeaderValue == "Architecture").Sections.Single().AddCheck(custom);
 
             var check = CheckNamed(new DocumentCheckRunner(doc).RunChecks(false, cs).FileResults.Single(), "Walls not rated 60");

@@ -368,11 +368,11 @@ public class CheckRunnerCore : ICheckRunnerCore
                 List<Element> foundElements;
                 switch (filters.Count)
                 {
-                    // With no native filter the subgroup yields nothing at all; the managed-code
-                    // steps below only narrow a list and never add to it, so a subgroup made only
-                    // of parameter or room rules matches no elements.
+                    // With no native filter a later subgroup starts from the elements that the
+                    // group has found so far, which its parameter, room, space or host rules
+                    // narrow below; a first subgroup without one yields nothing.
                     case 0:
-                        foundElements = new List<Element>();
+                        foundElements = firstGroup ? new List<Element>() : groupElements.ToList();
                         break;
                     case 1:
                         foundElements = new FilteredElementCollector(_doc).WherePasses(filters[0]).ToList();

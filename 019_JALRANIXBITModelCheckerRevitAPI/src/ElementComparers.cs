@@ -202,23 +202,22 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
             // For these two categories the level is part of the key, so equal points on different
             // levels stay distinct.
             string levelStr = e.Category is not null && (e.Category.Id.IntegerValue == -2001330 || e.Category.Id.IntegerValue == -2000100) ? e.LevelId.IntegerValue.ToString() : string.Empty;
-            // Parts are concatenated with no separator, so adjacent numbers can run together, e.g.
-            // category 12 + type 3 reads like category 1 + type 23.
-            string hash = viewStr + catStr + levelStr + e.GetTypeId().IntegerValue;
+            // Parts are separated, so adjacent numbers can't run together.
+            string hash = viewStr + "|" + catStr + "|" + levelStr + "|" + e.GetTypeId().IntegerValue;
 
             if (lp.Point != null)
             {
                 // Invariant culture keeps the decimal separator the same on every machine, so
                 // equal coordinates give equal strings.
-                hash += lp.Point.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                hash += lp.Point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                hash += lp.Point.Z.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                hash += "|" + lp.Point.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                hash += "|" + lp.Point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                hash += "|" + lp.Point.Z.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (e is not Group)
             {
                 // Group rotation is left out, so groups differing only in rotation hash the same.
-                hash += lp.Rotation.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                hash += "|" + lp.Rotation.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (e is not FamilyInstance inst) return hash;

@@ -358,13 +358,6 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
                 foreach (string f in System.IO.Directory.GetFiles(folder, "*.xml"))
                 {
                     CheckSet cs = _checkSetService.GetCheckSet(f);
-                    // A blank author or description is replaced with the localized "unknown" text
-                    // on the loaded object itself.
-                    if (string.IsNullOrEmpty(cs.Author))
-                        cs.Author = CommonResources.DefaultText_Unknown;
-                    if (string.IsNullOrEmpty(cs.Description))
-                        cs.Description = CommonResources.DefaultText_Unknown;
-
                     LocalChecksets.Add(cs);
                 }
             }

@@ -90,6 +90,60 @@ namespace BIT.Tests.ModelCheckerRevit
             Assert.Equal(unrated, check.CheckResult.ListItems.Cast<ElementDataRevit>().Select(x => x.ID));
         }
 
+        /// <summary>
+        /// An API property that is null on some elements, duplicates that need the same point, and
+        /// each view's count of hidden elements.
+        /// </summary>
+        [Fact]
+        public void HostPropertyDuplicateLocationsAndHiddenElementCountsFollowTheModel()
+        {
+            var doc = new Document();
+            int[] hosted, unhosted, duplicates;
+            using (var t = new Transaction(doc, "Model"))
+            {
+                t.Start();
+                FamilySymbol Symbol(BuiltInCategory category) => doc.AddElement(new FamilySymbol(doc.AddElement(new Family { Name = category.ToString() })) { Category = doc.Settings.Categories.get_Item(category) });
+                var doorType = Symbol(BuiltInCategory.OST_Doors);
+                var wall = doc.AddElement(new Wall());
+                var doors = new[] { new FamilyInstance(doorType, wall), new FamilyInstance(doorType), new FamilyInstance(doorType, wall) }.Select(doc.AddElement).ToList();
+                hosted = new[] { doors[0].Id.IntegerValue, doors[2].Id.IntegerValue };
+                unhosted = new[] { doors[1].Id.IntegerValue };
+                var deskType = Symbol(BuiltInCategory.OST_Furniture);
+                var desks = new[] { new XYZ(1, 12, 0), new XYZ(11, 2, 0), new XYZ(5, 5, 0), new XYZ(5, 5, 0), new XYZ(20, 30, 0) }
+                    .Select(p => doc.AddElement(new FamilyInstance(deskType) { Location = new LocationPoint(p) })).ToList();
+                duplicates = new[] { desks[2].Id.IntegerValue, desks[3].Id.IntegerValue };
+                doc.AddElement(new ViewPlan { Name = "Level 1" }).HideElements(desks.Take(3).Select(x => x.Id).ToList());
+                doc.AddElement(new ViewPlan { Name = "Level 2" }).HideElements(new[] { desks[4].Id });
+                t.Commit();
+            }
+
+            var cs = NewCheckSet();
+            var section = cs.Headings.Single(x => x.HeaderValue == "Architecture").Sections.Single();
+            Check Custom(string name, BuiltInCategory category, Filter rule)
+            {
+                var check = new Check(cs) { Name = name, CheckType = CheckTypes.Custom, ResultCondition = ResultConditions.FailMatchingElements };
+                check.Filters.Add(new Filter(check, "") { Category = Categories.Category, Property = category.ToString(), Condition = Conditions.Equals, Value = "True" });
+                check.Filters.Add(new Filter(check, "") { Category = Categories.TypeOrInstance, Property = "Is Element Type", Condition = Conditions.Equals, Value = "False" });
+                rule.Check = check;
+                check.Filters.Add(rule);
+                section.AddCheck(check);
+                return check;
+            }
+
+            Custom("Hosted", BuiltInCategory.OST_Doors, new Filter(null, "") { Category = Categories.NotAllowedApi, Property = "Host", Condition = Conditions.Equals, Value = "Autodesk.Revit.DB.Wall" });
+            Custom("Unhosted", BuiltInCategory.OST_Doors, new Filter(null, "") { Category = Categories.NotAllowedApi, Property = "Host", Condition = Conditions.NotEquals, Value = "Autodesk.Revit.DB.Wall" });
+            Custom("Duplicates", BuiltInCategory.OST_Furniture, new Filter(null, "") { Category = Categories.Context, Property = "Location", Condition = Conditions.Equals, Value = "True" });
+            section.AddCheck(new Check(cs) { Name = "Hidden", CheckType = CheckTypes.ViewsWithHiddenElements });
+
+            var report = new DocumentCheckRunner(doc).RunChecks(false, cs).FileResults.Single();
+
+            int[] Ids(string check) => CheckNamed(report, check).CheckResult.ListItems.Cast<ElementDataRevit>().Select(x => x.ID).ToArray();
+            Assert.Equal(hosted, Ids("Hosted"));
+            Assert.Equal(unhosted, Ids("Unhosted"));
+            Assert.Equal(duplicates, Ids("Duplicates"));
+            Assert.Equal(new[] { 3, 1 }, CheckNamed(report, "Hidden").CheckResult.ListItems.Select(x => x.ItemsCount));
+        }
+
         [Fact]
         public void RunWithLinksChecksTheLinkedModelAndPrebuiltChecksReadTheModel()
         {

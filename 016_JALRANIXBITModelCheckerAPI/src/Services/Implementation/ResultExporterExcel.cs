@@ -78,14 +78,14 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
                     throw new InvalidDataException(MCResources.Warning_ExcelExport_ElementSheetMissing);
 
                 //find out what item type exist in this output, delete sheet for other item type
-                bool hasListRevit = report.FileResults
+                bool hasListRevit = !report.FileResults
                     .SelectMany(x => x.GetAllChecks())
                     .Select(x => x.CheckResult)
                     .SelectMany(x => x.ListItems)
-                    .OfType<ElementDataRevit>().Any();
+                    .OfType<ElementDataCad>().Any();
                 // Only one element sheet survives, chosen by whether any check in the whole run
-                // has building-model list items. A run with no list items at all, or only drawing
-                // items, gets the drawing layout and drawing headers.
+                // has drawing list items. Only a run with drawing items gets the drawing layout
+                // and drawing headers.
                 if (hasListRevit)
                 {
                     excel.Workbook.Worksheets.Delete(wsElementsCad);

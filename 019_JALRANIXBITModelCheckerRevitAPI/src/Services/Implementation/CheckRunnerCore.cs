@@ -1058,8 +1058,8 @@ public class CheckRunnerCore : ICheckRunnerCore
                     if (propValue is null && getMethodInfo is not null)
                     {
                         // The fallback value is stored as its string form, so numeric comparisons
-                        // below never match it.
-                        propValue = getMethodInfo.Invoke(checkElement, null).ToString();
+                        // below never match it; a null from the getter stays null.
+                        propValue = getMethodInfo.Invoke(checkElement, null)?.ToString();
                     }
 
                     switch (f.Condition)

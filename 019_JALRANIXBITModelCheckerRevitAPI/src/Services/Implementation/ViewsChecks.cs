@@ -81,19 +81,20 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
                 {
                     // Tests every collected element against every view, so cost grows with views
                     // times elements; a view is listed if it hides at least one.
-                    if (instCol.Where(x => x.IsHidden(v)).Count() > 0)
+                    int hiddenCount = instCol.Count(x => x.IsHidden(v));
+                    if (hiddenCount > 0)
                     {
                         var data = new ElementDataRevit
                         {
                             Name = UtilityRevit.GetViewName(v), ID = v.Id.IntegerValue,
-                            AllowShow = false
+                            AllowShow = false, ItemsCount = hiddenCount
                         };
 
                         ck.CheckResult.ListItems.Add(data);
                     }
                 }
 
-                // The count column is switched on even though no item count is set here.
+                // Each view's count is its number of hidden elements.
                 ck.CheckResult.ShowCountColumn = true;
             }
             catch (System.Exception e)

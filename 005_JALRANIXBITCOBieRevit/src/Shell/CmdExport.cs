@@ -195,9 +195,9 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                         _prog.UpdateProgress(progCurrent, docFileName + @" - " + CobieResources.ProgressSteps_FillingContacts);
                         Log.AddLine("Exporting Contacts", _modCode, true);
                         // Contacts come from the host document's settings, not from the loop's
-                        // doc. They are added again for every exported document, so each link
-                        // repeats the contact rows.
-                        CollectContacts(sMdlContact, docRepository, ref validation);
+                        // doc, so they are added once, with the host.
+                        if (doc == documents[0])
+                            CollectContacts(sMdlContact, docRepository, ref validation);
                     }
 
                     //Get the facility information
@@ -327,10 +327,9 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                 cobExporter.Export(exportMdl, out string returnPath);
                 if (!string.IsNullOrEmpty(returnPath))
                 {
-                    // On success, message is replaced by the returned path. That wipes out any
-                    // sheet warnings collected earlier, and the non-empty path then also makes the
-                    // command return Failed.
-                    message = returnPath;
+                    // The exporter's error text is added to the sheet warnings collected
+                    // earlier, and then makes the command return Failed.
+                    message += returnPath;
                 }
             }
             catch (OverwriteFailedException) //Special export exception
@@ -1526,13 +1525,22 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             ForgeTypeId dataType = p.Definition.GetDataType();
             if (dataType.TypeId == SpecTypeId.Area.TypeId)
             {
-                // Any area setting other than square metre returns the enum name as the label.
-                // Only square metre falls through to the document's own unit symbol.
-                if (settings.Area != AreaUnit.SquareMeter)
+                switch (settings.Area)
                 {
-                    return settings.Area.ToString();
+                    case AreaUnit.Default:
+                        ut = SpecTypeId.Area;
+                        break;
+                    case AreaUnit.SqFt:
+                        return CobieResources.Label_Unit_Area_SqFt;
+                    case AreaUnit.SqMi:
+                        return CobieResources.Label_Unit_Area_SqMile;
+                    case AreaUnit.SqMeter:
+                        return CobieResources.Label_Unit_Area_SqM;
+                    case AreaUnit.SqKm:
+                        return CobieResources.Label_Unit_Area_SqKm;
+                    default:
+                        return SharedData.ExpandByCapitals(settings.Area.ToString());
                 }
-                ut = SpecTypeId.Area;
             }
             else if (dataType.TypeId == SpecTypeId.Volume.TypeId)
             {

@@ -100,11 +100,14 @@ namespace BIT.Tests.COBieRevit
             var door = doc.AddElement(new FamilyInstance(doorType));
             var ground = Add(doc, new Level(), BuiltInCategory.OST_Levels, "Level 0");
             var first = Add(doc, new Level(), BuiltInCategory.OST_Levels, "Level 1");
+            // A door with a room on one side only.
+            door.FromRoom = doc.AddElement(new Autodesk.Revit.DB.Architecture.Room(new XYZ(0, 0, 0), new XYZ(10, 10, 3)) { Name = "Office", Number = "101", Level = ground });
 
             var fields = new FieldsVM(new[] { NewContact("owner@acme.com") }, true, false) { COBieElementsOnly = false };
             foreach (var field in fields.AllFields)
             {
-                bool wanted = field.SheetType == CobieSheets.All || field.FieldType == ColumnTypes.Name && field.SheetType != CobieSheets.Facility && field.SheetType != CobieSheets.System;
+                bool wanted = field.SheetType == CobieSheets.All || field.FieldType == ColumnTypes.Name && field.SheetType != CobieSheets.Facility && field.SheetType != CobieSheets.System
+                    || field.SheetType == CobieSheets.Component && field.FieldType == ColumnTypes.Space;
                 field.SetAll = wanted;
                 field.SetNone = !wanted;
             }
@@ -125,6 +128,7 @@ namespace BIT.Tests.COBieRevit
             Assert.Equal(door.Id.ToString(), door.LookupParameter("COBie.ExternalIdentifier").AsString());
             Assert.Equal(doorType.Id.ToString(), doorType.LookupParameter("COBie.Type.ExternalIdentifier").AsString());
             Assert.Equal("Doors-" + door.Id, door.LookupParameter("COBie.Component.Name").AsString());
+            Assert.Equal(door.FromRoom.LookupParameter("COBie.Space.Name").AsString(), door.LookupParameter("COBie.Component.Space").AsString());
             Assert.Equal("Ground floor", ground.LookupParameter("COBie.Floor.Name").AsString());
             Assert.Equal("Level 1", first.LookupParameter("COBie.Floor.Name").AsString());
         }

@@ -106,8 +106,7 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
                 ExportProgressChanged?.Invoke(exportProgress, CobieResources.ProgressSteps_Finalizing);
             }
 
-            // Joins with a literal backslash-n pair, not a line break.
-            errorMessage = errors.Any() ? String.Join("\\n", errors) : null;
+            errorMessage = errors.Any() ? String.Join(Environment.NewLine, errors) : null;
         }
 
         #endregion

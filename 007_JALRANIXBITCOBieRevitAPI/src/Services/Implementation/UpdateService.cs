@@ -238,7 +238,8 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                                     // Only family instances can be placed in rooms or spaces. Any
                                     // other element gets a null list and ends up with an empty
                                     // space name, which SetElemParam may turn into the N/A text.
-                                    List<SpatialElement> roomOrSpaces = (elem as FamilyInstance) != null ? _roomLocationService.GetRoomOrSpace((FamilyInstance)elem, settings) : null;
+                                    // A door's side without a room is left out.
+                                    List<SpatialElement> roomOrSpaces = (elem as FamilyInstance) != null ? _roomLocationService.GetRoomOrSpace((FamilyInstance)elem, settings).Where(x => x != null).ToList() : null;
                                     string spaceName;
                                     if (roomOrSpaces == null || !roomOrSpaces.Any())
                                     {

@@ -485,9 +485,10 @@ namespace JALRANIX.BIT.COBie.Core.Zone_Manager
             }
             else
             {
-                // Only these five fields are copied back. The existing zone keeps its own spaces
+                // Only these six fields are copied back. The existing zone keeps its own spaces
                 // and other state.
                 existing.Name = sender.Name;
+                existing.ExternalID = sender.ExternalID;
                 existing.Category = sender.Category;
                 existing.Description = sender.Description;
                 existing.CreatedBy = sender.CreatedBy;
@@ -532,7 +533,7 @@ namespace JALRANIX.BIT.COBie.Core.Zone_Manager
 
             // Edits go to a copy, so cancelling leaves the listed zone untouched. The original
             // changes only in UcZoneEdit_SaveZone, which finds it by ID.
-            ZoneData newZone = new ZoneData(zone.Name, zone.ID.ToString()){ Category = zone.Category, Description = zone.Description, CreatedOn = zone.CreatedOn, CreatedBy = zone.CreatedBy, ShowExternalId = _vm.ShowExternalID, Dirty = false };
+            ZoneData newZone = new ZoneData(zone.Name, zone.ID.ToString()){ Category = zone.Category, Description = zone.Description, CreatedOn = zone.CreatedOn, CreatedBy = zone.CreatedBy, ExternalID = zone.ExternalID, ShowExternalId = _vm.ShowExternalID, Dirty = false };
             newZone.ContactOptions.AddRange(_vm.ContactOptions);
             UcZoneEdit.DataContext = newZone;
 

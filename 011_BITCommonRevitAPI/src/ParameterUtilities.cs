@@ -86,10 +86,8 @@ namespace BIT.Common.RevitAPI
                     break;
 
                 case StorageType.Double:
-                    // This parse uses the current culture, unlike the invariant format
-                    // GetParameterValue writes, so on a comma-decimal machine "1.5" may not read
-                    // back as written.
-                    if (!double.TryParse(value, out var doubleValue))
+                    // The value is invariant text, as GetParameterValue writes it.
+                    if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
                     {
                         throw new InvalidDataException(value + " could not be converted to a double");
                     }
@@ -138,9 +136,10 @@ namespace BIT.Common.RevitAPI
                     throw new InvalidOperationException("Parameters with no storage type are not supported");
 
                 case StorageType.Integer:
-                    // Unlike SetParameter, yes/no words are not accepted here; only integer text
-                    // parses.
-                    if (!int.TryParse(value, out var intValue))
+                    // Yes/no words are turned into "0" and "1" as in SetParameter.
+                    var correctedValueInt = Constants.FalseOptions.Contains(value?.ToLower()) ? "0"
+                        : Constants.TrueOptions.Contains(value?.ToLower()) ? "1" : value;
+                    if (!int.TryParse(correctedValueInt, out var intValue))
                     {
                         throw new InvalidDataException(value + " could not be converted to an integer");
                     }
@@ -149,7 +148,7 @@ namespace BIT.Common.RevitAPI
                     break;
 
                 case StorageType.Double:
-                    if (!double.TryParse(value, out var doubleValue))
+                    if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
                     {
                         throw new InvalidDataException(value + " could not be converted to a double");
                     }

@@ -43,6 +43,8 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
 
             if (!doc.IsFamilyDocument)
             {
+                // A document opened here is closed before the error is thrown.
+                if (wasClosed) doc.Close(false);
                 throw new InvalidOperationException(EquipmentDataResources.Error_OnlyFamilyDocuments);
             }
             
@@ -95,9 +97,8 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
                 }
                 catch (Exception ex)
                 {
-                    // Errors are collected without the family they belong to; the exception text
-                    // is the only link back.
-                    errors.Add(ex);
+                    // Each error names its family, as "Name - Message".
+                    errors.Add(new Exception(family.Name + " - " + ex.Message, ex));
                 }
 
                 totalProgress += interval;

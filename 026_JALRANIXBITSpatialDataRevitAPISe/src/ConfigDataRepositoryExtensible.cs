@@ -54,12 +54,9 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
 
         private string GetStoredValue()
         {
-            var value = _xsManagerRepository.GetXSManager(_doc, SoftwareTitles.SpatialData)
-                                            .GetFieldData("Config", true, CommonResources.TransactionName_SetExtensible);
-
-            // Only the text before the first '|' counts as the configuration. For example,
-            // "abc|def" gives "abc". A value with no '|', or null or empty, is returned as it is.
-            return string.IsNullOrEmpty(value) || !value.Contains("|") ? value : value.Split('|').First();
+            // The stored value is read whole; a '|' may stand in the configuration's own text.
+            return _xsManagerRepository.GetXSManager(_doc, SoftwareTitles.SpatialData)
+                                       .GetFieldData("Config", true, CommonResources.TransactionName_SetExtensible);
         }
 
         private void StoreValue(string value)

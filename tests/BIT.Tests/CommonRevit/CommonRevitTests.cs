@@ -142,6 +142,39 @@ namespace BIT.Tests.CommonRevit
             }
         }
 
+        /// <summary>Setup Families writes the rows' invariant text: yes/no words and numbers, on a comma-decimal machine too.</summary>
+        [Fact]
+        public void AFamilyTakesYesNoWordsAndInvariantNumbersOnACommaDecimalMachine()
+        {
+            using (var temp = new TempFolder())
+            {
+                File.WriteAllText(temp.File("shared.txt"), SharedParameters + "PARAM\t88e0a7a1-3333-4c3a-9d55-0a1b2c3d4e5f\tFire Door\tYESNO\t\t1\t1\t\t1\n");
+                var app = new Application { SharedParametersFilename = temp.File("shared.txt") };
+                var definitions = app.OpenSharedParameterFile().Groups.get_Item("Rooms").Definitions;
+                var family = new Document(true, app);
+                var manager = family.FamilyManager;
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    InTransaction(family, () =>
+                    {
+                        var fireDoor = manager.AddParameter((ExternalDefinition)definitions.get_Item("Fire Door"), BuiltInParameterGroup.PG_DATA, false);
+                        var height = manager.AddParameter((ExternalDefinition)definitions.get_Item("Clear Height"), BuiltInParameterGroup.PG_DATA, false);
+                        ParameterUtilities.SetFamilyParameter(family, fireDoor, "Yes");
+                        ParameterUtilities.SetFamilyParameter(family, height, "12.5");
+
+                        Assert.Equal(1, manager.CurrentType.AsInteger(fireDoor));
+                        Assert.Equal(12.5, manager.CurrentType.AsDouble(height));
+                    });
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = culture;
+                }
+            }
+        }
+
         [Fact]
         public void ALengthIsShownInTheChosenUnitAndStoredInInternalUnits()
         {

@@ -330,6 +330,8 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure
                 // after it closes.
                 _cmSetting = setting;
                 var result = wnd.ShowDialog();
+                // Set back once the dialog closed, whether or not the pick then fails.
+                vm.SingleApplyMode = false;
                 // Only an explicit false counts as cancel; a null result is treated as accepted.
                 if (result != false)
                 {
@@ -342,9 +344,6 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure
                     if (value == null) throw new Exception("No value was selected");
                     _cmSetting.SetNewClassificationValue(value.Key, value.Description, Separator);
                 }
-                // This is skipped when an exception is thrown above, so the manager can stay in
-                // single-apply mode after an error.
-                vm.SingleApplyMode = false;
             }
             catch (Exception e)
             {

@@ -125,6 +125,9 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                 // again once it closes.
                 _cmSetting = setting;
                 var result = wnd.ShowDialog();
+                // SingleApplyMode is set back once the dialog closed, whether or not the pick
+                // then fails.
+                manager.SingleApplyMode = false;
                 // ShowDialog returns a nullable bool, so a null result is treated like acceptance;
                 // only an explicit false skips writing the value.
                 if (result != false)
@@ -136,12 +139,9 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                     if (value == null)
                         throw new Exception("No value was selected");
 
-                    _cmSetting.SetNewClassificationValue(value.Key, value.Description, Separator, true);
+                    // On this page the rows' values are set, not their defaults.
+                    _cmSetting.SetNewClassificationValue(value.Key, value.Description, Separator, false);
                 }
-
-                // SingleApplyMode is set back only on this path, after the dialog closed without
-                // an exception.
-                manager.SingleApplyMode = false;
             }
             catch (Exception e)
             {
@@ -156,7 +156,7 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
             if (parameter == null)
                 throw new ArgumentNullException(nameof(parameter));
 
-            parameter.SetNewUseType(useType, Separator);
+            parameter.SetNewUseType(useType, Separator, false);
         }
 
         private void ClearStDValues(ParameterSetting setting)
@@ -165,7 +165,7 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                 throw new ArgumentNullException(nameof(setting));
 
             // An empty key, description and separator together clear the classification value.
-            setting.SetNewClassificationValue(string.Empty, string.Empty, string.Empty);
+            setting.SetNewClassificationValue(string.Empty, string.Empty, string.Empty, false);
         }
 
         private void OnParameterOnPropertyChanged(object p, PropertyChangedEventArgs eventArgs)

@@ -137,6 +137,9 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
                 // Held in a field across the modal dialog.
                 _cmSetting = setting;
                 var result = wndSelect.ShowDialog();
+                // Resets the manager, whether or not the pick then fails, so its later uses run
+                // outside single apply mode.
+                manager.SingleApplyMode = false;
                 // Both true and null count as confirmation; only an explicit false skips the
                 // update.
                 if (result != false)
@@ -157,8 +160,6 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Configure
                         throw new Exception("No value was selected");
                     }
                 }
-                // Resets the manager so its later uses run outside single apply mode.
-                manager.SingleApplyMode = false;
             }
             catch (Exception e)
             {

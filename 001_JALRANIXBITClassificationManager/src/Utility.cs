@@ -36,10 +36,9 @@ namespace JALRANIX.BIT.ClassificationManager.API
                 return false;
             }
 
-            // Words are split on single spaces and any one word is enough, case-insensitive; "wall
-            // door" matches "Door frame". Repeated spaces give empty words, and an empty word
-            // matches every entry.
-            return searchTerm.Split(' ').Any(s => x.Display.ToLower().Contains(s.ToLower()));
+            // Words are split on spaces and any one word is enough, case-insensitive; "wall
+            // door" matches "Door frame". Empty words are left out.
+            return searchTerm.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Any(s => x.Display.ToLower().Contains(s.ToLower()));
         }
 
         public static Uri GetImagePath(Enums.IconTypes iconType, Enums.SystemFunctions function)

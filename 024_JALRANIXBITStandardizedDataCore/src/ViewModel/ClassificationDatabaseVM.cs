@@ -480,9 +480,9 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
             // false as the selection-change flag keeps an enabled OmniClass selection.
             SetTabEnable( _hasSpaces, _hasProducts, _hasCobie, _isFamily, _isContacts, false );
 
-            // Every system is filtered here, not only those with ShowCategoryFilter as in the list
-            // overload. Systems without exactly one matching name fall back to Any.
-            foreach (ClassificationSystemVM s in SystemGroups.SelectMany( x => x.ClassificationSystems ))
+            // Only the systems with ShowCategoryFilter are filtered, as in the list overload.
+            // Systems without exactly one matching name fall back to Any.
+            foreach (ClassificationSystemVM s in SystemGroups.SelectMany( x => x.ClassificationSystems ).Where( x => x.ShowCategoryFilter ))
                 SetCategoryFilter( s, _selectedCategoryNames );
 
             return errors;

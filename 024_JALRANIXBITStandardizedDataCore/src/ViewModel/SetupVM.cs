@@ -385,14 +385,14 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
 
         private void GetLocal()
         {
-            // When no folder is configured, the list is left as it is rather than cleared, so a
-            // refresh keeps the previous entries.
+            // The list is cleared first, so a refresh after the last folder was removed lists
+            // nothing.
+            CompanyDbs.Clear();
             if (_settings.LocalDbFolders.All(string.IsNullOrWhiteSpace))
             {
                 return;
             }
 
-            CompanyDbs.Clear();
             foreach (var localPath in _settings.LocalDbFolders.Where(x => !string.IsNullOrWhiteSpace(x)))
             {
                 // Only the top level of each folder is searched. A missing or inaccessible folder

@@ -22,6 +22,7 @@ namespace BIT.Tests.StandardizedData
             // Filled from the Revit document in the add-in.
             Utility.CategoryIdMap[-2000023] = "Doors";
             Utility.CategoryIdMap[-2000011] = "Walls";
+            Utility.CategoryIdMap[-2000160] = "Rooms";
         }
 
         private static async Task<ExcelParseResult> Load(string path)
@@ -57,7 +58,7 @@ namespace BIT.Tests.StandardizedData
                     new object[] { 1, "P4", "Category no number", "abc" },
                     new object[] { 1, "P5", "Category unknown", 999 });
                 AddSheet(package, "Furniture", "Furnishing", new object[] { "Level", "Number" }, new object[] { 1, "F1" });
-                AddSheet(package, "Rooms", "space", new object[] { "Level", "Number", "Description" }, new object[] { 1, "R1", "Office" }, new object[] { 1, "R2", "Meeting room" });
+                AddSheet(package, "Rooms", "space", new object[] { "Level", "Number", "Description", "Category" }, new object[] { 1, "R1", "Office", -2000160 }, new object[] { 1, "R2", "Meeting room" });
                 var parameters = package.Workbook.Worksheets.Add("Parameters");
                 object[][] rows =
                 {

@@ -144,6 +144,27 @@ namespace BIT.Tests.StandardizedDataCore
         }
 
         [Fact]
+        public async Task LoadWithARoomSelectedLeavesASystemWithoutAPickerWholeAndSearchSkipsEmptyWords()
+        {
+            using (var env = new Env())
+            {
+                string path = ClassificationDatabaseTests.WriteWorkbook(env.Temp);
+                var manager = env.Service(s => s.CurrentPickListPath = path).GetManager();
+                var pickList = manager.DBs.Last();
+                // As CMApp passes the selection's categories when Classifications opens.
+                manager.SetCategoryFilters(new List<string> { "Rooms" });
+                await pickList.LoadSystemGroups();
+                var systems = pickList.SystemGroups.SelectMany(x => x.ClassificationSystems).ToList();
+                var parts = systems.Single(x => x.System.Title == "Parts");
+
+                parts.SearchTerm = "door ";
+
+                Assert.Equal("R1 R2", Keys(systems.Single(x => x.System.Title == "Rooms").EntriesView));
+                Assert.Equal("P1 P1.1 P1.1.1", Keys(parts.SearchResults));
+            }
+        }
+
+        [Fact]
         public void VisibleDatabasesPickListFoldersAndThePickListAreSavedAndReadBack()
         {
             using (var env = new Env())

@@ -124,7 +124,7 @@ namespace Autodesk.Revit.DB
             foreach (var binding in Document.ParameterBindings.Bindings)
             {
                 bool kindMatches = binding.Value is InstanceBinding ? !(this is ElementType) : this is ElementType;
-                if (kindMatches && binding.Value.Categories.Contains(Category) && _parameters.All(x => x.Definition != binding.Key))
+                if (kindMatches && binding.Value.Categories.Contains(Category) && _parameters.All(x => !Definition.Same(x.Definition, binding.Key)))
                 {
                     _parameters.Add(new Parameter(this, binding.Key));
                 }

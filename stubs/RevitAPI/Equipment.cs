@@ -21,7 +21,7 @@
 //       "Box": [ 0, 0, 0, 10, 12, 3 ] },                                  // rooms and spaces: min and max corner
 //     { "Class": "Autodesk.Revit.DB.FamilySymbol", …, "Family": 1003 },  // the family's element id
 //     { "Class": "Autodesk.Revit.DB.FamilyInstance", …, "Symbol": 1004,  // the symbol's element id
-//       "Point": [ 5, 6, 0 ] },                                           // the location point, if any
+//       "Host": 1006, "Point": [ 5, 6, 0 ] },                             // the host's id and the location point, if any
 //     { "Class": "Autodesk.Revit.DB.RevitLinkType", …, "Path": "C:\\Linked.rvt" },  // opened as a linked model
 //     { "Class": "Autodesk.Revit.DB.RevitLinkInstance", …, "TypeId": 1005 } ]        // every element: its type's id
 // }
@@ -323,6 +323,7 @@ namespace Autodesk.Revit.DB
         internal override void WriteMembers(JObject json)
         {
             json["Symbol"] = Symbol?.Id.IntegerValue;
+            json["Host"] = Host?.Id.IntegerValue;
             if (Location is LocationPoint location)
             {
                 json["Point"] = WritePoints(location.Point);
@@ -332,6 +333,7 @@ namespace Autodesk.Revit.DB
         internal override void ReadMembers(JObject json)
         {
             Symbol = ReadElement<FamilySymbol>(json["Symbol"]);
+            Host = ReadElement<Element>(json["Host"]);
             if (ReadPoint(json["Point"], 0) is XYZ point)
             {
                 Location = new LocationPoint(point);

@@ -400,7 +400,7 @@ namespace Autodesk.Revit.DB
             Host = host;
         }
 
-        public Element Host { get; }
+        public Element Host { get; private set; }
         public StructuralType StructuralType { get; set; }
         public bool Mirrored { get; set; }
         public bool CanFlipFacing { get; set; }

@@ -36,7 +36,8 @@ namespace JALRANIX.BIT.ClassificationManager.API.XlConnector
             Sheets = new List<IXlSheet>();
             foreach (var s in _document.WorkbookPart.Workbook.Descendants<Sheet>())
             {
-                var sP = (WorksheetPart)_document.WorkbookPart.GetPartById(s.Id);
+                var sP = _document.WorkbookPart.GetPartById(s.Id) as WorksheetPart;
+                if (sP == null) continue;
                 string shName = string.Empty;
                 // The sheet name is read from the raw "name" attribute; when none is found the
                 // sheet keeps an empty name.

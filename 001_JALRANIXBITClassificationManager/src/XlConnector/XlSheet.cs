@@ -48,7 +48,7 @@ namespace JALRANIX.BIT.ClassificationManager.API.XlConnector
             }
 
             if (c.DataType.Value == CellValues.InlineString)
-                rslt = c.CellValue.InnerText;
+                rslt = c.InlineString?.InnerText ?? c.CellValue?.InnerText;
             else if (c.DataType.Value == CellValues.Date)
                 rslt = c.CellValue.InnerText;
             else if (c.DataType.Value == CellValues.Boolean)

@@ -256,10 +256,9 @@ namespace JALRANIX.BIT.ClassificationManager.Core
                 if (string.IsNullOrEmpty(directory)) throw new InvalidOperationException(string.Format(CommonResources.Error_GetDirectoryFailed, sfd.FileName));
 
                 if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
-                // The save dialog has already confirmed the overwrite, and File.Copy without
-                // overwrite would throw if the file exists.
-                if (File.Exists(sfd.FileName)) File.Delete(sfd.FileName);
-                File.Copy(localPath, sfd.FileName);
+                // The save dialog has already confirmed the overwrite, so the copy replaces any
+                // existing file.
+                File.Copy(localPath, sfd.FileName, true);
                 File.Delete(localPath);
                 // The source entry is repointed at the user's copy, so it no longer refers to the
                 // template location.
@@ -326,8 +325,8 @@ namespace JALRANIX.BIT.ClassificationManager.Core
         /// </summary>
         private void GetLocal()
         {
-            if (string.IsNullOrEmpty(_settings.LocalDbFolder)) return;
-            // Subfolders are not searched. A missing folder throws out of the constructor.
+            if (string.IsNullOrEmpty(_settings.LocalDbFolder) || !Directory.Exists(_settings.LocalDbFolder)) return;
+            // Subfolders are not searched. A missing folder lists nothing.
             string[] files = Directory.GetFiles(_settings.LocalDbFolder, "*.xlsx");
             foreach (string file in files)
             {

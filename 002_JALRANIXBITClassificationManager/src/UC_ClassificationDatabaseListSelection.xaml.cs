@@ -34,16 +34,19 @@ namespace JALRANIX.BIT.ClassificationManager.Core
 			BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPublic, false);
 			BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbLocal, false);
 			dataContext.Browse();
-			// System.Timers fires on a thread-pool thread, so the re-enable calls run off the UI
-			// thread. The 500 ms delay lets stray mouse events pass first.
+			// System.Timers fires on a thread-pool thread, so the re-enable calls are marshalled to
+			// the UI thread. The 500 ms delay lets stray mouse events pass first.
 			Timer tmr = new Timer(500);
 			tmr.Elapsed += (timer, args) =>
 			{
 				tmr.Stop();
 				tmr.Dispose();
-				BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbRecent, true);
-				BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPublic, true);
-				BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbLocal, true);
+				Dispatcher.BeginInvoke(new Action(() =>
+				{
+					BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbRecent, true);
+					BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPublic, true);
+					BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbLocal, true);
+				}));
 			};
 			tmr.Start();
 		}

@@ -94,10 +94,16 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                     }
                     else
                     {
-                        // Renaming can throw, for example on a duplicate name. Unlike the
-                        // parameter path, that exception is not caught, so it ends the loop for
-                        // the remaining elements.
-                        el.Name = entry.Key;
+                        // Renaming can throw, for example on a duplicate name. Like the
+                        // parameter path, that exception is collected and the loop goes on.
+                        try
+                        {
+                            el.Name = entry.Key;
+                        }
+                        catch (Exception ex)
+                        {
+                            setErrors.Add(ex);
+                        }
                     }
                     
                 }
@@ -141,7 +147,14 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                     }
                     else
                     {
-                        el.Name = entry.Description;
+                        try
+                        {
+                            el.Name = entry.Description;
+                        }
+                        catch (Exception ex)
+                        {
+                            setErrors.Add(ex);
+                        }
                     }
                     
                 }

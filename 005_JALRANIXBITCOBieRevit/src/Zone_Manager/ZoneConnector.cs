@@ -437,10 +437,12 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
                 if(defaultFloor != null && defaultFloor.GetCompoundStructure().LayerCount > 1)
                 {
                     // for preview purposes only single layers, thank you very much.
-                    for (int i = 1; i < defaultFloor.GetCompoundStructure().LayerCount; i++)
+                    var singleStru = defaultFloor.GetCompoundStructure();
+                    for (int i = singleStru.LayerCount - 1; i >= 1; i--)
                     {
-                        defaultFloor.GetCompoundStructure().DeleteLayer(i);
+                        singleStru.DeleteLayer(i);
                     }
+                    defaultFloor.SetCompoundStructure(singleStru);
                 }
 
                 // create a transparent material or use the already created one.
@@ -544,7 +546,7 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
                                                       spaceElement.LevelId);
 
                             // keep track of which floor represents which space
-                            _roomRoofMap.Add(spaceElement.UniqueId, tempProcessFloor.Id);
+                            _roomRoofMap[spaceElement.UniqueId] = tempProcessFloor.Id;
 
                             // A floor's top sits at its offset and its thickness extends downward.
                             // Setting the offset equal to the layer width puts the bottom on the

@@ -211,6 +211,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     upgradedSettings.AppendChild(settingsElement);
 
                     // Save new data
+                    bool saved = true;
                     try
                     {
                         // The IDList string is copied unchanged; only settings and contacts are
@@ -222,24 +223,28 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     }
                     catch (Exception ex)
                     {
+                        saved = false;
                         SharedData.Log.AddLine($"Exception saving field data: {ex}", true, "UpgradeOld");
                     }
 
                     // Remove old schema
-                    try
+                    if (saved)
                     {
-                        using (Transaction trx = new Transaction(myDoc, CobieResources.TransactionName_DeleteOldXs))
+                        try
                         {
-                            trx.Start();
-                            // The old schema is erased even if saving the new fields failed, so
-                            // failed data is not retried on the next load.
-                            myDoc.EraseSchemaAndAllEntities(schema);
-                            trx.Commit();
+                            using (Transaction trx = new Transaction(myDoc, CobieResources.TransactionName_DeleteOldXs))
+                            {
+                                trx.Start();
+                                // The old schema is erased only after the new fields were saved, so
+                                // its data is kept if saving failed.
+                                myDoc.EraseSchemaAndAllEntities(schema);
+                                trx.Commit();
+                            }
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        SharedData.Log.AddLine($"Exception erasing old schema: {ex}", true, "UpgradeOld");
+                        catch (Exception ex)
+                        {
+                            SharedData.Log.AddLine($"Exception erasing old schema: {ex}", true, "UpgradeOld");
+                        }
                     }
                 }
             }

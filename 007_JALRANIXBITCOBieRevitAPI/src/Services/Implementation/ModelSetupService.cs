@@ -168,68 +168,84 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 throw new Exception(string.Format(COBieResources.Warning_SharedParameterFileFailed, e.Message), e);
 			}
 
-			var spFile = doc.Application.OpenSharedParameterFile();
 			var errors = new List<string>();
-			using (var trans = new Transaction(doc, COBieResources.TransactionName_InsertParameters))
+			try
 			{
-				trans.Start();
-                foreach (var pMap in mappings)
-                {
-                    //ensure we found our shared parameter
-                    var definition = spFile.Groups.SelectMany(x => x.Definitions).Where(x => x.Name == pMap.RootParameterName).Cast<ExternalDefinition>().FirstOrDefault();
-                    if (definition == null)
+				var spFile = doc.Application.OpenSharedParameterFile();
+				using (var trans = new Transaction(doc, COBieResources.TransactionName_InsertParameters))
+				{
+					trans.Start();
+                    foreach (var pMap in mappings)
                     {
-                        errors.Add(string.Format(COBieResources.Warning_ParameterBindFailed, pMap.RootParameterName));
-                        continue;
-                    }
-
-                    //map the bic list to revit categories
-                    var categorySet = new CategorySet();
-                    foreach (var bic in pMap.BICategories.Select(x => (BuiltInCategory)x))
-                    {
-                        //skip part categories as valid categories; they are not default bound
-                        if (bic == BuiltInCategory.OST_Parts || bic == BuiltInCategory.OST_PartsTags)
+                        //ensure we found our shared parameter
+                        var definition = spFile.Groups.SelectMany(x => x.Definitions).Where(x => x.Name == pMap.RootParameterName).Cast<ExternalDefinition>().FirstOrDefault();
+                        if (definition == null)
+                        {
+                            errors.Add(string.Format(COBieResources.Warning_ParameterBindFailed, pMap.RootParameterName));
                             continue;
+                        }
 
+                        //map the bic list to revit categories
+                        var categorySet = new CategorySet();
+                        foreach (var bic in pMap.BICategories.Select(x => (BuiltInCategory)x))
+                        {
+                            //skip part categories as valid categories; they are not default bound
+                            if (bic == BuiltInCategory.OST_Parts || bic == BuiltInCategory.OST_PartsTags)
+                                continue;
+
+                            try
+                            {
+                                var cat = doc.Settings.Categories.get_Item(bic);
+                                // Categories that do not allow bound parameters are left out, because
+                                // a binding that contains them would be refused.
+                                if (cat != null && cat.AllowsBoundParameters)
+                                {
+                                    categorySet.Insert(cat);
+                                }
+                            }
+                            catch (Exception e)
+                            {
+                                errors.Add(string.Format(COBieResources.Warning_CategoryInsertFailed, bic, e));
+                            }
+                        }
+                    
+						//build bindings
+						Binding typeBinding;
+						if (pMap.IsInstance)
+						{
+							typeBinding = doc.Application.Create.NewInstanceBinding(categorySet);
+						}
+						else
+						{
+							typeBinding = doc.Application.Create.NewTypeBinding(categorySet);
+						}
+
+                        //perform insert
                         try
                         {
-                            var cat = doc.Settings.Categories.get_Item(bic);
-                            // Categories that do not allow bound parameters are left out, because
-                            // a binding that contains them would be refused.
-                            if (cat != null && cat.AllowsBoundParameters)
-                            {
-                                categorySet.Insert(cat);
-                            }
+                            // INVALID places the parameter in no specific parameter group.
+                            doc.ParameterBindings.Insert(definition, typeBinding, BuiltInParameterGroup.INVALID);
                         }
                         catch (Exception e)
                         {
-                            errors.Add(string.Format(COBieResources.Warning_CategoryInsertFailed, bic, e));
+                            errors.Add(string.Format(COBieResources.Warning_BindFailed, e));
                         }
                     }
-                    
-					//build bindings
-					Binding typeBinding;
-					if (pMap.IsInstance)
-					{
-						typeBinding = doc.Application.Create.NewInstanceBinding(categorySet);
-					}
-					else
-					{
-						typeBinding = doc.Application.Create.NewTypeBinding(categorySet);
-					}
-
-                    //perform insert
-                    try
-                    {
-                        // INVALID places the parameter in no specific parameter group.
-                        doc.ParameterBindings.Insert(definition, typeBinding, BuiltInParameterGroup.INVALID);
-                    }
-                    catch (Exception e)
-                    {
-                        errors.Add(string.Format(COBieResources.Warning_BindFailed, e));
-                    }
+                    trans.Commit();
+				}
+			}
+			finally
+			{
+				//reset sffn
+				try
+				{
+					doc.Application.SharedParametersFilename = oldSffn;
+					doc.Application.OpenSharedParameterFile();
                 }
-                trans.Commit();
+                catch (Exception e)
+                {
+                    throw new Exception(string.Format(COBieResources.Warning_SharedParameterResetFailed, e.Message), e);
+				}
 			}
 
 			// The transaction is already committed, so bindings that succeeded stay in the model
@@ -238,17 +254,6 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             {
 				throw new Exception(string.Format(COBieResources.Error_ParameterBindingFailed, string.Join(Environment.NewLine, errors)));
             }
-
-			//reset sffn
-			try
-			{
-				doc.Application.SharedParametersFilename = oldSffn;
-				doc.Application.OpenSharedParameterFile();
-            }
-            catch (Exception e)
-            {
-                throw new Exception(string.Format(COBieResources.Warning_SharedParameterResetFailed, e.Message), e);
-			}
 		}
 
 		/// <summary>
@@ -460,7 +465,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 						foreach(var bic in m.BICategories.Select(x => (BuiltInCategory)x))
                         {
 							var cat = doc.Settings.Categories.get_Item(bic);
-							if(cat != null && !binding.Categories.Contains(cat))
+							if(cat != null && cat.AllowsBoundParameters && !binding.Categories.Contains(cat))
                             {
 								binding.Categories.Insert(cat);
 								toReinsert = true;

@@ -107,7 +107,8 @@ namespace BIT.Tests.COBieRevit
             foreach (var field in fields.AllFields)
             {
                 bool wanted = field.SheetType == CobieSheets.All || field.FieldType == ColumnTypes.Name && field.SheetType != CobieSheets.Facility && field.SheetType != CobieSheets.System
-                    || field.SheetType == CobieSheets.Component && field.FieldType == ColumnTypes.Space;
+                    || field.SheetType == CobieSheets.Component && field.FieldType == ColumnTypes.Space
+                    || field.SheetType == CobieSheets.Type && field.FieldType == ColumnTypes.Manufacturer;
                 field.SetAll = wanted;
                 field.SetNone = !wanted;
             }
@@ -131,6 +132,8 @@ namespace BIT.Tests.COBieRevit
             Assert.Equal(door.FromRoom.LookupParameter("COBie.Space.Name").AsString(), door.LookupParameter("COBie.Component.Space").AsString());
             Assert.Equal("Ground floor", ground.LookupParameter("COBie.Floor.Name").AsString());
             Assert.Equal("Level 1", first.LookupParameter("COBie.Floor.Name").AsString());
+            // The door type has no manufacturer of its own, so its COBie manufacturer stays blank.
+            Assert.Equal("", doorType.LookupParameter("COBie.Type.Manufacturer").AsString());
         }
 
         [Theory]

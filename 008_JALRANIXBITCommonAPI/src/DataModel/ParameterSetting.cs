@@ -66,7 +66,7 @@ namespace JALRANIX.BIT.Common.API.DataModel
                 // registered, or the text is not a number.
                 if (DisplayUnit == null
                     || ServiceContainer.UnitConverter == null
-                    || !double.TryParse(DefaultValue, out double defaultValue))
+                    || !double.TryParse(DefaultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double defaultValue))
                 {
                     return DefaultValue;
                 }
@@ -79,7 +79,7 @@ namespace JALRANIX.BIT.Common.API.DataModel
             {
                 if (DisplayUnit == null
                    || ServiceContainer.UnitConverter == null
-                   || !double.TryParse(value, out double defaultValue))
+                   || !double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double defaultValue))
                 {
                     // Input that cannot be converted is stored as entered and still passes through
                     // DefaultValue's validation, which may throw.
@@ -100,7 +100,7 @@ namespace JALRANIX.BIT.Common.API.DataModel
             {
                 if (DisplayUnit != null
                     && ServiceContainer.UnitConverter != null
-                    && double.TryParse(Value, out double value))
+                    && double.TryParse(Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
                 {
                     return ServiceContainer.UnitConverter.ConvertFromDbUnits(value, DisplayUnit).ToString(CultureInfo.InvariantCulture);
                 }
@@ -111,7 +111,7 @@ namespace JALRANIX.BIT.Common.API.DataModel
             {
                 if (DisplayUnit == null
                     || ServiceContainer.UnitConverter == null
-                    || !double.TryParse(value, out double dbValue))
+                    || !double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dbValue))
                 {
                     Value = value;
                     return;

@@ -175,24 +175,30 @@ namespace BIT.Tests.CommonRevit
             }
         }
 
+        /// <summary>The shown and the stored text are invariant, on a comma-decimal machine too.</summary>
         [Fact]
         public void ALengthIsShownInTheChosenUnitAndStoredInInternalUnits()
         {
             var meters = new DisplayUnitService().GetValidDisplayUnits(SpecTypeId.Length.TypeId).Single(x => x.EnumValue == UnitTypeId.Meters.TypeId);
             var setting = new ParameterSetting(new SharedParameterData(NameId, "Clear Height", new SharedParameterGroupData("Rooms"), ParameterTypes.Number, ParameterGroups.PG_DATA, SpecTypeId.Length.TypeId));
             var before = ServiceContainer.UnitConverter;
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
             ServiceContainer.UnitConverter = new UnitConverter();
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
                 setting.DisplayUnit = meters;
                 setting.ValueDisplay = "3.048";
+                setting.DefaultValue = "12.5";
 
                 Assert.Equal(10, double.Parse(setting.Value, System.Globalization.CultureInfo.InvariantCulture), 6);
                 Assert.Equal(3.048, double.Parse(setting.ValueDisplay, System.Globalization.CultureInfo.InvariantCulture), 6);
+                Assert.Equal(3.81, double.Parse(setting.DefaultValueDisplay, System.Globalization.CultureInfo.InvariantCulture), 6);
             }
             finally
             {
                 ServiceContainer.UnitConverter = before;
+                System.Globalization.CultureInfo.CurrentCulture = culture;
             }
         }
     }

@@ -48,9 +48,12 @@ namespace JALRANIX.BIT.Common.Core.UI
                 {
                     tmr.Stop();
                     tmr.Dispose();
-                    BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbRecent, true);
-                    BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPublic, true);
-                    BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPrivate, true);
+                    Dispatcher.BeginInvoke(new System.Action(() =>
+                    {
+                        BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbRecent, true);
+                        BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPublic, true);
+                        BehaviorSelectOnMouseUp.SetShouldSelectItemOnMouseUp(LbPrivate, true);
+                    }));
                 };
                 tmr.Start();
             };

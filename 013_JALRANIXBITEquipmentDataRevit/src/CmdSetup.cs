@@ -156,11 +156,12 @@ namespace JALRANIX.BIT.EquipmentData.Revit
             {
                 return Result.Cancelled;
             }
+            Dlg_Progress progressDialog = null;
             try
             {
-                var progressDialog = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_ED_Short));
+                progressDialog = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_ED_Short));
                 // Progress events from the setup service go straight to the progress dialog. The
-                // dialog is shown before the checks below, so it stays open if one of them throws.
+                // dialog is shown before the checks below and is closed again if one of them throws.
                 familySetupService.ProgressChanged += (percent, description) => progressDialog.UpdateProgress(percent, description);
                 progressDialog.Show();
 
@@ -200,6 +201,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit
             }
             catch (Exception ex)
             {
+                progressDialog?.Close();
                 AutodeskMessagebox.Show(
                     CommonResources.Application_Title_ED_Short,
                     EquipmentDataResources.Error_FamilySetupFailed_Title,

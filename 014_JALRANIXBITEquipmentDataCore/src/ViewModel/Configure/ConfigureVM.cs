@@ -208,6 +208,7 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Configure
                 if (CurrentConfig.SelectedSystem is not null)
                     SetCurrentWorksheet(CurrentConfig.SelectedSystem.Title);
 
+                _otherParametersVM.Parameters.Clear();
                 foreach (var parameterSetting in CurrentConfig.OtherParameters)
                 {
                     // Only number parameters get unit options. The stored display unit is matched

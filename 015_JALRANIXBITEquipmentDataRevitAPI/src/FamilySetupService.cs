@@ -134,95 +134,107 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
                 doc = _revitApp.OpenDocumentFile(family.FilePath);
             }
 
-            if (!doc.IsFamilyDocument)
+            try
             {
-                throw new InvalidOperationException(EquipmentDataResources.Error_DocumentNotFamily);
-            }
-            
-            var binds = new List<ParameterSetting>();
-            
-            using (var trans = new Transaction(doc, EquipmentDataResources.TransactionName_ConfigureParameters))
-            {
-                trans.Start();
-
-                // Only unbound parameters are queued, so binding is not attempted twice for a
-                // parameter the family already has.
-                if (!_sharedParameterBindingService.FamilyHasBoundParameter(doc, config.SubcategoryParameter))
+                if (!doc.IsFamilyDocument)
                 {
-                    binds.Add(new ParameterSetting(config.SubcategoryParameter)
-                    {
-                        Instance = config.SubCategoryParameterIsInstance,
-                        RevitParameterGroup = config.SubcategoryGroup
-                    });
+                    throw new InvalidOperationException(EquipmentDataResources.Error_DocumentNotFamily);
                 }
-
-                var otherParametersList = otherParameters.ToList();
-                // Settings are grouped by parameter id because the same parameter repeats once per
-                // type. Each is bound once, and the subcategory parameter already queued above is
-                // skipped.
-                foreach (var ps in otherParametersList
-                                   .GroupBy(x => x.ParameterSetting.Parameter.Id)
-                                   .Select(x => x.First())
-                                   .Where(x => binds.All(y => y.Parameter.Id != x.ParameterSetting.Parameter.Id) && !_sharedParameterBindingService.FamilyHasBoundParameter(doc, x.ParameterSetting.Parameter)))
+            
+                var binds = new List<ParameterSetting>();
+            
+                using (var trans = new Transaction(doc, EquipmentDataResources.TransactionName_ConfigureParameters))
                 {
-                    binds.Add(ps.ParameterSetting);
-                }
+                    trans.Start();
 
-                // Binding must happen before the type loop, since get_Parameter below needs the
-                // parameters to exist in the family.
-                _sharedParameterBindingService.BindToFamily(doc, definitionFile, binds);
-                
-                // The current type is remembered because the loop switches CurrentType to write
-                // each type's values. It is restored after the loop so the document ends on the
-                // type it started on.
-                var current = doc.FamilyManager.CurrentType;
-                
-                foreach (FamilyType familyType in doc.FamilyManager.Types)
-                {
-                    var fp = doc.FamilyManager.get_Parameter(config.SubcategoryParameter.Id);
-                    // Family parameter values are written to whichever type is current, so this
-                    // switch decides which type receives the values.
-                    doc.FamilyManager.CurrentType = familyType;
-                    string value;
-
-                    switch (config.SubcategoryUseType)
+                    // Only unbound parameters are queued, so binding is not attempted twice for a
+                    // parameter the family already has.
+                    if (!_sharedParameterBindingService.FamilyHasBoundParameter(doc, config.SubcategoryParameter))
                     {
-                        case ClassificationValueUseTypes.Key:
-                            value = subcategoryValue.Key;
-                            break;
-                        case ClassificationValueUseTypes.Description:
-                            value = subcategoryValue.Description;
-                            break;
-                        case ClassificationValueUseTypes.Both:
-                            // Key and description joined by the configured separator, e.g. key
-                            // "21", separator " - " and description "Pumps" give "21 - Pumps".
-                            value = $"{subcategoryValue.Key}{config.ConcatenationString}{subcategoryValue.Description}";
-                            break;
-                        default:
-                            throw new ArgumentOutOfRangeException();
+                        binds.Add(new ParameterSetting(config.SubcategoryParameter)
+                        {
+                            Instance = config.SubCategoryParameterIsInstance,
+                            RevitParameterGroup = config.SubcategoryGroup
+                        });
                     }
 
-                    ParameterUtilities.SetFamilyParameter(doc, fp, value);
-
-                    // Empty values are skipped so existing values in the family are not
-                    // overwritten with blanks.
-                    foreach (var ps in otherParametersList.Where(x => x.TypeName == familyType.Name && !string.IsNullOrEmpty(x.ParameterSetting.Value)))
+                    var otherParametersList = otherParameters.ToList();
+                    // Settings are grouped by parameter id because the same parameter repeats once per
+                    // type. Each is bound once, and the subcategory parameter already queued above is
+                    // skipped.
+                    foreach (var ps in otherParametersList
+                                       .GroupBy(x => x.ParameterSetting.Parameter.Id)
+                                       .Select(x => x.First())
+                                       .Where(x => binds.All(y => y.Parameter.Id != x.ParameterSetting.Parameter.Id) && !_sharedParameterBindingService.FamilyHasBoundParameter(doc, x.ParameterSetting.Parameter)))
                     {
-                        fp = doc.FamilyManager.get_Parameter(ps.ParameterSetting.Parameter.Id);
-                        ParameterUtilities.SetFamilyParameter(doc, fp, ps.ParameterSetting.Value);
+                        binds.Add(ps.ParameterSetting);
                     }
-                }
+
+                    // Binding must happen before the type loop, since get_Parameter below needs the
+                    // parameters to exist in the family.
+                    _sharedParameterBindingService.BindToFamily(doc, definitionFile, binds);
                 
-                doc.FamilyManager.CurrentType = current;
+                    // The current type is remembered because the loop switches CurrentType to write
+                    // each type's values. It is restored after the loop so the document ends on the
+                    // type it started on.
+                    var current = doc.FamilyManager.CurrentType;
+                
+                    foreach (FamilyType familyType in doc.FamilyManager.Types)
+                    {
+                        var fp = doc.FamilyManager.get_Parameter(config.SubcategoryParameter.Id);
+                        // Family parameter values are written to whichever type is current, so this
+                        // switch decides which type receives the values.
+                        doc.FamilyManager.CurrentType = familyType;
+                        string value;
 
-                trans.Commit();
+                        switch (config.SubcategoryUseType)
+                        {
+                            case ClassificationValueUseTypes.Key:
+                                value = subcategoryValue.Key;
+                                break;
+                            case ClassificationValueUseTypes.Description:
+                                value = subcategoryValue.Description;
+                                break;
+                            case ClassificationValueUseTypes.Both:
+                                // Key and description joined by the configured separator, e.g. key
+                                // "21", separator " - " and description "Pumps" give "21 - Pumps".
+                                value = $"{subcategoryValue.Key}{config.ConcatenationString}{subcategoryValue.Description}";
+                                break;
+                            default:
+                                throw new ArgumentOutOfRangeException();
+                        }
+
+                        ParameterUtilities.SetFamilyParameter(doc, fp, value);
+
+                        // Empty values are skipped so existing values in the family are not
+                        // overwritten with blanks.
+                        foreach (var ps in otherParametersList.Where(x => x.TypeName == familyType.Name && !string.IsNullOrEmpty(x.ParameterSetting.Value)))
+                        {
+                            fp = doc.FamilyManager.get_Parameter(ps.ParameterSetting.Parameter.Id);
+                            ParameterUtilities.SetFamilyParameter(doc, fp, ps.ParameterSetting.Value);
+                        }
+                    }
+                
+                    doc.FamilyManager.CurrentType = current;
+
+                    trans.Commit();
+                }
+
+                // The config path is written after the parameter transaction is committed; the
+                // repository runs its own named transaction.
+                IXSManagerRepository repository = new XSManagerRepository();
+                var repo = new DBPathRepositoryExtensible(doc, SoftwareTitles.BuildingIt, repository);
+                repo.StoreValue(config.FilePath);
             }
+            catch
+            {
+                if (wasClosed)
+                {
+                    doc.Close(false);
+                }
 
-            // The config path is written after the parameter transaction is committed; the
-            // repository runs its own named transaction.
-            IXSManagerRepository repository = new XSManagerRepository();
-            var repo = new DBPathRepositoryExtensible(doc, SoftwareTitles.BuildingIt, repository);
-            repo.StoreValue(config.FilePath);
+                throw;
+            }
 
             // Preserve open documents.
             if (wasClosed)

@@ -268,6 +268,7 @@ namespace BIT.Tests.EquipmentData
 
                 Assert.Contains(MakerId, Assert.Single(errors).Value.Message);
                 Assert.Equal(before, File.ReadAllText(families[0].FilePath));
+                Assert.Empty(app.Documents.Cast<Document>());
                 // The warning that CmdSetup shows, from the same text and list, names the family and the parameter.
                 string message = string.Format(EquipmentDataResources.Error_FamilyProcessingFailed_Description,
                     string.Join("\n", errors.Select(x => x.Key.Name + " - " + x.Value.Message)));

@@ -38,16 +38,17 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
                     var parsedInt = int.TryParse(valStr, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out var valInt);
                     if (!parsedInt)
                         return MCResources.Warning_Converters_ConfigError;
-                    // Integer and numeric values come back as the original text, not reformatted;
-                    // parsing only validates them.
+                    // Integer values come back as the original text, not reformatted; parsing
+                    // only validates them.
                     return valStr;
                 case Enums.ValidationTypes.None:
                     return valStr;
                 case Enums.ValidationTypes.Numeric:
+                    // Numeric values are shown in the current culture, which ConvertBack reads.
                     var parsedNum = double.TryParse(valStr, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out var valNum);
                     if (!parsedNum)
                         return MCResources.Warning_Converters_ConfigError;
-                    return valStr;
+                    return valNum.ToString(CultureInfo.CurrentCulture);
                 default:
                     break;
             }
@@ -100,7 +101,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Converters
                     var parsedNum = double.TryParse(valStr, System.Globalization.NumberStyles.Any, CultureInfo.CurrentCulture, out var valNum);
                     if (!parsedNum)
                         return MCResources.Warning_Converters_ConversionError;
-                    return valStr;
+                    return valNum.ToString(CultureInfo.InvariantCulture);
                 default:
                     break;
             }

@@ -324,6 +324,8 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
             // Set through the property so the copy's sort descriptions are rebuilt to match.
             newResult.ShowCountColumn = ShowCountColumn;
             newResult.ShowValues = ShowValues;
+            newResult.NonCountedItemsListMode = NonCountedItemsListMode;
+            newResult.ValueSorting = ValueSorting;
 
             foreach (var item in ListItems)
             {

@@ -143,14 +143,17 @@ namespace BIT.Tests.ModelChecker
         {
             var service = new ReportRunService(new CheckSetService(new PreBuiltOptionsService()));
             var run = NewRun();
+            // A model whose report holds no headings reads back too.
+            run.FileResults.Add(new FileReport(new CheckSet { LastUpdate = run.RunDate }, @"C:\Models\Empty.rvt"));
 
             var read = service.ReadStorage(service.GetStorageValue(run));
 
             Assert.Equal(run.RunDate, read.RunDate);
-            var file = read.FileResults.Single();
+            var file = read.FileResults[0];
             Assert.Equal(1, file.PassCount);
             Assert.Equal(1, file.FailCount);
             Assert.Equal(2, file.GetAllChecks().First().CheckResult.ListItems.Count);
+            Assert.Empty(read.FileResults[1].Headings);
         }
 
         [Fact]

@@ -196,8 +196,9 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
 
             // The first child decides the layout. Heading children mean the current layout.
             // Anything else means the older flat layout, where sections sit directly under the
-            // report and are grouped under one made-up heading.
-            if (nd.ChildNodes[0].Name == "Heading")
+            // report and are grouped under one made-up heading. An empty report reads as the
+            // current layout with no headings.
+            if (nd.ChildNodes.Count == 0 || nd.ChildNodes[0].Name == "Heading")
             {
                 foreach (XmlNode h in nd.ChildNodes)
                 {

@@ -256,13 +256,13 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
 		{
 			var HTMLBlob = "Version:0.9\n";
 			HTMLBlob += "StartHTML:0000046\n";
-			var len = standardHTML.Length;
+			// The offsets count UTF-8 bytes; the three header lines take the first 46.
+			var len = System.Text.Encoding.UTF8.GetByteCount(standardHTML) + 46;
 			var EndHtmlVal = len.ToString();
-			do
+			while (EndHtmlVal.Length < 7)
 			{
 				EndHtmlVal = "0" + EndHtmlVal;
 			}
-			while (EndHtmlVal.Length < 7);
 			HTMLBlob += "EndHTML:" + EndHtmlVal + "\n";
 			HTMLBlob += standardHTML;
 			return HTMLBlob;

@@ -376,7 +376,7 @@ namespace JALRANIX.BIT.ModelChecker.API
 				case Enums.Units.Meters:
 					return 0.3048;
 				case Enums.Units.Decimenters:
-					return 0.03048;
+					return 3.048;
 				case Enums.Units.SquareFeet:
 					return 1;
 				case Enums.Units.SquareInches:
@@ -410,9 +410,9 @@ namespace JALRANIX.BIT.ModelChecker.API
 				case Enums.Units.Degrees:
 					return 1;
 				case Enums.Units.Radians:
-					return 57.2958;
+					return Math.PI / 180;
 				case Enums.Units.Grads:
-					return 0.9;
+					return 400.0 / 360;
 			}
 			return 1;
 		}
@@ -425,8 +425,8 @@ namespace JALRANIX.BIT.ModelChecker.API
 			
 			var signIsNegative = decimalFeet < 0;
 			// Convert.ToInt32 rounds to the nearest integer, with halves going to the even one, so
-			// this can land one foot past the value. Line 408 steps it back toward zero. For 2.75
-			// it gives 3, corrected to 2, leaving 9 inches.
+			// this can land one foot past the value. The branch below steps it back toward zero.
+			// For 2.75 it gives 3, corrected to 2, leaving 9 inches.
 			var truncatedFeet = Convert.ToInt32(decimalFeet);
 			if (Math.Abs(Math.Abs(decimalFeet) - Math.Abs(truncatedFeet)) < 0.001)
 			{
@@ -442,15 +442,16 @@ namespace JALRANIX.BIT.ModelChecker.API
 				inchPortion = FractionalInches((Math.Abs(decimalFeet) - Math.Abs(feetPortion)) * 12);
 			}
 
-			// FractionalInches can round up to a full 12 inches, so that is carried into the feet.
+			// FractionalInches can round up to a full 12 inches, so that is carried into the feet,
+			// away from zero.
 			// For 2.998 ft: 2 ft and 11.976 in, which rounds to "12" and prints as 3'-0".
 			if (inchPortion == "12")
 			{
-				feetPortion++;
+				feetPortion += signIsNegative ? -1 : 1;
 				inchPortion = "0";
 			}
 
-			return feetPortion + "'-" + inchPortion + "\"";
+			return (signIsNegative && feetPortion == 0 && inchPortion != "0" ? "-" : "") + feetPortion + "'-" + inchPortion + "\"";
 		}
 
 		[Localizable(false), NotNull]

@@ -180,6 +180,15 @@ namespace BIT.Tests.ModelChecker
             Assert.Equal(2, file.ReportCount);
         }
 
+        [Fact]
+        public void LengthsAndAnglesConvertByTheirUnitsAndANegativeLengthKeepsItsSign()
+        {
+            Assert.Equal(10, UnitConverter.ConvertToDbUnits(30.48, Units.Decimenters), 6);
+            Assert.Equal(Math.PI, UnitConverter.ConvertFromDbUnits(180, Units.Radians), 6);
+            Assert.Equal(200, UnitConverter.ConvertFromDbUnits(180, Units.Grads), 6);
+            Assert.Equal("-0'-6\"", UnitConverter.GetFormattedValue(-0.5, UnitTypes.Imperial));
+        }
+
         private static string MCResourcesUpgradedName() => JALRANIX.BIT.ModelChecker.API.Localization.MCResources.DefaultText_UpgradedCheckName;
     }
 }

@@ -210,8 +210,8 @@ namespace JALRANIX.BIT.ModelChecker.Configurator {
                                 else {
                                     // theS was a sub-section
                                     theS.Parent.SubSections.Insert(theS.Parent.SubSections.IndexOf(theS), sourceS);
-                                    // Only Parent is reassigned here. Heading keeps whatever value
-                                    // the source already had.
+                                    // Heading and Parent are reassigned to match the target.
+                                    sourceS.Heading = theS.Heading;
                                     sourceS.Parent = theS.Parent;
                                     theS.Parent.IsExpanded = true;
                                 }

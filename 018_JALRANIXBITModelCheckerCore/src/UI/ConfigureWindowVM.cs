@@ -174,10 +174,9 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
                 }
 
                 var doc = new XmlDocument();
-                // Parse errors here are outside the try below, so malformed XML escapes Open.
-                doc.LoadXml(data_XML);
                 try
                 {
+                    doc.LoadXml(data_XML);
                     CheckSet = _checkSetService.GetCheckSet(doc);
                     CheckSet.FilePath = openVm.SelectedDb.FilePath;
                     // Without a stored date, the file's last write time is used as the update
@@ -219,7 +218,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
                 return;
             }
 
-            // CancelWindowClose is ignored here. Only Finish acts on it.
+            // CancelWindowClose is ignored here. Finish and CheckDirty act on it.
             SaveCheckSet?.Invoke(new SaveCheckSetArguments()
             {
                 CancelWindowClose = false,
@@ -252,7 +251,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 
         /// <summary>
         /// Returns true when the caller may go on, meaning nothing is loaded, nothing changed, or
-        /// the user saved or discarded. Returns false on invalid fields or cancel.
+        /// the user saved or discarded. Returns false on invalid fields, cancel or a failed save.
         /// </summary>
         public bool CheckDirty()
         {
@@ -282,10 +281,15 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
             switch (result)
             {
                 case AutodeskMessagebox.AutodeskMessageboxResults.Button1:
-                    // Save only raises the event. The return is true even if the handler fails to
-                    // save.
-                    this.Save();
-                    return true;
+                    // A handler sets CancelWindowClose after a failed save, which keeps the
+                    // current check set.
+                    var saveArgs = new SaveCheckSetArguments()
+                    {
+                        CancelWindowClose = false,
+                        CheckSet = _checkSet
+                    };
+                    SaveCheckSet?.Invoke(saveArgs);
+                    return !saveArgs.CancelWindowClose;
 
                 case AutodeskMessagebox.AutodeskMessageboxResults.Button2:
                     return true;

@@ -62,10 +62,10 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
                 if (y.Location is LocationCurve lcY)
                 {
                     SetComparisonResult res = lc.Curve.Intersect(lcY.Curve);
-                    // Overlap alone also holds for partly shared curves, so the length check
-                    // (within 0.01 internal units) keeps only curves of practically the same
-                    // extent.
-                    return (Math.Abs(lc.Curve.Length - lcY.Curve.Length) < 0.01 && res == SetComparisonResult.Overlap);
+                    // Identical curves report Equal. Overlap also holds for partly shared curves,
+                    // so the length check (within 0.01 internal units) keeps only curves of
+                    // practically the same extent.
+                    return (Math.Abs(lc.Curve.Length - lcY.Curve.Length) < 0.01 && (res == SetComparisonResult.Overlap || res == SetComparisonResult.Equal));
                 }
             }
             else if (x.Location is LocationPoint && y.Location is LocationPoint)
@@ -138,9 +138,13 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
                 #region same boundary check
                 SpatialElementBoundaryOptions areOpts = new SpatialElementBoundaryOptions();
                 // Only the first boundary loop is compared; a spatial element with no boundary
-                // loops makes indexing [0] throw.
-                IList<BoundarySegment> bdXyz = spRmX.GetBoundarySegments(areOpts)[0];
-                IList<BoundarySegment> bdXyz2 = spRmY.GetBoundarySegments(areOpts)[0];
+                // loops is not treated as a duplicate.
+                IList<IList<BoundarySegment>> loopsX = spRmX.GetBoundarySegments(areOpts);
+                IList<IList<BoundarySegment>> loopsY = spRmY.GetBoundarySegments(areOpts);
+                if (loopsX.Count == 0 || loopsY.Count == 0)
+                    return false;
+                IList<BoundarySegment> bdXyz = loopsX[0];
+                IList<BoundarySegment> bdXyz2 = loopsY[0];
                 // Every segment of X needs an overlapping segment in Y, but Y may have extra
                 // segments, so the check is one-directional.
                 foreach (var segA in bdXyz)

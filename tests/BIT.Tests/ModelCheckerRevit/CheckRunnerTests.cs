@@ -111,7 +111,10 @@ namespace BIT.Tests.ModelCheckerRevit
                 var deskType = Symbol(BuiltInCategory.OST_Furniture);
                 var desks = new[] { new XYZ(1, 12, 0), new XYZ(11, 2, 0), new XYZ(5, 5, 0), new XYZ(5, 5, 0), new XYZ(20, 30, 0) }
                     .Select(p => doc.AddElement(new FamilyInstance(deskType) { Location = new LocationPoint(p) })).ToList();
-                duplicates = new[] { desks[2].Id.IntegerValue, desks[3].Id.IntegerValue };
+                // Benches laid on the very same line are duplicates too; one on a line beside them is not.
+                var benches = new[] { (0, 0, 10, 0), (0, 0, 10, 0), (0, 5, 10, 5) }
+                    .Select(l => doc.AddElement(new FamilyInstance(deskType) { Location = new LocationCurve(Line.CreateBound(new XYZ(l.Item1, l.Item2, 0), new XYZ(l.Item3, l.Item4, 0))) })).ToList();
+                duplicates = new[] { desks[2].Id.IntegerValue, desks[3].Id.IntegerValue, benches[0].Id.IntegerValue, benches[1].Id.IntegerValue };
                 doc.AddElement(new ViewPlan { Name = "Level 1" }).HideElements(desks.Take(3).Select(x => x.Id).ToList());
                 doc.AddElement(new ViewPlan { Name = "Level 2" }).HideElements(new[] { desks[4].Id });
                 t.Commit();

@@ -98,9 +98,9 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
                 catch (Exception ex)
                 {
                     _log.LogLine($"Error running check set {checkSetRun.CheckSetPath} for model {model.ModelPath}: {ex}");
-                    // Returning here skips the remaining check sets and also skips the close
-                    // below, so a document opened for this run is left open.
-                    return;
+                    // Breaking here skips the remaining check sets but still reaches the close
+                    // below, so a document opened for this run is not left open.
+                    break;
                 }
             }
 

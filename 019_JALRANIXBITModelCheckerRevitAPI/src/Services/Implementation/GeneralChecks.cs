@@ -303,21 +303,29 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation {
             // Attach the handler only for the edit and save of this family so its warnings are
             // dismissed without prompting. It is detached again after closing.
             f.Document.Application.FailuresProcessing += Application_FailuresProcessing;
-            var familyDoc = f.Document.EditFamily(f);
-            // The file-time suffix keeps each temporary save under a new name, so it does not
-            // collide with earlier saves of a family with the same name.
-            var path = Path.Combine(Path.GetTempPath(), f.Name + DateTime.Now.ToFileTime() + ".rfa");
-            familyDoc.SaveAs(ModelPathUtils.ConvertUserVisiblePathToModelPath(path),
-                new SaveAsOptions { OverwriteExistingFile = true });
-            var file = new FileInfo(path);
-            // 1024 bytes per KB. For example, 2,560 bytes gives 2.5.
-            double sizeInKb = file.Length / 1024d;
-            // Close without saving before deleting, so the temporary file is no longer held by the
-            // family document.
-            familyDoc.Close(false);
-            f.Document.Application.FailuresProcessing -= Application_FailuresProcessing;
-            File.Delete(path);
-            return sizeInKb;
+            Document familyDoc = null;
+            string path = null;
+            try {
+                familyDoc = f.Document.EditFamily(f);
+                // The file-time suffix keeps each temporary save under a new name, so it does not
+                // collide with earlier saves of a family with the same name.
+                path = Path.Combine(Path.GetTempPath(), f.Name + DateTime.Now.ToFileTime() + ".rfa");
+                familyDoc.SaveAs(ModelPathUtils.ConvertUserVisiblePathToModelPath(path),
+                    new SaveAsOptions { OverwriteExistingFile = true });
+                var file = new FileInfo(path);
+                // 1024 bytes per KB. For example, 2,560 bytes gives 2.5.
+                double sizeInKb = file.Length / 1024d;
+                return sizeInKb;
+            }
+            finally {
+                // Close without saving before deleting, so the temporary file is no longer held by the
+                // family document.
+                familyDoc?.Close(false);
+                f.Document.Application.FailuresProcessing -= Application_FailuresProcessing;
+                if (path != null && File.Exists(path)) {
+                    File.Delete(path);
+                }
+            }
         }
 
         private void Application_FailuresProcessing(object sender, FailuresProcessingEventArgs e) {

@@ -58,6 +58,8 @@ public class ReportRunRepository : IReportRunRepository
 	{
 		// Only one report is kept, in the "LastReport" field, so the result holds at most one run.
 		string storageValue = _xsManager.GetFieldData("LastReport");
+		if (string.IsNullOrEmpty(storageValue))
+			return new List<ReportRun>();
 
 		try
 		{

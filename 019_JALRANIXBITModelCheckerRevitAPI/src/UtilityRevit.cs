@@ -297,7 +297,8 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
 
         /// <summary>
         /// Reads a .NET property of the element by reflection: returns null when no property has
-        /// that name and an empty string when the lookup throws, e.g. an AmbiguousMatchException.
+        /// that name or its value is null, and an empty string when the lookup throws, e.g. an
+        /// AmbiguousMatchException.
         /// </summary>
         [CanBeNull]
         public static string GetApiParameterValue(
@@ -326,7 +327,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
                 return null;
             }
 
-            var paramValue = thePropInfo.GetValue(e, null).ToString();
+            var paramValue = thePropInfo.GetValue(e, null)?.ToString();
             return paramValue;
         }
         /// <summary>

@@ -62,7 +62,8 @@ namespace JALRANIX.BIT.StandardizedData.Core.UI
         {
             // Passing null arguments works only because Exec_Finish ignores its sender and event
             // args.
-            Exec_Finish(null, null);
+            if (_vm.CanFinish())
+                Exec_Finish(null, null);
         }
     }
 }

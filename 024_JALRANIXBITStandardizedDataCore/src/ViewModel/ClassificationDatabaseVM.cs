@@ -456,9 +456,18 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
                 return new List<Exception>{new Exception( string.Format( CMResources.Error_DBLoad_ExcelRead, DB.Title ), ex )};
             }
 
-            // This call is outside any try, so its exceptions reach the caller. Reload catches
+            // Exceptions from this call reach the caller once Loading is cleared. Reload catches
             // them and shows an error.
-            ExcelParseResult result = await _systemExtractor.GetSystemGroups( excelFile ).ConfigureAwait( true );
+            ExcelParseResult result;
+            try
+            {
+                result = await _systemExtractor.GetSystemGroups( excelFile ).ConfigureAwait( true );
+            }
+            catch
+            {
+                Loading = false;
+                throw;
+            }
 
             Loading = false;
 
@@ -665,10 +674,17 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
 
         private async void InternalLoad()
         {
-            List<Exception> exceptions = (await LoadSystemGroups()).ToList();
+            try
+            {
+                List<Exception> exceptions = (await LoadSystemGroups()).ToList();
 
-            if (exceptions.Any())
-                _notifyService.ShowErrors( CMResources.Warning_LoadExcelPartialError, exceptions.ToList() );
+                if (exceptions.Any())
+                    _notifyService.ShowErrors( CMResources.Warning_LoadExcelPartialError, exceptions.ToList() );
+            }
+            catch (Exception error)
+            {
+                _notifyService.ShowErrors( "There was an unknown error loading the database '" + DB.Title + "'.", new List<Exception>{error} );
+            }
         }
 
         private void Browse()

@@ -395,8 +395,10 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
 
             foreach (var localPath in _settings.LocalDbFolders.Where(x => !string.IsNullOrWhiteSpace(x)))
             {
-                // Only the top level of each folder is searched. A missing or inaccessible folder
-                // throws out of this method, including from the constructor.
+                // Only the top level of each folder is searched. A missing or unreachable folder
+                // is skipped.
+                if (!Directory.Exists(localPath)) continue;
+
                 foreach (var file in Directory.GetFiles(localPath, "*.xlsx"))
                 {
                     var info = new FileInfo(file);

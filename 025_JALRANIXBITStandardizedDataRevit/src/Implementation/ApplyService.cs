@@ -74,7 +74,8 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 					}
 					else
 					{
-						eType.Name = entry.Key;
+						try { eType.Name = entry.Key; }
+						catch (Exception ex) { setErrors.Add(ex); }
 					}
 				}
 				else
@@ -106,7 +107,8 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 						continue;
 					}
 
-					eType.Name = entry.Description;
+					try { eType.Name = entry.Description; }
+					catch (Exception ex) { setErrors.Add(ex); }
 				}
 				else
 				{

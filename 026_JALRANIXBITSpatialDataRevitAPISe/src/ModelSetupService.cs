@@ -52,37 +52,42 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
             var oldSharedParamFile = _revitApp.SharedParametersFilename;
             _revitApp.SharedParametersFilename = config.SharedParameterFile.FilePath;
 
-            var file = _revitApp.OpenSharedParameterFile();
-            // Holds only the categories the config applies to. If neither rooms nor areas apply,
-            // the set stays empty.
-            var categories = new CategorySet();
-            if (config.ApplyToRooms)
+            try
             {
-                categories.Insert(_doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
-            }
+                var file = _revitApp.OpenSharedParameterFile();
+                // Holds only the categories the config applies to. If neither rooms nor areas apply,
+                // the set stays empty.
+                var categories = new CategorySet();
+                if (config.ApplyToRooms)
+                {
+                    categories.Insert(_doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
+                }
 
-            if (config.ApplyToAreas)
+                if (config.ApplyToAreas)
+                {
+                    categories.Insert(_doc.Settings.Categories.get_Item(BuiltInCategory.OST_Areas));
+                }
+
+                // Only parameters the project does not yet bind for these categories are bound. This
+                // keeps existing bindings untouched.
+                var paramsToBind = config.OtherParameters
+                                         .Where(x => !_sharedParameterBindingService.ProjectHasBoundParameter(
+                                                         _doc,
+                                                         GetDefinition(file, x.Parameter.Id),
+                                                         categories))
+                                         .ToList();
+                if (paramsToBind.Any())
+                {
+                    _sharedParameterBindingService.BindToProject(_doc, file, paramsToBind, categories);
+                }
+            }
+            finally
             {
-                categories.Insert(_doc.Settings.Categories.get_Item(BuiltInCategory.OST_Areas));
+                // Restores the previous shared parameter file and reopens it, so the application is
+                // left as it was found.
+                _revitApp.SharedParametersFilename = oldSharedParamFile;
+                _revitApp.OpenSharedParameterFile();
             }
-
-            // Only parameters the project does not yet bind for these categories are bound. This
-            // keeps existing bindings untouched.
-            var paramsToBind = config.OtherParameters
-                                     .Where(x => !_sharedParameterBindingService.ProjectHasBoundParameter(
-                                                     _doc,
-                                                     GetDefinition(file, x.Parameter.Id),
-                                                     categories))
-                                     .ToList();
-            if (paramsToBind.Any())
-            {
-                _sharedParameterBindingService.BindToProject(_doc, file, paramsToBind, categories);
-            }
-
-            // Restores the previous shared parameter file and reopens it, so the application is
-            // left as it was found.
-            _revitApp.SharedParametersFilename = oldSharedParamFile;
-            _revitApp.OpenSharedParameterFile();
         }
 
         /// <summary>
@@ -110,7 +115,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
                 {
                     var parameter = _doc.GetElement(new ElementId(spatialElementData.ElementId))
                                         .get_Parameter(paramSetting.Parameter.Id);
-                    if (!parameter.HasValue)
+                    if (parameter != null && !parameter.HasValue)
                     {
                         ParameterUtilities.SetParameter(parameter, paramSetting.DefaultValue);
                     }

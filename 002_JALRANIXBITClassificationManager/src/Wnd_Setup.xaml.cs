@@ -69,12 +69,13 @@ namespace JALRANIX.BIT.ClassificationManager.Core
         #endregion
 
         /// <summary>
-        /// A selection change in the database list finishes the dialog at once, skipping the
-        /// CanFinish check.
+        /// A selection change in the database list finishes the dialog at once when CanFinish
+        /// allows it.
         /// </summary>
         private void UC_ClassificationDatabaseListSelection_OnSelectionChanged(object sender, System.EventArgs e)
         {
-            Exec_Finish(null, null);
+            if (_vm.CanFinish())
+                Exec_Finish(null, null);
         }
     }
 }

@@ -300,7 +300,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 
         /// <summary>
         /// System.Timers.Timer raises this on a thread-pool thread, so SetSelectOnMouseUp
-        /// subscribers are called off the UI thread.
+        /// subscribers are called off the UI thread and the view hands the call to its Dispatcher.
         /// </summary>
         private void Tmr_Elapsed(object sender, ElapsedEventArgs e)
         {

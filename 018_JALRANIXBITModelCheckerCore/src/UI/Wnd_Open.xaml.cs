@@ -23,7 +23,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 			// Setting DialogResult closes the window, and WPF throws if the window was not opened
 			// with ShowDialog.
 			vm.CloseDialog += result => DialogResult = result;
-            vm.SetSelectOnMouseUp += (sender, select) => SetSelectOnMouseUpBehavior(select);
+            vm.SetSelectOnMouseUp += (sender, select) => Dispatcher.Invoke(() => SetSelectOnMouseUpBehavior(select));
             DataContext = vm;
 		}
 

@@ -67,12 +67,18 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             // project these get an instance binding instead of a type binding, and in a family
             // they are added as instance parameters.
             var instanceParams = parameterGroups.SelectMany(x => x.Parameters).Where(x => x.Instance == true).Select(x => x.Name).Distinct().ToList();
-            TryBindParameters(doc, definitionFile, instanceParams, paramSets);
-            // Revit reads and writes the shared parameter file path application-wide, not per
-            // document, so the user's own path captured above is put back once binding is done. If
-            // this ran before TryBindParameters, the temporary definition file could no longer
-            // serve as the open file while its definitions are bound.
-            TrySetSharedParameterFile(doc.Application, appSharedParameterPath);
+            try
+            {
+                TryBindParameters(doc, definitionFile, instanceParams, paramSets);
+            }
+            finally
+            {
+                // Revit reads and writes the shared parameter file path application-wide, not per
+                // document, so the user's own path captured above is put back once binding is done,
+                // or has failed. If this ran before TryBindParameters, the temporary definition
+                // file could no longer serve as the open file while its definitions are bound.
+                TrySetSharedParameterFile(doc.Application, appSharedParameterPath);
+            }
             try
             {
                 // The temporary file is removed only after the user's path is restored. Failure to
@@ -93,34 +99,39 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
         public void BindParametersFromFile(Document doc, string sharedParametersPath, IXlFile file)
         {
             var originalSharedParameterPath = doc.Application.SharedParametersFilename;
-            DefinitionFile definitionFile;
             try
             {
-                // This changes the application-wide path before the file is opened. If opening
-                // throws, the path stays at sharedParametersPath, because the restore below only
-                // runs on the success path.
-                doc.Application.SharedParametersFilename = sharedParametersPath;
-                definitionFile = doc.Application.OpenSharedParameterFile();
-            }
-            catch (Exception e)
-            {
-                throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText,
-                    string.Format(CMResources.Warning_SharedParameterFailed, e));
-            }
+                DefinitionFile definitionFile;
+                try
+                {
+                    // This changes the application-wide path before the file is opened. The finally
+                    // below restores it, also when opening or binding throws.
+                    doc.Application.SharedParametersFilename = sharedParametersPath;
+                    definitionFile = doc.Application.OpenSharedParameterFile();
+                }
+                catch (Exception e)
+                {
+                    throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText,
+                        string.Format(CMResources.Warning_SharedParameterFailed, e));
+                }
 
-            // OpenSharedParameterFile returns null rather than throwing when the file cannot be
-            // read, so that case is reported with the same warning.
-            if (definitionFile == null)
-            {
-                throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText,
-                    CMResources.Warning_SharedParameterFailed);
-            }
+                // OpenSharedParameterFile returns null rather than throwing when the file cannot be
+                // read, so that case is reported with the same warning.
+                if (definitionFile == null)
+                {
+                    throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText,
+                        CMResources.Warning_SharedParameterFailed);
+                }
 
-            var paramSets = _parameterProvider.GetParametersRequiredBySystems(file);
-            // No names are forced to instance here, so in a project every parameter outside the
-            // Levels and Rooms functions is bound by type.
-            TryBindParameters(doc, definitionFile, new List<string>(), paramSets);
-            TrySetSharedParameterFile(doc.Application, originalSharedParameterPath);
+                var paramSets = _parameterProvider.GetParametersRequiredBySystems(file);
+                // No names are forced to instance here, so in a project every parameter outside the
+                // Levels and Rooms functions is bound by type.
+                TryBindParameters(doc, definitionFile, new List<string>(), paramSets);
+            }
+            finally
+            {
+                TrySetSharedParameterFile(doc.Application, originalSharedParameterPath);
+            }
         }
 
         private void TryBindParameters(Document doc, DefinitionFile df, List<string> forceInstance, Dictionary<SystemFunctions, List<string>> paramSets)

@@ -61,11 +61,16 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
                 ?.Distinct()
                 ?.ToList();
 
-            TryBindParameters(doc, df, instanceParams, paramSets);
-
-            // Restores the user's path before the temporary file is deleted, so the application no
-            // longer points at a file that is gone.
-            TrySetSharedParameterFile(doc.Application, sharedParamsFilePath);
+            try
+            {
+                TryBindParameters(doc, df, instanceParams, paramSets);
+            }
+            finally
+            {
+                // Restores the user's path before the temporary file is deleted, so the application
+                // no longer points at a file that is gone, also when binding throws.
+                TrySetSharedParameterFile(doc.Application, sharedParamsFilePath);
+            }
             // A failed delete is swallowed so that cleanup can never undo a binding that has
             // already been committed.
             try
@@ -89,32 +94,36 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
         {
             var originalPath = doc.Application.SharedParametersFilename;
 
-            DefinitionFile df;
             try
             {
-                // The user's file becomes the active shared parameter file, because the
-                // definitions must come from the file the application has open.
-                doc.Application.SharedParametersFilename = sharedParametersPath;
-                df = doc.Application.OpenSharedParameterFile();
+                DefinitionFile df;
+                try
+                {
+                    // The user's file becomes the active shared parameter file, because the
+                    // definitions must come from the file the application has open.
+                    doc.Application.SharedParametersFilename = sharedParametersPath;
+                    df = doc.Application.OpenSharedParameterFile();
+                }
+                catch (Exception ex)
+                {
+                    throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText, string.Format(CMResources.Warning_SharedParameterFailed, ex));
+                }
+
+                if (df == null)
+                {
+                    throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText, CMResources.Warning_SharedParameterFailed);
+                }
+
+                var paramSets = _parameterProvider.GetParametersRequiredBySystems(file);
+                // An empty list means no parameter is forced to instance binding; the file carries no
+                // instance flags.
+                TryBindParameters(doc, df, new List<string>(), paramSets);
             }
-            catch (Exception ex)
+            finally
             {
-                throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText, string.Format(CMResources.Warning_SharedParameterFailed, ex));
+                // Runs also when opening or binding throws, so the user's file is active again.
+                TrySetSharedParameterFile(doc.Application, originalPath);
             }
-
-            if (df == null)
-            {
-                throw new CMExtendedException(CMResources.Warning_SharedParameterFailedMainText, CMResources.Warning_SharedParameterFailed);
-            }
-
-            var paramSets = _parameterProvider.GetParametersRequiredBySystems(file);
-            // An empty list means no parameter is forced to instance binding; the file carries no
-            // instance flags.
-            TryBindParameters(doc, df, new List<string>(), paramSets);
-
-            // Runs only when binding does not throw; an exception from binding leaves the user's
-            // file active.
-            TrySetSharedParameterFile(doc.Application, originalPath);
         }
 
         /// <summary>

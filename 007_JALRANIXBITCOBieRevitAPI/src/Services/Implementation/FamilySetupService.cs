@@ -230,14 +230,14 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     }
                     else
                     {
-                        return typ.AsString(famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER));
+                        return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER) is FamilyParameter manufacturer ? typ.AsString(manufacturer) : null;
                     }
                 case ColumnTypes.ModelNumber:
-                    return typ.AsString(famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL));
+                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL) is FamilyParameter model ? typ.AsString(model) : null;
                 case ColumnTypes.WarrantyDuration:
-                    return typ.AsString(famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION));
+                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION) is FamilyParameter description ? typ.AsString(description) : null;
                 case ColumnTypes.ReplacementCost:
-                    return typ.AsDouble(famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_COST));
+                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_COST) is FamilyParameter cost ? typ.AsDouble(cost) : null;
                 default:
                     return null;
             }

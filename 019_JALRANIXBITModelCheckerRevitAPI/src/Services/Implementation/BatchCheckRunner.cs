@@ -46,10 +46,10 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
 			foreach (FileCheckSetting item in fileList)
 			{
 				Document revitDoc;
-				bool isAlreadyOpen;
+				bool docOpened;
 				try
 				{
-					revitDoc = UtilityRevit.FindRevitDoc(_revitApp, item.FilePath, out isAlreadyOpen);
+					revitDoc = UtilityRevit.FindRevitDoc(_revitApp, item.FilePath, out docOpened);
 				}
 				catch (Exception ex)
 				{
@@ -62,7 +62,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
 				DocumentCheckRunner docRunner = new DocumentCheckRunner(revitDoc);
 				docRunner.ProgressChanged += progress => ProgressChanged?.Invoke(progress);
 				retVal = docRunner.RunChecks(item.CheckLinks, checkSet, retVal, filesCompleted, fileList.Count);
-				if (isAlreadyOpen)
+				if (docOpened)
 				{
 					revitDoc.Close(false);
 				}

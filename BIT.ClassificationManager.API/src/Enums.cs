@@ -39,7 +39,8 @@ namespace JALRANIX.BIT.ClassificationManager.API
             // The project information, which is the COBie facility
             Type = FacilityCategory,
 
-            // Names that the older Classification Manager's Revit services (003) give the same values
+            // Names that the older Classification Manager's Revit services (BIT.ClassificationManager.Revit.API)
+            // give the same values
             Universal = TypeCategory,
             Project = FacilityCategory
         }
@@ -85,11 +86,12 @@ namespace JALRANIX.BIT.ClassificationManager.API
             // No sheet has it, so no group is made for it
             Family = Invalid,
 
-            // Names that the older Classification Manager views (002) give the same values
+            // Names that the older Classification Manager views (BIT.ClassificationManager.Core) give the same values
             Zone = Facility,
             Unknown = Invalid,
 
-            // Names that the older Classification Manager's Revit services (003) give the same values
+            // Names that the older Classification Manager's Revit services (BIT.ClassificationManager.Revit.API)
+            // give the same values
             None = Contact,
             Project = Facility
         }

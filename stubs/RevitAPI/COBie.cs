@@ -1,8 +1,8 @@
-// Stand-in for the Revit members that the COBie services (007) and views (006) call (RevitAPI.dll):
-// family symbols and instances with their rooms and spaces, MEP systems and their members, spaces,
-// phases, groups, levels' elevations, element ids (unique id, level, group, type), views and
-// schedules copied between documents, category filters, the document's units, linked documents and
-// erasing a schema. Each does its plain work on the in-memory model.
+// Stand-in for the Revit members that the COBie services (BIT.COBie.Revit.API) and views (BIT.COBie.Core) call
+// (RevitAPI.dll): family symbols and instances with their rooms and spaces, MEP systems and their members, spaces,
+// phases, groups, levels' elevations, element ids (unique id, level, group, type), views and schedules copied
+// between documents, category filters, the document's units, linked documents and erasing a schema. Each does its
+// plain work on the in-memory model.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the Revit members that the COBie commands (005) call (RevitAPI.dll, and RevitAPIIFC.dll
+// Stand-in for the Revit members that the COBie commands (BIT.COBie.Revit) call (RevitAPI.dll, and RevitAPIIFC.dll
 // for the IFC GUIDs): the zone manager's 3D preview (3D views with their hidden elements and
 // overrides, view types, floors and floor types with their layers, materials, boundaries and
 // curves, failure handling, transaction groups) and what the export reads (bounding boxes, points

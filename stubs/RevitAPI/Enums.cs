@@ -5,9 +5,9 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
-        // The categories that the COBie services (007) name; the code only names them, so their numbers are
-        // the stand-in's own, unique ones. Those of the first group are also in Standardized Data's list
-        // (branch std), with the same numbers.
+        // The categories that the COBie services (BIT.COBie.Revit.API) name; the code only names them, so their
+        // numbers are the stand-in's own, unique ones. Those of the first group are also in Standardized Data's
+        // list (branch std), with the same numbers.
         OST_CableTrayFitting = -2900005,
         OST_Casework = -2900011,
         OST_ConduitFitting = -2900013,
@@ -101,8 +101,9 @@ namespace Autodesk.Revit.DB
         OST_PipingSystem = -2008043,
         OST_ElectricalCircuit = -2001046,
 
-        // The categories that Standardized Data's binding lists name (025 and 003 CategorySetService) and
-        // its zones; the code only names them, so their numbers are the stand-in's own, unique ones.
+        // The categories that Standardized Data's binding lists name (BIT.StandardizedData.Revit and
+        // BIT.ClassificationManager.Revit.API CategorySetService) and its zones; the code only names them, so
+        // their numbers are the stand-in's own, unique ones.
         OST_AreaSchemeLines = -2900001,
         OST_AreaTags = -2900002,
         OST_AreasTemp = -2900003,
@@ -336,7 +337,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameter
     {
         INVALID = -1,
-        // The parameters that the COBie services (007) read; the numbers are the stand-in's own.
+        // The parameters that the COBie services (BIT.COBie.Revit.API) read; the numbers are the stand-in's own.
         ALL_MODEL_COST = -1900001,
         ALL_MODEL_DESCRIPTION = -1900002,
         ALL_MODEL_MANUFACTURER = -1900003,

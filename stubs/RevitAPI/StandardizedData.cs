@@ -1,6 +1,6 @@
 // Stand-in for Revit's family symbols and instances, MEP systems and HVAC zones (RevitAPI.dll), which
 // Standardized Data tells apart when it writes a classification; an instance's type is its symbol; and
-// the older parameter types, which the Classification Manager (003) maps to their specs.
+// the older parameter types, which the Classification Manager (BIT.ClassificationManager.Revit.API) maps to their specs.
 using System.Linq;
 
 namespace Autodesk.Revit.DB

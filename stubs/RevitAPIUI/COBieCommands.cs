@@ -1,4 +1,4 @@
-// Stand-in for the Revit UI members that the COBie commands (005) call (RevitAPIUI.dll): the built-in
+// Stand-in for the Revit UI members that the COBie commands (BIT.COBie.Revit) call (RevitAPIUI.dll): the built-in
 // Add-Ins tab for the COBie QC panel, the active view, task dialogs with command links (written to
 // the console, closed at once as no one answers them) and the preview control of a view.
 using System;

@@ -6,7 +6,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 {
 	public class CategorySetService : ICategorySetService
 	{
-		// The list of the older Classification Manager's copy (003).
+		// The list of the older Classification Manager's copy (BIT.ClassificationManager.Revit.API).
 		private readonly BuiltInCategory[] _bicTypeBinding = {
 			BuiltInCategory.OST_AreaSchemeLines
 			, BuiltInCategory.OST_AreaTags

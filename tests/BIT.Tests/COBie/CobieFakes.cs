@@ -8,8 +8,8 @@ using JALRANIX.BIT.COBie.API.Services;
 namespace BIT.Tests.COBie
 {
     /// <summary>
-    /// The Revit side that the COBie Revit API (007) gives 004: category ids by OST_ name, the
-    /// model's stored settings and its categories.
+    /// The Revit side that the COBie Revit API (BIT.COBie.Revit.API) gives BIT.COBie.API: category ids by OST_ name,
+    /// the model's stored settings and its categories.
     /// </summary>
     internal class FakeCategories : IBuiltInCategoryService, ICategoryDataService
     {

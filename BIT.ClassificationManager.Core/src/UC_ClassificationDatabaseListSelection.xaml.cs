@@ -89,7 +89,7 @@ namespace JALRANIX.BIT.ClassificationManager.Core
 			if (e.Delta > 0)
 			{
 				// A tolerance absorbs floating-point drift in the offset at the top.
-				if (Math.Abs(scrollViewer.VerticalOffset) <= 0.0001)
+				if (Math.Abs(scrollViewer.VerticalOffset) <= API.Constants.FloatingPointTolerance)
 				{
 					e.Handled = true;
 				}

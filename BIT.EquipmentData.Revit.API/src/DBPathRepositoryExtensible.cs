@@ -1,4 +1,5 @@
 using System;
+using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.Common.API.Services;
@@ -30,7 +31,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
             var manager = _xsManagerRepository.GetXSManager(_doc, _software);
             // Field "ConfigPath" is read from this document's storage for the given software
             // title. The true flag and transaction name are passed through to the manager.
-            var xsResult = manager.GetFieldData("ConfigPath", true, CommonResources.TransactionName_SetExtensible);
+            var xsResult = manager.GetFieldData(Constants.FnConfigPath, true, CommonResources.TransactionName_SetExtensible);
 
             // Null, empty, or a value with no separator is returned unchanged.
             if (string.IsNullOrEmpty(xsResult) || !xsResult.Contains("|"))
@@ -48,7 +49,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
             var manager = _xsManagerRepository.GetXSManager(_doc, _software);
             // The path is stored as given, without a '|' suffix, so reading it back returns it
             // unchanged.
-            manager.SetFieldData("ConfigPath", path, CommonResources.TransactionName_SetConfigPath, CommonResources.TransactionName_SetExtensible);
+            manager.SetFieldData(Constants.FnConfigPath, path, CommonResources.TransactionName_SetConfigPath, CommonResources.TransactionName_SetExtensible);
         }
     }
 }

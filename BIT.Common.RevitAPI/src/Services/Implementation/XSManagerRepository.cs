@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JALRANIX.BIT.Common.API;
 using JALRANIX.BIT.Common.API.Enums;
 using JALRANIX.BIT.Common.API.Localization;
 using Autodesk.Revit.DB;
@@ -58,8 +59,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                 return null;
             // Managers whose document is no longer valid never match. They are skipped, not
             // removed, so a new manager is created for that document.
-            var result = _managers[software].FirstOrDefault(x => x.RevitDoc.IsValidObject && Equals(x.RevitDoc, doc));
-            return result;
+            return _managers[software].FirstOrDefault(x => x.RevitDoc.IsValidObject && Equals(x.RevitDoc, doc));
         }
 
         private XSManager CreateManager(Document doc, SoftwareTitles software)
@@ -79,13 +79,13 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                 case SoftwareTitles.ModelChecker:
                     throw new InvalidOperationException($"Model Checker uses a different implementation of XS");
                 case SoftwareTitles.ClassificationManager:
-                    dataDict.Add("ExcelPath", "The path to the classification database");
+                    dataDict.Add(Constants.FnExcelPath, "The path to the classification database");
                     guid = "8f0d3c52-5b7e-4a61-9c2e-2d4f6a1b7e93";
                     schemaName = "ClassificationManager_XS";
                     xsDescription = "Extensible storage for Classification Manager";
                     break;
                 case SoftwareTitles.EquipmentData:
-                    dataDict.Add("ConfigPath", "The path to the configuration file");
+                    dataDict.Add(Constants.FnConfigPath, "The path to the configuration file");
                     // The GUID is the schema's identity in Revit extensible storage. Changing it
                     // means data stored under the old schema is no longer found.
                     guid = "4e62a2dd-e2fb-471c-88a7-5686cf1928e6";
@@ -93,7 +93,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                     xsDescription = "Extensible storage for Equipment Data";
                     break;
                 case SoftwareTitles.SpatialData:
-                    dataDict.Add("Config", "The configuration data");
+                    dataDict.Add(Constants.FnConfig, "The configuration data");
                     guid = "be53d31c-844b-4e1f-b65d-6191fb2a6700";
                     schemaName = "SpatialData_XS";
                     xsDescription = "Extensible storage for Spatial Data";
@@ -101,7 +101,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                 default:
                     throw new ArgumentOutOfRangeException(nameof(software), software, null);
             }
-            var result = new XSManager(
+            return new XSManager(
                 doc,
                 guid,
                 "JALRANIX",
@@ -109,7 +109,6 @@ namespace BIT.Common.RevitAPI.Services.Implementation
                 xsDescription,
                 dataDict,
                 string.Format(CommonResources.TransactionName_AddExtensible, software));
-            return result;
         }
     }
 }

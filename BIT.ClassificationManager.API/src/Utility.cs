@@ -102,9 +102,9 @@ namespace JALRANIX.BIT.ClassificationManager.API
         {
             var parentList = parents.ToList();
             var values = parentList.Where(x => !x.Children.Any()).ToList();
-            foreach (var willNotCompact in parentList.Where(x => x.Children.Any()))
+            foreach (var parent in parentList.Where(x => x.Children.Any()))
             {
-                var childValues = GetLowestLevelValues(willNotCompact.Children.ToList());
+                var childValues = GetLowestLevelValues(parent.Children.ToList());
                 if (childValues.Any()) values.AddRange(childValues);
             }
 

@@ -232,8 +232,7 @@ namespace JALRANIX.BIT.ClassificationManager.Core
 
             errors = new List<Exception>();
             var progress = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_CM_Short));
-            var pct = 0.0;
-            progress.UpdateProgress(pct, CMResources.ProgressSteps_Loading);
+            progress.UpdateProgress(0.0, CMResources.ProgressSteps_Loading);
             progress.Show();
             // A new handler is attached on every call and never detached. After repeated reloads,
             // each progress report reaches every earlier progress dialog as well.

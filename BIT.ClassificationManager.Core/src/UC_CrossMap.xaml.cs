@@ -50,20 +50,19 @@ namespace JALRANIX.BIT.ClassificationManager.Core
         /// </summary>
         private void UC_CrossMap_OnDataContextChanged([NotNull] object sender, [NotNull] DependencyPropertyChangedEventArgs e)
         {
-            var vm = DataContext as ValueEntry;
-            var g = vm;
-            if (g is null)
+            var entry = DataContext as ValueEntry;
+            if (entry is null)
             {
                 return;
             }
 
             // The handler is attached on every data context change with a ValueEntry and never
             // detached.
-            g.PropertyChanged += (o, args) =>
+            entry.PropertyChanged += (o, args) =>
             {
                 // Only a ShowApplied change to false starts the close timer; a change to true is
                 // ignored.
-                if (args.PropertyName != nameof(ValueEntry.ShowApplied) || g.ShowApplied) { return; }
+                if (args.PropertyName != nameof(ValueEntry.ShowApplied) || entry.ShowApplied) { return; }
 
                 //We now have an expired crossmap
 

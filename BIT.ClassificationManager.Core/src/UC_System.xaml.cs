@@ -83,17 +83,17 @@ namespace JALRANIX.BIT.ClassificationManager.Core
         /// </summary>
         private void TreeView_PreviewMouseWheel([NotNull] object sender, [NotNull] MouseWheelEventArgs e)
         {
-            if (!(sender is TreeView obj)) { return; }
+            if (!(sender is TreeView treeView)) { return; }
             if (e.Handled) { return; }
 
             // Uses the first ScrollViewer found inside the TreeView, taken to be its own scroll
             // area.
-            var g = obj.FindVisualChildren<ScrollViewer>().OfType<ScrollViewer>().FirstOrDefault();
-            if (g == null) { return; }
+            var scrollViewer = treeView.FindVisualChildren<ScrollViewer>().OfType<ScrollViewer>().FirstOrDefault();
+            if (scrollViewer == null) { return; }
 
             //Do not pass wheel event to parent scrollviewer if the child scrollviewer 
             //can still scroll in the same direction
-            if ((e.Delta <= 0 || Math.Abs(g.VerticalOffset) > 0.0001) && (e.Delta > 0 || g.VerticalOffset < g.ExtentHeight - g.ViewportHeight))
+            if ((e.Delta <= 0 || Math.Abs(scrollViewer.VerticalOffset) > API.Constants.FloatingPointTolerance) && (e.Delta > 0 || scrollViewer.VerticalOffset < scrollViewer.ExtentHeight - scrollViewer.ViewportHeight))
             {
                 // Scrolling up with offset above 0, or down with offset below ExtentHeight minus
                 // ViewportHeight, stays in the tree.
@@ -108,7 +108,7 @@ namespace JALRANIX.BIT.ClassificationManager.Core
             {
                 RoutedEvent = MouseWheelEvent, Source = sender
             };
-            (g.Parent as UIElement)?.RaiseEvent(eventArg);
+            (scrollViewer.Parent as UIElement)?.RaiseEvent(eventArg);
         }
 
         private void TreeView_SelectedItemChanged([NotNull] object sender, RoutedPropertyChangedEventArgs<object> e)
@@ -135,16 +135,16 @@ namespace JALRANIX.BIT.ClassificationManager.Core
 
         private void MiExpandBranch_Click([NotNull] object sender, [NotNull] RoutedEventArgs e)
         {
-            if (!(sender is MenuItem vm)) { return; }
-            if (!(vm.DataContext is ValueEntry selectedItem)) { return; }
+            if (!(sender is MenuItem menuItem)) { return; }
+            if (!(menuItem.DataContext is ValueEntry selectedItem)) { return; }
 
             selectedItem.SetExpansionRecursive(true);
         }
 
         private void MiCollapseBranch_Click([NotNull] object sender, [NotNull] RoutedEventArgs e)
         {
-            if (!(sender is MenuItem vm)) { return; }
-            if (!(vm.DataContext is ValueEntry selectedItem)) { return; }
+            if (!(sender is MenuItem menuItem)) { return; }
+            if (!(menuItem.DataContext is ValueEntry selectedItem)) { return; }
 
             selectedItem.SetExpansionRecursive(false);
         }

@@ -513,14 +513,14 @@ namespace JALRANIX.BIT.Common.App {
                 return null;
             }
 
-            int IDX = args.Name.IndexOf(",", StringComparison.Ordinal);
+            int commaIndex = args.Name.IndexOf(",", StringComparison.Ordinal);
             // An index of 0 would give an empty simple name, so it is rejected along with an empty
             // folder.
-            if (IDX <= 0 || string.IsNullOrEmpty(executingDir)) {
+            if (commaIndex <= 0 || string.IsNullOrEmpty(executingDir)) {
                 return null;
             }
 
-            string assemblyName = args.Name.Substring(0, IDX) + ".dll";
+            string assemblyName = args.Name.Substring(0, commaIndex) + ".dll";
             string assemblyFilename = Path.Combine(executingDir, assemblyName);
 
             // Returning null when the file is absent lets the load fail normally instead of

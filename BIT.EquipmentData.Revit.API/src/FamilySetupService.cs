@@ -223,7 +223,7 @@ namespace JALRANIX.BIT.EquipmentData.Revit.API.Services.Implementation
                 // The config path is written after the parameter transaction is committed; the
                 // repository runs its own named transaction.
                 IXSManagerRepository repository = new XSManagerRepository();
-                var repo = new DBPathRepositoryExtensible(doc, SoftwareTitles.BuildingIt, repository);
+                var repo = new DBPathRepositoryExtensible(doc, SoftwareTitles.EquipmentData, repository);
                 repo.StoreValue(config.FilePath);
             }
             catch

@@ -277,7 +277,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             }
 
             string uniCobName = null;
-            string typeCobName = null;
+            string systemCobName = null;
             string infoCobName = null;
             string spaceCobName = null;
 
@@ -296,7 +296,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             }
             try
             {
-                typeCobName = _cobieDataService.GetCobieParameterName(CobieParameterType.System, doc);
+                systemCobName = _cobieDataService.GetCobieParameterName(CobieParameterType.System, doc);
             }
             catch (Exception ex)
             {
@@ -332,7 +332,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                 {
                     case MEPSystem _:
                     case MEPSystemType _:
-                        paramToSet = typeCobName;
+                        paramToSet = systemCobName;
                         break;
                     case SpatialElement _:
                         paramToSet = spaceCobName;

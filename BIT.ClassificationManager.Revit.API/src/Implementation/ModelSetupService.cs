@@ -143,7 +143,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
             if (!requiredToAdd.Any())
                 return;
 
-            _sharedParameterService.BindSharedParameters(doc, requiredToAdd, forceInstance, out var bindFalures,out var unsupportedTypes);
+            _sharedParameterService.BindSharedParameters(doc, requiredToAdd, forceInstance, out var bindFailures,out var unsupportedTypes);
 
             // Unsupported types and bind failures are reported in separate messages, so both can
             // appear for a single call.
@@ -153,10 +153,10 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                 _notifyService.ShowMessageWithDescription(CommonResources.Application_Title_CM_Short, CMResources.Warning_UnsupportedParameters_MainText, unsupportedTypesMessage);
             }
 
-            if (!bindFalures.Any())
+            if (!bindFailures.Any())
                 return;
 
-            var failures = string.Format(CMResources.Warning_BindFailed, string.Join(Environment.NewLine, bindFalures));
+            var failures = string.Format(CMResources.Warning_BindFailed, string.Join(Environment.NewLine, bindFailures));
             _notifyService.ShowMessageWithDescription(CommonResources.Application_Title_CM_Short, CMResources.Warning_BindFailedMainText, failures);
         }
 
@@ -194,20 +194,19 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
 
         public string GetStoredValue()
         {
-            var xsStringValue = _xsManagerRepository.GetXSManager(_doc, _software).GetFieldData("ExcelPath", true, CommonResources.TransactionName_SetExtensible);
+            var xsStringValue = _xsManagerRepository.GetXSManager(_doc, _software).GetFieldData(Common.API.Constants.FnExcelPath, true, CommonResources.TransactionName_SetExtensible);
             // Values without '|' are returned unchanged, including null and empty. Otherwise only
             // the text before the first '|' is the path, e.g. "C:\a.xlsx|x" gives "C:\a.xlsx".
             // StoreValue writes the bare path with no separator.
             if (string.IsNullOrEmpty(xsStringValue) || !xsStringValue.Contains("|"))
                 return xsStringValue;
 
-            var path = xsStringValue.Split('|')[0];
-            return path;
+            return xsStringValue.Split('|')[0];
         }
 
         public void StoreValue(string path)
         {
-            _xsManagerRepository.GetXSManager(_doc, _software).SetFieldData("ExcelPath", path,
+            _xsManagerRepository.GetXSManager(_doc, _software).SetFieldData(Common.API.Constants.FnExcelPath, path,
                 CMResources.TransactionName_SetExcelPath, CommonResources.TransactionName_SetExtensible);
         }
     }

@@ -109,7 +109,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                 {
                     foreach (var binding in bindings)
                     {
-                        var functions = binding.Key;
+                        var function = binding.Key;
 
                         foreach (var param in binding.Value)
                         {
@@ -117,7 +117,7 @@ namespace JALRANIX.BIT.ClassificationManager.Revit.API.Services.Implementation
                                 continue;
 
                             Binding bind;
-                            switch (functions)
+                            switch (function)
                             {
                                 // Levels parameters are bound as instance parameters to Project
                                 // Information only, whatever the forced instance list says.

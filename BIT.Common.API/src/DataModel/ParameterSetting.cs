@@ -111,13 +111,13 @@ namespace JALRANIX.BIT.Common.API.DataModel
             {
                 if (DisplayUnit == null
                     || ServiceContainer.UnitConverter == null
-                    || !double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dbValue))
+                    || !double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double displayValue))
                 {
                     Value = value;
                     return;
                 }
 
-                Value = ServiceContainer.UnitConverter.ConvertToDbUnits(dbValue, DisplayUnit).ToString(CultureInfo.InvariantCulture);
+                Value = ServiceContainer.UnitConverter.ConvertToDbUnits(displayValue, DisplayUnit).ToString(CultureInfo.InvariantCulture);
             }
         }
 

@@ -198,9 +198,9 @@ namespace JALRANIX.BIT.Common.Core.ViewModel
             {
                 switch (Software)
                 {
-                    case SoftwareTitles.ElectricalDesign:
+                    case SoftwareTitles.EquipmentData:
                         return CommonResources.Tooltip_ED_Start;
-                    case SoftwareTitles.ShipDesign:
+                    case SoftwareTitles.SpatialData:
                         return CommonResources.Tooltip_SD_Start;
                     default:
                         // Shown for any software title without its own tooltip.
@@ -288,7 +288,7 @@ namespace JALRANIX.BIT.Common.Core.ViewModel
                 try
                 {
                     // If reading fails, SelectedBrowse and StartFromScratch keep their previous
-                    // values. Any software other than ElectricalDesign gets the SD title in the
+                    // values. Any software other than EquipmentData gets the SD title in the
                     // error box.
                     SelectedBrowse = _infoService.GetConfigurationFromFile(openFileDialog.FileName);
                     StartFromScratch = false;
@@ -296,7 +296,7 @@ namespace JALRANIX.BIT.Common.Core.ViewModel
                 catch (Exception ex)
                 {
                     ServiceContainer.CommonLogger.AddLine($"Exception setting values from browse: {ex}", true);
-                    AutodeskMessagebox.Show(Software == SoftwareTitles.ElectricalDesign ? CommonResources.Application_Title_ED_Short : CommonResources.Application_Title_SD_Short, string.Format(CommonResources.Error_ConfigReadFailed, ex.Message));
+                    AutodeskMessagebox.Show(Software == SoftwareTitles.EquipmentData ? CommonResources.Application_Title_ED_Short : CommonResources.Application_Title_SD_Short, string.Format(CommonResources.Error_ConfigReadFailed, ex.Message));
                 }
             }
 

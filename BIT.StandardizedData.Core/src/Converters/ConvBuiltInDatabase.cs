@@ -13,15 +13,12 @@ public class ConvBuiltInDatabase : System.Windows.Data.IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        BuiltInDatabases db;
         // Null or any non-enum value throws instead of producing a blank title.
-        if (value is not BuiltInDatabases db1)
+        if (value is not BuiltInDatabases db)
         {
             throw new ArgumentException("value was not a recognized enum type.");
         }
 
-        db = db1;
-        
         // Enum values not listed here throw.
         return db switch
         {

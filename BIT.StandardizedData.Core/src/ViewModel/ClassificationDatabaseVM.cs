@@ -422,8 +422,7 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
         /// </summary>
         public async Task<List<Exception>> LoadSystemGroups()
         {
-            double defaultProgress = 0;
-            UpdateProgress( defaultProgress, CMResources.ProgressSteps_Loading );
+            UpdateProgress( 0, CMResources.ProgressSteps_Loading );
 
             Loading = true;
             // Groups are cleared before anything can fail. A failed path or read returns with no

@@ -111,10 +111,7 @@ public class ManagerVM : NotifyBase
     });
     CmdDownload = new RelayCommand(parameter =>
     {
-      BuiltInDatabases type;
-      if (parameter is BuiltInDatabases bd)
-        type = bd;
-      else
+      if (parameter is not BuiltInDatabases type)
         throw new ArgumentException("Expected an object of type BuiltInDatabases");
       Download(type);
     });
@@ -331,8 +328,8 @@ public class ManagerVM : NotifyBase
   public void ClearSearches()
   {
     // Clears the search term of every classification system across all databases and groups.
-    foreach (var systems in DBs.SelectMany(x => x.SystemGroups).SelectMany(x => x.ClassificationSystems))
-      systems.SearchTerm = string.Empty;
+    foreach (var system in DBs.SelectMany(x => x.SystemGroups).SelectMany(x => x.ClassificationSystems))
+      system.SearchTerm = string.Empty;
   }
 
   private void Download(BuiltInDatabases dbType)

@@ -367,10 +367,10 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
 
             // Runs after loading so that a saved URL recorded by the constructor can select its
             // public entry once it exists.
-            var resp = PublicDbs.FirstOrDefault(x => x.FilePath == _savedPath);
-            if (resp != null)
+            var publicDb = PublicDbs.FirstOrDefault(x => x.FilePath == _savedPath);
+            if (publicDb != null)
             {
-                SelectedPublic = resp;
+                SelectedPublic = publicDb;
             }
         }
 

@@ -216,7 +216,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 			var componentName = default(string);
 			var spaceName = default(string);
 			var systemName = default(string);
-			var typeName = default(string);
+			var facilityName = default(string);
 
 			// Each lookup is tried on its own so one missing name does not block the other kinds;
 			// identical errors are recorded once.
@@ -226,7 +226,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 			try { systemName = _cobieDataService.GetCobieParameterName(CobieParameterType.System, doc); }
 			catch (Exception ex) { if (setErrors.FirstOrDefault(x => x.ToString() == ex.ToString()) == null) setErrors.Add(ex);}
 
-			try { typeName = _cobieDataService.GetCobieParameterName(CobieParameterType.Type, doc); }
+			try { facilityName = _cobieDataService.GetCobieParameterName(CobieParameterType.FacilityCategory, doc); }
 			catch (Exception ex) { if (setErrors.FirstOrDefault(x => x.ToString() == ex.ToString()) == null) setErrors.Add(ex);}
 
 			try { spaceName = _cobieDataService.GetCobieParameterName(CobieParameterType.Space, doc); }
@@ -249,7 +249,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
 					pName = spaceName;
 					break;
 				case ProjectInfo _:
-					pName = typeName;
+					pName = facilityName;
 					break;
 				default:
 					pName = componentName;

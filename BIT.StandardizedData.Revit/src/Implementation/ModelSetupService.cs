@@ -148,8 +148,8 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
             if (!bindFailures.Any())
                 return;
 
-            var messageBox = string.Format(CMResources.Warning_BindFailed, string.Join(Environment.NewLine, bindFailures));
-            _notifyService.ShowMessageWithDescription(CommonResources.Application_Title_StD_Short, CMResources.Warning_BindFailedMainText, messageBox);
+            var failures = string.Format(CMResources.Warning_BindFailed, string.Join(Environment.NewLine, bindFailures));
+            _notifyService.ShowMessageWithDescription(CommonResources.Application_Title_StD_Short, CMResources.Warning_BindFailedMainText, failures);
         }
 
         /// <summary>

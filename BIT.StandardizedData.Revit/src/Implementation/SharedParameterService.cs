@@ -43,7 +43,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
             // provider returns them in.
             foreach (var group in parameterGroups.OrderBy(x => x.ID))
             {
-                var topoGroup = df.Groups.Create(group.Name);
+                var definitionGroup = df.Groups.Create(group.Name);
                 foreach (var spData in group.Parameters)
                 {
                     // Data types that pass IsValidParameterType go through the mapping; any other
@@ -62,7 +62,7 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
                     if (!string.IsNullOrEmpty(spData.Description))
                         def.Description = spData.Description;
 
-                    topoGroup.Definitions.Create(def);
+                    definitionGroup.Definitions.Create(def);
                 }
             }
 
@@ -125,13 +125,13 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
                 {
                     // Levels bind as instance parameters on Project Information only, and Rooms
                     // bind as instance parameters on rooms, spaces, HVAC zones and areas.
-                    var typeExclusions = new CategorySet();
-                    typeExclusions.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation));
-                    var instanceExclusions = new CategorySet();
-                    instanceExclusions.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
-                    instanceExclusions.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_MEPSpaces));
-                    instanceExclusions.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_HVAC_Zones));
-                    instanceExclusions.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_Areas));
+                    var projectInfoCategories = new CategorySet();
+                    projectInfoCategories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation));
+                    var spatialCategories = new CategorySet();
+                    spatialCategories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms));
+                    spatialCategories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_MEPSpaces));
+                    spatialCategories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_HVAC_Zones));
+                    spatialCategories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_Areas));
 
                     foreach (var systemFunction in bindings)
                     {
@@ -148,10 +148,10 @@ namespace JALRANIX.BIT.StandardizedData.Revit.API.Services.Implementation
                                 switch (function)
                                 {
                                     case SystemFunctions.Levels:
-                                        binding = doc.Application.Create.NewInstanceBinding(typeExclusions);
+                                        binding = doc.Application.Create.NewInstanceBinding(projectInfoCategories);
                                         break;
                                     case SystemFunctions.Rooms:
-                                        binding = doc.Application.Create.NewInstanceBinding(instanceExclusions);
+                                        binding = doc.Application.Create.NewInstanceBinding(spatialCategories);
                                         break;
                                     default:
                                         if (nonModelCatParams.Contains(parameter.Name))

@@ -134,8 +134,7 @@ namespace BIT.Common.RevitAPI.Services.Implementation
 
         public bool FamilyHasBoundParameter(Document doc, SharedParameterData parameter)
         {
-            var existing = doc.FamilyManager.get_Parameter(parameter.Id);
-            return existing != null;
+            return doc.FamilyManager.get_Parameter(parameter.Id) != null;
         }
 
         /// <summary>

@@ -10,14 +10,12 @@ namespace BIT.Common.RevitAPI.Services.Implementation
         {
             // EnumValue must hold a unit type identifier string, because it is wrapped directly as
             // a ForgeTypeId.
-            var dummyUnits = new ForgeTypeId(units.EnumValue);
-            return UnitUtils.ConvertToInternalUnits(value, dummyUnits);
+            return UnitUtils.ConvertToInternalUnits(value, new ForgeTypeId(units.EnumValue));
         }
 
         public double ConvertFromDbUnits(double value, DisplayUnitData units)
         {
-            var dummyUnits = new ForgeTypeId(units.EnumValue);
-            return UnitUtils.ConvertFromInternalUnits(value, dummyUnits);
+            return UnitUtils.ConvertFromInternalUnits(value, new ForgeTypeId(units.EnumValue));
         }
     }
 }

@@ -145,10 +145,9 @@ namespace JALRANIX.BIT.StandardizedData.API.Services.Implementation
             // function listing its exact, case-sensitive name, e.g. a name listed by both Space
             // and Element maps to [Space, Element].
             List<string> allParameterNames = parameterRequirements.SelectMany(x => x.Value).Distinct().ToList();
-            Dictionary<SharedParameterData, List<Enums.SystemFunctions>> data = parameters
+            return parameters
                 .Where(x => allParameterNames.Contains(x.Name))
                 .ToDictionary(parameter => parameter, parameter => parameterRequirements.Where(x => x.Value.Contains(parameter.Name)).Select(x => x.Key).ToList());
-            return data;
         }
 
         public Dictionary<Enums.SystemFunctions, List<string>> GetParametersRequiredBySystems(IExcelFile file)
@@ -190,16 +189,16 @@ namespace JALRANIX.BIT.StandardizedData.API.Services.Implementation
                 }
 
                 List<string> parameterNames = parameterRequirements[systemFunction];
-                string param1 = sheet.GetValue<string>(5, 2);
-                string param2 = sheet.GetValue<string>(6, 2);
-                if (!string.IsNullOrEmpty(param1) && !parameterNames.Contains(param1))
+                string numberParameter = sheet.GetValue<string>(5, 2);
+                string descriptionParameter = sheet.GetValue<string>(6, 2);
+                if (!string.IsNullOrEmpty(numberParameter) && !parameterNames.Contains(numberParameter))
                 {
-                    parameterNames.Add(param1);
+                    parameterNames.Add(numberParameter);
                 }
 
-                if (!string.IsNullOrEmpty(param2) && !parameterNames.Contains(param2))
+                if (!string.IsNullOrEmpty(descriptionParameter) && !parameterNames.Contains(descriptionParameter))
                 {
-                    parameterNames.Add(param2);
+                    parameterNames.Add(descriptionParameter);
                 }
             }
 

@@ -27,12 +27,12 @@ namespace JALRANIX.BIT.StandardizedData.Core.Services.Implementation
 
             // One group is made per distinct Function, in the order each value first appears; an
             // empty input gives an empty list.
-            foreach (var by in systems.GroupBy(s => s.Function))
+            foreach (var byFunction in systems.GroupBy(s => s.Function))
             {
-                var group = new SystemGroup(by.Key);
-                foreach (var g in by)
+                var group = new SystemGroup(byFunction.Key);
+                foreach (var system in byFunction)
                 {
-                    group.ClassificationSystems.Add(new ClassificationSystemVM(g));
+                    group.ClassificationSystems.Add(new ClassificationSystemVM(system));
                 }
                 
                 // The first system of each group is preselected; groups are never empty, since

@@ -677,22 +677,21 @@ public static class ExportValueUtilities
 
                 // Rooms and spaces are the only SpatialElements that reach here, since other kinds
                 // returned early above.
-                SpatialElement sss = (SpatialElement)e;
-                if (string.IsNullOrEmpty(sss.Name))
+                SpatialElement spatial = (SpatialElement)e;
+                if (string.IsNullOrEmpty(spatial.Name))
                 {
                     return string.Empty;
                 }
 
-                if (string.IsNullOrEmpty(sss.Number))
+                if (string.IsNullOrEmpty(spatial.Number))
                 {
-                    return sss.Name;
+                    return spatial.Name;
                 }
 
                 // Removes the number from the displayed name. With Name "101 Office" and Number
                 // "101" this gives "Office". Every occurrence of the number text is removed, not
                 // only a leading one.
-                string myName = sss.Name.Replace(sss.Number, string.Empty).Trim();
-                return myName;
+                return spatial.Name.Replace(spatial.Number, string.Empty).Trim();
 
             case NameFields.RoomNumber:
                 if (!(e is Room) && !(e is Space))

@@ -33,20 +33,20 @@ public static class UtilityRevit
 
     // Settings are read from and written to the model's extensible storage, so each repository is
     // tied to the document passed in.
-    var DataRepositoryExtensibleStorage = new DataRepositoryExtensibleStorage(doc);
+    var dataRepository = new DataRepositoryExtensibleStorage(doc);
 
-    var BuiltInCategoryService = new BuiltInCategoryService();
-    var CategoryDataService = new CategoryDataService(doc);
+    var builtInCategoryService = new BuiltInCategoryService();
+    var categoryDataService = new CategoryDataService(doc);
 
     // The serializer and the category parameter service share one BuiltInCategoryService, so
     // category ids and names resolve the same way when read back.
-    var XmlSerializer = new XmlSerializer(BuiltInCategoryService, CategoryDataService);
+    var xmlSerializer = new XmlSerializer(builtInCategoryService, categoryDataService);
 
-    var CategoryParameterDataService = new CategoryParameterDataService(doc, BuiltInCategoryService);
+    var categoryParameterDataService = new CategoryParameterDataService(doc, builtInCategoryService);
 
-    var DefaultSettingsService = new DefaultSettingsService(doc, CategoryDataService);
+    var defaultSettingsService = new DefaultSettingsService(doc, categoryDataService);
 
-    return new SettingsService(DataRepositoryExtensibleStorage, XmlSerializer, DefaultSettingsService, CategoryParameterDataService);
+    return new SettingsService(dataRepository, xmlSerializer, defaultSettingsService, categoryParameterDataService);
   }
 
   /// <summary>

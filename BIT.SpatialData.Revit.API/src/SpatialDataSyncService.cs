@@ -37,14 +37,14 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
         {
             notSyncedParameters = new List<string>();
             warnings = new List<string>();
-            var mappedElements2 = mappedElements.ToList();
+            var mappings = mappedElements.ToList();
             // An empty mapping list gives a step of Infinity. No exception is thrown, because this
             // is double division. With 4 mappings, each step is 25.
-            var percentageStep = 100.0 / mappedElements2.Count();
+            var percentageStep = 100.0 / mappings.Count();
             var currentProgress = 0.0;
             ProgressChanged?.Invoke(currentProgress, CommonResources.ProgressSteps_Initializing);
             var paramsToSync = otherParameters.ToList();
-            foreach (var spatialMapping in mappedElements2)
+            foreach (var spatialMapping in mappings)
             {
                 ProgressChanged?.Invoke(
                     currentProgress,
@@ -94,12 +94,12 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
         {
             notSyncedParameters = new List<string>();
             warnings = new List<string>();
-            var mappedElements2 = mappedElements.ToList();
-            var percentageStep = 100.0 / mappedElements2.Count();
+            var mappings = mappedElements.ToList();
+            var percentageStep = 100.0 / mappings.Count();
             var currentProgress = 0.0;
             ProgressChanged?.Invoke(currentProgress, CommonResources.ProgressSteps_Initializing);
             var paramsToSync = otherParameters.ToList();
-            foreach (var spatialMapping in mappedElements2)
+            foreach (var spatialMapping in mappings)
             {
                 ProgressChanged?.Invoke(
                     currentProgress,

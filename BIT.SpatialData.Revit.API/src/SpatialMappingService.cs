@@ -41,7 +41,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
                 var dataRoom = GetAssociatedDataObject(revitRoom, roomsEnumerated);
                 // Areas without a point location can never be matched, so they always end up in
                 // the unmatched tail.
-                var areasInRoom = revitAreas.Where(x => x.Location != null && x.Location is LocationPoint roomPoint && revitRoom.IsPointInRoom(roomPoint.Point)).ToList();
+                var areasInRoom = revitAreas.Where(x => x.Location != null && x.Location is LocationPoint areaPoint && revitRoom.IsPointInRoom(areaPoint.Point)).ToList();
                 switch (areasInRoom.Count())
                 {
                     case 0:

@@ -62,8 +62,7 @@ namespace JALRANIX.BIT.COBie.Revit.QC
                     // logged and the raw string is shown unchanged.
                     try
                     {
-                        XDocument document = XDocument.Parse(s);
-                        s = document.ToString();
+                        s = XDocument.Parse(s).ToString();
                     }
                     catch (System.Exception ex)
                     {

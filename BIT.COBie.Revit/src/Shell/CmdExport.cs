@@ -7,6 +7,7 @@ using JALRANIX.BIT.COBie.API.DataModel;
 using static JALRANIX.BIT.COBie.API.Enums;
 using JALRANIX.BIT.COBie.API.Exceptions;
 using JALRANIX.BIT.COBie.API.Localization;
+using JALRANIX.BIT.Common.API.Localization;
 using JALRANIX.BIT.COBie.API.Services;
 using JALRANIX.BIT.COBie.API.Services.Implementation;
 using JALRANIX.BIT.COBie.Core.Export;
@@ -27,7 +28,6 @@ using System.Windows;
 using System.Windows.Interop;
 using JALRANIX.BIT.COBie.Revit.API.Services.Implementation;
 using static JALRANIX.BIT.COBie.API.SharedData;
-using ProgramSectionStrings = JALRANIX.BIT.Common.API.Localization.CommonResources;
 
 namespace JALRANIX.BIT.COBie.Revit.Shell
 {
@@ -72,7 +72,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             string path = commandData.Application.ActiveUIDocument.Document.PathName;
             string file = string.IsNullOrEmpty(path)
                 ? string.Empty
-                : Path.Combine(Path.GetDirectoryName(path) ?? throw new InvalidOperationException(string.Format(ProgramSectionStrings.Error_GetDirectoryFailed, path)), Path.GetFileNameWithoutExtension(path) + "_COBie Export.xlsx");
+                : Path.Combine(Path.GetDirectoryName(path) ?? throw new InvalidOperationException(string.Format(CommonResources.Error_GetDirectoryFailed, path)), Path.GetFileNameWithoutExtension(path) + "_COBie Export.xlsx");
 
             //Set up exporter data model
             var exportSettings = new ExportSettings { FilePath = file };
@@ -91,8 +91,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             // Setting the owner keeps the WPF dialog in front of the Revit main window and modal
             // to it.
             WindowInteropHelper helper = new WindowInteropHelper(dialog) { Owner = commandData.Application.MainWindowHandle };
-            bool? diagRes = dialog.ShowDialog();
-            if (diagRes != true)
+            if (dialog.ShowDialog() != true)
             {
                 return Result.Cancelled;
             }
@@ -100,7 +99,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             Log.AddLine("Starting Export", _modCode, true);
 
             //Initialize the progress indicator
-            _prog = new Dlg_Progress(string.Format(ProgramSectionStrings.Label_DialogTitleFormat, ProgramSectionStrings.Application_Title_CE_Short));
+            _prog = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_CE_Short));
             WindowInteropHelper prog_helper = new WindowInteropHelper(_prog) { Owner = commandData.Application.MainWindowHandle };
             _prog.Show();
             _prog.UpdateProgress(0, CobieResources.ProgressSteps_GatheringData);
@@ -307,7 +306,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                 catch (IsolatedStorageException ex)
                 {
                     Log.AddLine("Caught Isolated Storage Exception:\n" + ex, _modCode, true);
-                    AutodeskMessagebox.Show(ProgramSectionStrings.Application_Title_CE_Short, CobieResources.Warning_ExportErrorPrimaryText, CobieResources.Warning_ExportErrorDescription + Environment.NewLine + Environment.NewLine + ex.Message, AutodeskMessagebox.AutodeskMessageboxImages.Warning, null, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK);
+                    AutodeskMessagebox.Show(CommonResources.Application_Title_CE_Short, CobieResources.Warning_ExportErrorPrimaryText, CobieResources.Warning_ExportErrorDescription + Environment.NewLine + Environment.NewLine + ex.Message, AutodeskMessagebox.AutodeskMessageboxImages.Warning, null, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK);
                 }
                 catch (Exception ex)
                 {
@@ -324,17 +323,17 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             cobExporter.ExportProgressChanged += Exporter_ExportProgressChanged;
             try
             {
-                cobExporter.Export(exportMdl, out string returnPath);
-                if (!string.IsNullOrEmpty(returnPath))
+                cobExporter.Export(exportMdl, out string errorMessage);
+                if (!string.IsNullOrEmpty(errorMessage))
                 {
                     // The exporter's error text is added to the sheet warnings collected
                     // earlier, and then makes the command return Failed.
-                    message += returnPath;
+                    message += errorMessage;
                 }
             }
             catch (OverwriteFailedException) //Special export exception
             {
-                AutodeskMessagebox.Show(ProgramSectionStrings.Application_Title_CE_Short, CobieResources.Warning_OverwriteFailedMainText, CobieResources.Warning_OverwriteFailedDescription, AutodeskMessagebox.AutodeskMessageboxImages.Error, null, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK);
+                AutodeskMessagebox.Show(CommonResources.Application_Title_CE_Short, CobieResources.Warning_OverwriteFailedMainText, CobieResources.Warning_OverwriteFailedDescription, AutodeskMessagebox.AutodeskMessageboxImages.Error, null, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK);
                 _prog.Close();
                 return Result.Failed;
             }
@@ -368,7 +367,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
             // Offers to open the file only when there were no validation results. When it is
             // opened, the shell opens the file at the path chosen in the dialog.
-            if (validation.Count == 0 && AutodeskMessagebox.Show(ProgramSectionStrings.Application_Title_CE_Short, CobieResources.Info_ExportSuccess, CobieResources.Info_ExportSuccessQuestion, AutodeskMessagebox.AutodeskMessageboxImages.Information, new List<AutodeskMessagebox.AutodeskMessageboxResults> { AutodeskMessagebox.AutodeskMessageboxResults.Yes, AutodeskMessagebox.AutodeskMessageboxResults.No }, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK) == AutodeskMessagebox.AutodeskMessageboxResults.Yes)
+            if (validation.Count == 0 && AutodeskMessagebox.Show(CommonResources.Application_Title_CE_Short, CobieResources.Info_ExportSuccess, CobieResources.Info_ExportSuccessQuestion, AutodeskMessagebox.AutodeskMessageboxImages.Information, new List<AutodeskMessagebox.AutodeskMessageboxResults> { AutodeskMessagebox.AutodeskMessageboxResults.Yes, AutodeskMessagebox.AutodeskMessageboxResults.No }, AutodeskMessagebox.AutodeskMessageboxResults.OK, AutodeskMessagebox.AutodeskMessageboxResults.OK) == AutodeskMessagebox.AutodeskMessageboxResults.Yes)
             {
                 Log.AddLine(@"Opening File", _modCode, true);
                 Process.Start(exportSettings.FilePath);
@@ -794,32 +793,32 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
                         break;
                     case ListOptions.DifferentLine:
-                        bool fLoop = false;
+                        bool systemRegistered = false;
                         foreach (Element comp in items)
                         {
                             // Every row is named after the system, not the component. The
-                            // duplicate check registers the system only once, through fLoop, so
+                            // duplicate check registers the system only once, through systemRegistered, so
                             // several rows from one system do not count as duplicates.
-                            string componentName = GetValueParamWithNullValidation(ref validation, settings, docParameterMap, sheet.SheetName, item, "COBie.System.Name", ref errorParams);
-                            if (!fLoop)
+                            string systemName = GetValueParamWithNullValidation(ref validation, settings, docParameterMap, sheet.SheetName, item, "COBie.System.Name", ref errorParams);
+                            if (!systemRegistered)
                             {
-                                if (!string.IsNullOrEmpty(componentName))
+                                if (!string.IsNullOrEmpty(systemName))
                                 {
-                                    if (loopDict.ContainsKey(componentName))
+                                    if (loopDict.ContainsKey(systemName))
                                     {
-                                        loopDict[componentName].Add(item.Id);
+                                        loopDict[systemName].Add(item.Id);
                                     }
                                     else
                                     {
-                                        loopDict.Add(componentName, new List<ElementId> { item.Id });
+                                        loopDict.Add(systemName, new List<ElementId> { item.Id });
                                     }
-                                    fLoop = true;
+                                    systemRegistered = true;
                                 }
                             }
 
                             ExportObjectModel itemExportObj = new ExportObjectModel(new Dictionary<ColumnTypes, string>
                             {
-                                {ColumnTypes.Name, componentName},
+                                {ColumnTypes.Name, systemName},
                                 {ColumnTypes.CreatedBy, sysCreatedBy},
                                 {ColumnTypes.CreatedOn, sysCreatedOn},
                                 {ColumnTypes.Category, sysCategory},
@@ -1104,7 +1103,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             foreach (ZoneData item in zones)
             {
                 // In per-space mode, every row of a zone shares this same identifier.
-                string spaceID = settings.IDType == IDStyle.IFCGloballyUniqueID ? item.ExternalID : item.ID.ToString();
+                string zoneID = settings.IDType == IDStyle.IFCGloballyUniqueID ? item.ExternalID : item.ID;
 
                 List<string> loopErrorParams = new List<string>();
                 //SetParameter
@@ -1121,7 +1120,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
                             {ColumnTypes.ExtSystem, _revitInfo},
                             {ColumnTypes.ExtObject, "IfcZone"},
-                            {ColumnTypes.ExtIdentifier, spaceID},
+                            {ColumnTypes.ExtIdentifier, zoneID},
                             {ColumnTypes.Description, item.Description},
                         });
                         sheet.ExportObjects.Add(spaceExportObj);
@@ -1139,7 +1138,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
                                 {ColumnTypes.ExtSystem, _revitInfo},
                                 {ColumnTypes.ExtObject, "IfcZone"},
-                                {ColumnTypes.ExtIdentifier, spaceID},
+                                {ColumnTypes.ExtIdentifier, zoneID},
                                 {ColumnTypes.Description, item.Description},
                             });
                             sheet.ExportObjects.Add(spaceDiffLineExportObj);
@@ -1302,7 +1301,6 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             // Writes coordinates either as two bounding-box corners or as a point, or two line
             // ends, as the per-kind settings choose. An element without usable geometry still gets
             // its coordinate rows with blank X, Y and Z.
-            SettingManager stg = settings;
 
             BoundingBoxXYZ bb = null;
 
@@ -1313,7 +1311,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
             if (e is Level)
             {
-                FilteredElementCollector roomCollector = new FilteredElementCollector(e.Document);
+                FilteredElementCollector levelElementCollector = new FilteredElementCollector(e.Document);
                 ElementLevelFilter lFilter = new ElementLevelFilter(e.Id);
 
                 double? xMin = null, yMin = null, zMin = null;
@@ -1321,7 +1319,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
                 // Every non-type element on the level counts, not only rooms. Elements whose box
                 // cannot be read are logged and skipped.
-                foreach (Element el in roomCollector.WhereElementIsNotElementType().WherePasses(lFilter))
+                foreach (Element el in levelElementCollector.WhereElementIsNotElementType().WherePasses(lFilter))
                 {
                     try
                     {
@@ -1343,7 +1341,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                 }
 
                 BoundingBoxXYZ levelBox = new BoundingBoxXYZ{Min = new XYZ(Convert.ToDouble(xMin), Convert.ToDouble(yMin), Convert.ToDouble(zMin)), Max = new XYZ(Convert.ToDouble(xMax), Convert.ToDouble(yMax), Convert.ToDouble(zMax))};
-                if (stg.FloorsByBoundingBox)
+                if (settings.FloorsByBoundingBox)
                 {
                     bb = levelBox;
                 }
@@ -1357,7 +1355,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             }
             else if (e is Autodesk.Revit.DB.Architecture.Room)
             {
-                if (stg.RoomsByBoundingBox)
+                if (settings.RoomsByBoundingBox)
                 {
                     // An unplaced room, or one with near-zero area, has no closed shell to
                     // measure. It writes both corner rows with empty coordinates.
@@ -1386,7 +1384,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             }
             else if (e is Autodesk.Revit.DB.Mechanical.Space)
             {
-                if (stg.SpacesByBoundingBox)
+                if (settings.SpacesByBoundingBox)
                 {
                     if (((Autodesk.Revit.DB.Mechanical.Space)e).LevelId == ElementId.InvalidElementId || Math.Abs(((Autodesk.Revit.DB.Mechanical.Space)e).Area) < 0.0001)
                     {
@@ -1413,7 +1411,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             }
             else
             {
-                if (stg.FamilyByBoundingBox)
+                if (settings.FamilyByBoundingBox)
                 {
                     bb = e.get_BoundingBox(null);
                 }

@@ -66,7 +66,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
             if (dlg_result != true)
             { return Result.Cancelled; }
 
-            using (var t_collectSystemData = new Transaction(_revDoc, CobieResources.TransactionName_UpdateParameterValues))
+            using (var updateTransaction = new Transaction(_revDoc, CobieResources.TransactionName_UpdateParameterValues))
             {
                 var prog = new Dlg_Progress(string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_CE_Short));
                 // Making Revit's main window the owner keeps the progress window in front of
@@ -74,7 +74,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
                 var h = new WindowInteropHelper(prog) { Owner = commandData.Application.MainWindowHandle };
                 prog.Show();
                 prog.UpdateProgress(0, CommonResources.ProgressSteps_Initializing);
-                t_collectSystemData.Start();
+                updateTransaction.Start();
 
                 List<string> parameterSetErrors = new List<string>();
                 List<string> categorySetErrors = new List<string>();
@@ -87,7 +87,7 @@ namespace JALRANIX.BIT.COBie.Revit.Shell
 
                 // Commit runs before any error list is shown, so reported failures never undo the
                 // values that were set.
-                t_collectSystemData.Commit();
+                updateTransaction.Commit();
                 prog.Close();
 
                 // Each non-empty list gets its own dialog, with category errors shown first.

@@ -33,7 +33,7 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
         private readonly Document _doc;
 
         [NotNull]
-        private readonly Dictionary<string, ElementId> _roomRoofMap;
+        private readonly Dictionary<string, ElementId> _spaceFloorMap;
 
         [NotNull]
         private readonly IDataRepository _dataRepository;
@@ -66,7 +66,7 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
             PreviewView = preview;
             // The map starts empty and is filled only by GetModelPreview. Until then, highlight
             // and isolate find no floors.
-            _roomRoofMap = new Dictionary<string, ElementId>();
+            _spaceFloorMap = new Dictionary<string, ElementId>();
         }
 
         #endregion Constructor
@@ -234,9 +234,9 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
                         {
                             // The selection gets the temporary preview floors, not the rooms or
                             // spaces themselves. Spaces that have no preview floor are skipped.
-                            if(_roomRoofMap.ContainsKey(spaceElement.UniqueId))
+                            if(_spaceFloorMap.ContainsKey(spaceElement.UniqueId))
                             {
-                                var floorElement = _doc.GetElement(_roomRoofMap[spaceElement.UniqueId]);
+                                var floorElement = _doc.GetElement(_spaceFloorMap[spaceElement.UniqueId]);
                                 if(floorElement != null)
                                 {
                                     ids.Add(floorElement.Id);
@@ -264,15 +264,15 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
         {
             // Without a preview view there is nothing to hide, so the call does nothing.
             if(PreviewView == null) { return; }
-            // These are UniqueIds, the same keys used in _roomRoofMap.
+            // These are UniqueIds, the same keys used in _spaceFloorMap.
             var select = selectedZones.SelectMany(x => x.Spaces).Concat(selectedSpaces).Concat(selectedLevels.SelectMany(x => x.Spaces)).Select(x => x.ID).ToList();
             // If isolate is true but nothing is selected, neither branch runs and visibility stays
             // as it is.
             if (isolate && select.Any())
             {
                 // isolate
-                var isolated = _roomRoofMap.Keys.Where(x => select.Contains(x)).Select(x => _roomRoofMap[x]).Distinct().ToList();
-                var hideIds = _roomRoofMap.Keys.Where(x => !select.Contains(x)).Select(x => _roomRoofMap[x]).Distinct().ToList();
+                var isolated = _spaceFloorMap.Keys.Where(x => select.Contains(x)).Select(x => _spaceFloorMap[x]).Distinct().ToList();
+                var hideIds = _spaceFloorMap.Keys.Where(x => !select.Contains(x)).Select(x => _spaceFloorMap[x]).Distinct().ToList();
                 
                 using (Transaction t = new Transaction(_doc, "Isolate Change"))
                 {
@@ -296,7 +296,7 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
             {
                 // Un-isolating restores every mapped floor, whatever the current selection is. It
                 // returns early when no floors have been created yet.
-                var isolated = _roomRoofMap.Keys.Select(x => _roomRoofMap[x]).Distinct().ToList();
+                var isolated = _spaceFloorMap.Keys.Select(x => _spaceFloorMap[x]).Distinct().ToList();
                 if(isolated.Count <= 0)
                 {
                     return;
@@ -353,15 +353,15 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
 
                 // retrieve all element categories within the default 3d view
                 var cats = new List<Category>();
-                var catNames = new List<int>();
-                foreach (var whereElementLevel in new FilteredElementCollector(_doc, _3dView.Id).WhereElementIsNotElementType().Where(x => x.Category != null && x.Category.AllowsBoundParameters))
+                var catIds = new List<int>();
+                foreach (var viewElement in new FilteredElementCollector(_doc, _3dView.Id).WhereElementIsNotElementType().Where(x => x.Category != null && x.Category.AllowsBoundParameters))
                 {
-                    // catNames holds the integer ids of the categories already added to cats, so
+                    // catIds holds the integer ids of the categories already added to cats, so
                     // each category is added only once.
-                    if (!catNames.Contains(whereElementLevel.Category.Id.IntegerValue))
+                    if (!catIds.Contains(viewElement.Category.Id.IntegerValue))
                     {
-                        cats.Add(whereElementLevel.Category);
-                        catNames.Add(whereElementLevel.Category.Id.IntegerValue);
+                        cats.Add(viewElement.Category);
+                        catIds.Add(viewElement.Category.Id.IntegerValue);
                     }
                 }
 
@@ -493,8 +493,8 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
                 outerTransaction.SetFailureHandlingOptions(failOptions);
                 
 
-                // HasValidOutline reflects the area at the time the list was built. Line 460
-                // checks the live element again in case it was removed or changed since then.
+                // HasValidOutline reflects the area at the time the list was built. The check below
+                // tests the live element again in case it was removed or changed since then.
                 foreach (var space in spaces.Where(x => x.HasValidOutline))
                 {
                     var spaceElement = _doc.GetElement(space.ID) as SpatialElement;
@@ -546,7 +546,7 @@ namespace JALRANIX.BIT.COBie.Revit.Zone_Manager
                                                       spaceElement.LevelId);
 
                             // keep track of which floor represents which space
-                            _roomRoofMap[spaceElement.UniqueId] = tempProcessFloor.Id;
+                            _spaceFloorMap[spaceElement.UniqueId] = tempProcessFloor.Id;
 
                             // A floor's top sits at its offset and its thickness extends downward.
                             // Setting the offset equal to the layer width puts the bottom on the

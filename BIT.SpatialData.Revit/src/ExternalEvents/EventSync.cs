@@ -51,8 +51,8 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                 SpatialDataSyncService.ProgressChanged += progressChanged;
                 progressDialog.Show();
 
-                List<string> failedElements;
-                List<string> incompleteElements;
+                List<string> notSyncedParameters;
+                List<string> warnings;
 
                 // Every change happens inside this one transaction. If a sync call throws, the
                 // transaction is disposed without Commit, so Revit rolls back the whole run.
@@ -72,8 +72,8 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                             OtherParameters,
                             ActiveVM.BlanksOnly,
                             ActiveVM.SyncOtherValues,
-                            out failedElements,
-                            out incompleteElements);
+                            out notSyncedParameters,
+                            out warnings);
                     }
                     else
                     {
@@ -83,8 +83,8 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
                             OtherParameters,
                             ActiveVM.BlanksOnly,
                             ActiveVM.SyncOtherValues,
-                            out failedElements,
-                            out incompleteElements);
+                            out notSyncedParameters,
+                            out warnings);
                     }
 
                     transaction.Commit();
@@ -98,20 +98,20 @@ namespace JALRANIX.BIT.SpatialData.Revit.ExternalEvents
 
                 // Failed and incomplete lists are reported separately, so both boxes can appear
                 // one after the other.
-                if (failedElements.Any())
+                if (notSyncedParameters.Any())
                 {
                     AutodeskMessagebox.Show(
                         Title: CommonResources.Application_Title_SD_Short,
                         Header: SpatialDataResources.Error_SyncFailed_Title,
-                        Text: string.Format(SpatialDataResources.Error_SyncFailed_Description, string.Join("\n", failedElements)));
+                        Text: string.Format(SpatialDataResources.Error_SyncFailed_Description, string.Join("\n", notSyncedParameters)));
                 }
 
-                if (incompleteElements.Any())
+                if (warnings.Any())
                 {
                     AutodeskMessagebox.Show(
                         Title: CommonResources.Application_Title_SD_Short,
                         Header: SpatialDataResources.Warning_SyncIncomplete_Title,
-                        Text: string.Format(SpatialDataResources.Warning_SyncIncomplete_Description, string.Join("\n", incompleteElements)));
+                        Text: string.Format(SpatialDataResources.Warning_SyncIncomplete_Description, string.Join("\n", warnings)));
                 }
             }
             catch (Exception e)

@@ -159,8 +159,7 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
                     {
                         // Duplicate ids arise when the saved list and the added version-specific
                         // or fabrication ids overlap; Distinct keeps each id once per mapping.
-                        var pmp = ParseMapping(ndPar, bItems.Distinct().ToList());
-                        pm.Mappings.Add(pmp);
+                        pm.Mappings.Add(ParseMapping(ndPar, bItems.Distinct().ToList()));
                     }
                 }
 
@@ -1311,13 +1310,13 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
             // mappings land in one MappingGroup only when their category sets give the same digit
             // string. Ids 1,23 and 12,3 both give "123" and would share a group, whose Categories
             // come from the first mapping only.
-            foreach (var list1 in vm.Mappings.GroupBy(x => string.Join("", x.BICategories.OrderBy(y => y).Select(y => y.ToString()))))
+            foreach (var mappingGroup in vm.Mappings.GroupBy(x => string.Join("", x.BICategories.OrderBy(y => y).Select(y => y.ToString()))))
             {
                 var container = xDoc.CreateElement("MappingGroup");
 
                 var mappings = xDoc.CreateElement("Mappings");
 
-                foreach (var param in list1)
+                foreach (var param in mappingGroup)
                 {
                     var ndParam = xDoc.CreateElement("Mapping");
 
@@ -1345,7 +1344,7 @@ namespace JALRANIX.BIT.COBie.API.Services.Implementation
 
                 // A group's categories are taken from its first mapping, since grouping assumes
                 // all mappings in it share the same set.
-                list1.First().BICategories.ForEach(x =>
+                mappingGroup.First().BICategories.ForEach(x =>
                 {
                     ndCats.AddXmlChild("Category", "BICValue", _builtInCategoryService.GetBuiltInCategoryName(x));
                 });

@@ -66,7 +66,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             bool usesToolkit = ProjectUsesToolkit(_doc);
             // The detected parameter system decides both the embedded file that is loaded and the
             // System value set on the result.
-            ParameterSystems parameterMap = (usesToolkit ? ParameterSystems.ToolkitParam : ParameterSystems.COBieParam);
+            ParameterSystems parameterSystem = (usesToolkit ? ParameterSystems.ToolkitParam : ParameterSystems.COBieParam);
 
             // Load embedded parameter map
             string xml = SharedData.GetXmlFromEmbeddedFile(usesToolkit ? typeof(SharedData).Namespace + ".Resources.ToolkitParameterMap.xml" : typeof(SharedData).Namespace + ".Resources.COBieParameterMap.xml");
@@ -85,7 +85,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             }
 
             // This overrides any System value that was stored in the embedded XML.
-            pMap.System = parameterMap;
+            pMap.System = parameterSystem;
 
             return pMap;
         }

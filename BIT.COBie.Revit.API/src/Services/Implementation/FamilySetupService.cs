@@ -188,7 +188,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 
         public List<string> GetInvalidFiles(IEnumerable<string> files)
         {
-            var sb = new List<string>();
+            var invalidFiles = new List<string>();
 
             foreach (var file in files)
             {
@@ -197,16 +197,16 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     var b = BasicFileInfo.Extract(file);
                     if (!b.IsSavedInCurrentVersion)
                     {
-                        sb.Add(b.Format + " : " + Path.GetFileName(file));
+                        invalidFiles.Add(b.Format + " : " + Path.GetFileName(file));
                     }
                 }
                 catch (Exception e)
                 {
-                    sb.Add(string.Format(CobieResources.Warning_FileInfoExtractFailed, e.Message, Path.GetFileName(file)));
+                    invalidFiles.Add(string.Format(CobieResources.Warning_FileInfoExtractFailed, e.Message, Path.GetFileName(file)));
                 }
             }
 
-            return sb;
+            return invalidFiles;
         }
 
         #region Private Helpers
@@ -245,7 +245,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 
         private void SetParameterValue(Document famDoc, FamilyParameter p, object value)
         {
-            string documentPath = string.IsNullOrEmpty(famDoc.PathName) ? CommonResources.DefaultText_UnsavedFile : Path.GetFileNameWithoutExtension(famDoc.PathName);
+            string documentName = string.IsNullOrEmpty(famDoc.PathName) ? CommonResources.DefaultText_UnsavedFile : Path.GetFileNameWithoutExtension(famDoc.PathName);
             switch (p.StorageType)
             {
                 case StorageType.Double:
@@ -255,7 +255,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     }
                     else
                     {
-                        throw new Exception(string.Format(CobieResources.Warning_FamilyParameterMismatchDouble, p.Definition.Name, documentPath));
+                        throw new Exception(string.Format(CobieResources.Warning_FamilyParameterMismatchDouble, p.Definition.Name, documentName));
                     }
 
                     break;
@@ -266,12 +266,12 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                     }
                     else
                     {
-                        throw new Exception(string.Format(CobieResources.Warning_FamilyParameterMismatchString, p.Definition.Name, documentPath));
+                        throw new Exception(string.Format(CobieResources.Warning_FamilyParameterMismatchString, p.Definition.Name, documentName));
                     }
 
                     break;
                 default:
-                    throw new Exception(string.Format(CobieResources.Warning_FamilyParameterStorageType, p.Definition.Name, documentPath));
+                    throw new Exception(string.Format(CobieResources.Warning_FamilyParameterStorageType, p.Definition.Name, documentName));
             }
         }
 

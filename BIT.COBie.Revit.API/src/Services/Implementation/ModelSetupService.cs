@@ -26,21 +26,21 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 		public void SetupModel(Document doc, out List<string> warnings)
 		{
 			warnings = new List<string>();
-			var sptSvc =  doc.GetDocumentRepository();
+			var repository =  doc.GetDocumentRepository();
             
-            AddExtensionParameters(doc, sptSvc.ParameterMap);
+            AddExtensionParameters(doc, repository.ParameterMap);
 
 			// Runs after the parameters are added, so bindings that already existed get any
 			// categories the map lists but they lack. A failure here becomes a warning, not an
 			// exception.
-			if (!CheckCategoryBindings(doc, out var failedBindings, sptSvc.ParameterMap))
+			if (!CheckCategoryBindings(doc, out var failedBindings, repository.ParameterMap))
 			{
                 warnings.Add(string.Format(COBieResources.Warning_Setup_BindFails, string.Join(Environment.NewLine, failedBindings)) + Environment.NewLine + Environment.NewLine + COBieResources.Warning_ParameterFailureExpandedDescription);
 			}
 
             // Progress values run 33 and then 66 across the two later steps.
             ProgressChanged?.Invoke(33, COBieResources.ProgressSteps_SettingUnitParameters);
-            SetUnitParameters(doc, sptSvc.ParameterMap, sptSvc.Settings);
+            SetUnitParameters(doc, repository.ParameterMap, repository.Settings);
             
             ProgressChanged?.Invoke(66, COBieResources.ProgressSteps_ImportSchedules);
             // Existing schedule names are read before the transaction, so the import can skip
@@ -51,7 +51,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 trans.Start();
                 try
                 {
-                    ImportSchedules(doc, scheduleNames, sptSvc.Settings, sptSvc.ParameterMap);
+                    ImportSchedules(doc, scheduleNames, repository.Settings, repository.ParameterMap);
                 }
                 catch (Exception e)
                 {
@@ -106,14 +106,14 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 
 				// The resource model is opened as a separate document. It is the source of the
 				// copy and is closed without saving once the copy is done.
-				var filExtRe = doc.Application.OpenDocumentFile(scheduleTemplateFile);
+				var resourceDoc = doc.Application.OpenDocumentFile(scheduleTemplateFile);
 
-				var filEx = new FilteredElementCollector(filExtRe);
+				var resourceCollector = new FilteredElementCollector(resourceDoc);
 				var schedIds = new List<ElementId>();
 				// Only view-independent schedules whose names are still missing are collected.
 				// Names in neededSchedules with no match in the resource model are left out
 				// without any warning.
-				foreach (var view in filEx.OfClass(typeof(ViewSchedule)).WhereElementIsViewIndependent().Cast<ViewSchedule>().Where(x => neededSchedules.Contains(x.Name)))
+				foreach (var view in resourceCollector.OfClass(typeof(ViewSchedule)).WhereElementIsViewIndependent().Cast<ViewSchedule>().Where(x => neededSchedules.Contains(x.Name)))
 				{ 
 					schedIds.Add(view.Id); 
 				}
@@ -126,11 +126,11 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
 					options.SetDuplicateTypeNamesHandler(new CopyOptions());
 					// The identity transform fits here because schedules are view-independent and
 					// have no placement to shift.
-					ElementTransformUtils.CopyElements(filExtRe, schedIds, doc, Transform.Identity, options); //target act doc
+					ElementTransformUtils.CopyElements(resourceDoc, schedIds, doc, Transform.Identity, options); //target act doc
 				}
 
 				//after we're done, close extension rte
-				filExtRe.Close(false);
+				resourceDoc.Close(false);
 			}
 		}
 
@@ -210,21 +210,21 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                         }
                     
 						//build bindings
-						Binding typeBinding;
+						Binding binding;
 						if (pMap.IsInstance)
 						{
-							typeBinding = doc.Application.Create.NewInstanceBinding(categorySet);
+							binding = doc.Application.Create.NewInstanceBinding(categorySet);
 						}
 						else
 						{
-							typeBinding = doc.Application.Create.NewTypeBinding(categorySet);
+							binding = doc.Application.Create.NewTypeBinding(categorySet);
 						}
 
                         //perform insert
                         try
                         {
                             // INVALID places the parameter in no specific parameter group.
-                            doc.ParameterBindings.Insert(definition, typeBinding, BuiltInParameterGroup.INVALID);
+                            doc.ParameterBindings.Insert(definition, binding, BuiltInParameterGroup.INVALID);
                         }
                         catch (Exception e)
                         {

@@ -51,13 +51,13 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 List<CategoryDataModify> bicTypes = GetCatsByParameter(vm, "COBie.Type", map);
 
                 // Progress step
-                double currentProgress = 50d / (bicInstances.Count + bicTypes.Count);
+                double progressStep = 50d / (bicInstances.Count + bicTypes.Count);
 
-                double current = 0;
+                double currentProgress = 0;
 
                 // Instance elements.
-                SetInstanceParameters(vm, bicInstances, map, result, ref current, currentProgress);
-                SetTypeParameters(bicTypes, map, result, ref current, currentProgress);
+                SetInstanceParameters(vm, bicInstances, map, result, ref currentProgress, progressStep);
+                SetTypeParameters(bicTypes, map, result, ref currentProgress, progressStep);
 
                 // Parameter changes and ungrouping are committed together; an exception before
                 // this line leaves the transaction uncommitted.

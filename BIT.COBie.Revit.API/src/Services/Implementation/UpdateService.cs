@@ -168,7 +168,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                                 }
                                 break;
                             case ColumnTypes.Category:
-                                foreach (Element elem in GetElements(fd, Hierarchy.Type, fields.COBieElementsOnly, fields.Ungroup, parameterMap, settings, "COBie.Type.Cateogry"))
+                                foreach (Element elem in GetElements(fd, Hierarchy.Type, fields.COBieElementsOnly, fields.Ungroup, parameterMap, settings, "COBie.Type.Category"))
                                 {
                                     SetElemParam(elem, fd, "COBie.Type.Category", ExportValueUtilities.GetExportCategory(elem, settings), ref categoryErrors, ref parameterErrors, fields.SetBlankToNa, parameterMap);
                                 }
@@ -300,12 +300,12 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
         /// filter, the export filter, group handling and the optional blank filter. Duplicate
         /// categories in the mapping cause duplicate elements, which means they are written twice.
         /// </summary>
-        private IEnumerable<Element> GetElements(FieldData fd, Hierarchy objs, bool cobieOnly, bool ungroup, ParameterMap parameterMap, SettingManager settings, [Localizable(false)] string blankParamName = "")
+        private IEnumerable<Element> GetElements(FieldData fd, Hierarchy hierarchy, bool cobieOnly, bool ungroup, ParameterMap parameterMap, SettingManager settings, [Localizable(false)] string blankParamName = "")
         {
             List<BuiltInCategory> bics;
             if (fd.SheetType == CobieSheets.Contact || fd.SheetType == CobieSheets.All)
             {
-                if (objs == Hierarchy.Type)
+                if (hierarchy == Hierarchy.Type)
                 {
                     // Contact mappings are found by whether the root name contains "type",
                     // compared in lower case. The first match wins, so the order of the mappings
@@ -328,7 +328,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
             {
                 throw new InvalidOperationException(CobieResources.ErrorText_CategoriesNotFound);
             }
-            switch (objs)
+            switch (hierarchy)
             {
                 case Hierarchy.Both:
                     foreach (BuiltInCategory bic in bics)
@@ -469,8 +469,7 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                         // through to the warning.
                         if (newValue is double)
                         {
-                            double val = (double)newValue;
-                            p.Set(val);
+                            p.Set((double)newValue);
                         }
                         else
                         {

@@ -51,16 +51,16 @@ namespace JALRANIX.BIT.EquipmentData.API.Services.Implementation
         {
             // Relative paths are written against this directory, the same root that GetConfig
             // resolves them against, so a saved file reads back with the same targets.
-            var filePathName = Path.GetDirectoryName(filePath);
-            if (!Directory.Exists(filePathName))
+            var directory = Path.GetDirectoryName(filePath);
+            if (!Directory.Exists(directory))
             {
-                Directory.CreateDirectory(filePathName ??
+                Directory.CreateDirectory(directory ??
                                           throw new InvalidOperationException(
                                               string.Format(CommonResources.Error_GetDirectoryFailed,
                                                   filePath)));
             }
 
-            var textToWrite = _translator.TranslateConfiguration(config, filePathName);
+            var textToWrite = _translator.TranslateConfiguration(config, directory);
 
             // An existing file is deleted before writing; if writing then fails, the old file is
             // gone.

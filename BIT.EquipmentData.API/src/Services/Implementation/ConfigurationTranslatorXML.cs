@@ -59,7 +59,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Services.Implementation
 
         public ConfigurationTranslatorXml(ISharedParameterService sharedParameterService,
             IClassificationDatabaseService classificationDatabaseService, ISystemExtractor systemGroupExtractor,
-            ILocalCacheService localCacheService, IExcelFileService exeExcelFileService,
+            ILocalCacheService localCacheService, IExcelFileService excelFileService,
             IRevitParameterGroupService revitParameterGroupService)
         {
             _sharedParameterService = sharedParameterService ??
@@ -68,7 +68,7 @@ namespace JALRANIX.BIT.EquipmentData.API.Services.Implementation
                                              throw new ArgumentNullException(nameof(classificationDatabaseService));
             _systemGroupExtractor = systemGroupExtractor ?? throw new ArgumentNullException(nameof(systemGroupExtractor));
             _localCacheService = localCacheService ?? throw new ArgumentNullException(nameof(localCacheService));
-            _excelFileService = exeExcelFileService ?? throw new ArgumentNullException(nameof(exeExcelFileService));
+            _excelFileService = excelFileService ?? throw new ArgumentNullException(nameof(excelFileService));
             _revitParameterGroupService = revitParameterGroupService ??
                                           throw new ArgumentNullException(nameof(revitParameterGroupService));
         }

@@ -202,12 +202,11 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                             AutodeskMessagebox.Show(CommonResources.Application_Title_ED_Short, EquipmentDataResources.Error_GetTypesFailed_Title, string.Format(EquipmentDataResources.Error_GetTypesFailed_Description, string.Join("\n", exceptions.Select(x => x.Message))), AutodeskMessagebox.AutodeskMessageboxImages.Error);
                             return;
                         }
-                        ValueSelectVM target = _valueVM;
                         // A system is only present once ValidateConfiguration has set
                         // CurrentConfig.
                         ClassificationSystem system = CurrentConfig?.SelectedSystem;
                         if (system == null) { throw new InvalidOperationException("Configuration did not have a selected system"); }
-                        target.System = new ClassificationSystemVM(system);
+                        _valueVM.System = new ClassificationSystemVM(system);
                         CurrentPage = Pages.ParameterValue;
                         break;
                     case Pages.ParameterValue:

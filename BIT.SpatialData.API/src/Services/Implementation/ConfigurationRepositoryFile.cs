@@ -60,8 +60,7 @@ namespace JALRANIX.BIT.SpatialData.API.Services.Implementation
 	        // The directory of the configuration is passed on so that a relative shared-parameter
 	        // path can be resolved against it; for a web address this is the directory part of the
 	        // address as Path sees it.
-	        var config = _translator.ParseConfiguration(configText, rootPath);
-            return config;
+	        return _translator.ParseConfiguration(configText, rootPath);
         }
 
 		/// <summary>

@@ -299,13 +299,7 @@ namespace JALRANIX.BIT.SpatialData.Core.ViewModel.Execute
         {
             get
             {
-                // The format text comes from resources; the interpolated string only wraps it and
-                // adds nothing.
-                return string.Format
-                (
-                    $"{CommonResources.Label_DialogTitleFormat}",
-                    CommonResources.Application_Title_SD_Short
-                );
+                return string.Format(CommonResources.Label_DialogTitleFormat, CommonResources.Application_Title_SD_Short);
             }
         }
 

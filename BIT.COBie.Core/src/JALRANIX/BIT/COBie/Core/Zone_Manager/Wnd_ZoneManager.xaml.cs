@@ -69,8 +69,7 @@ namespace JALRANIX.BIT.COBie.Core.Zone_Manager
 
             if (_vm.ShowPreview)
             {
-                FrameworkElement ctrl = _vm.ZoneConnector.GetModelPreview(_vm.AllSpaces);
-                GdPreviewControl.Children.Add(ctrl);
+                GdPreviewControl.Children.Add(_vm.ZoneConnector.GetModelPreview(_vm.AllSpaces));
             }
             else
             {
@@ -533,7 +532,7 @@ namespace JALRANIX.BIT.COBie.Core.Zone_Manager
 
             // Edits go to a copy, so cancelling leaves the listed zone untouched. The original
             // changes only in UcZoneEdit_SaveZone, which finds it by ID.
-            ZoneData newZone = new ZoneData(zone.Name, zone.ID.ToString()){ Category = zone.Category, Description = zone.Description, CreatedOn = zone.CreatedOn, CreatedBy = zone.CreatedBy, ExternalID = zone.ExternalID, ShowExternalId = _vm.ShowExternalID, Dirty = false };
+            ZoneData newZone = new ZoneData(zone.Name, zone.ID){ Category = zone.Category, Description = zone.Description, CreatedOn = zone.CreatedOn, CreatedBy = zone.CreatedBy, ExternalID = zone.ExternalID, ShowExternalId = _vm.ShowExternalID, Dirty = false };
             newZone.ContactOptions.AddRange(_vm.ContactOptions);
             UcZoneEdit.DataContext = newZone;
 

@@ -65,12 +65,12 @@ namespace JALRANIX.BIT.ModelChecker.API
             if (checkSet == null) throw new ArgumentNullException("checkSet");
             if (runState == null) throw new ArgumentNullException("runState");
 
-            var checkSetIDs = runState.StructureItems.Select(x => x.ID).ToList();
+            var runStateIds = runState.StructureItems.Select(x => x.ID).ToList();
             foreach (var structureItem in GetFlattenedStructure(checkSet))
             {
                 // Items absent from the run state get their default check state, but their
                 // expanded state and filter values are left as they are.
-                if (!checkSetIDs.Contains(structureItem.Id))
+                if (!runStateIds.Contains(structureItem.Id))
                 {
                     //Structure Item was not present in the Run State. Set it to default check state.
                     structureItem.IsChecked = structureItem.IsCheckedDefault;

@@ -162,7 +162,7 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
             // numbered 2000 or higher, sorted by display title. A new enum member below 2000
             // appears in the list automatically.
             PrebuiltCheckOptions = new ObservableCollection<PrebuiltCheck>(((CheckTypes[])Enum.GetValues(typeof(CheckTypes)))
-                                                                           .Where(x => x != CheckTypes.NotSet && (int)x < 2000).Distinct()
+                                                                           .Where(x => x != CheckTypes.NotSet && x < CheckTypes.Custom).Distinct()
                                                                            .Select(x => new PrebuiltCheck(x))
                                                                            .OrderBy(x => x.CheckTitle));
 

@@ -26,13 +26,13 @@ namespace JALRANIX.BIT.ModelChecker.Configurator
         {
             // Unhooking the old view model keeps it from animating a control it no longer backs.
             if (e.OldValue is ConfiguratorVM oldVm)
-                oldVm.PropertyChanged -= CfNew_PropertyChanged;
+                oldVm.PropertyChanged -= Vm_PropertyChanged;
 
             if (e.NewValue is ConfiguratorVM newVm)
-                newVm.PropertyChanged += CfNew_PropertyChanged;
+                newVm.PropertyChanged += Vm_PropertyChanged;
         }
 
-        private void CfNew_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only a change to ShowPrebuiltEdit triggers the slide, and only while the DataContext
             // is a ConfiguratorVM.

@@ -143,13 +143,13 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
                 IList<IList<BoundarySegment>> loopsY = spRmY.GetBoundarySegments(areOpts);
                 if (loopsX.Count == 0 || loopsY.Count == 0)
                     return false;
-                IList<BoundarySegment> bdXyz = loopsX[0];
-                IList<BoundarySegment> bdXyz2 = loopsY[0];
+                IList<BoundarySegment> boundaryX = loopsX[0];
+                IList<BoundarySegment> boundaryY = loopsY[0];
                 // Every segment of X needs an overlapping segment in Y, but Y may have extra
                 // segments, so the check is one-directional.
-                foreach (var segA in bdXyz)
+                foreach (var segA in boundaryX)
                 {
-                    var res = bdXyz2.Any(segB =>
+                    var res = boundaryY.Any(segB =>
                     {
                         return segA.GetCurve().Intersect(segB.GetCurve()) == SetComparisonResult.Overlap;
                     });

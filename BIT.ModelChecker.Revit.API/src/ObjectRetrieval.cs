@@ -295,7 +295,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
       // Scans all view-independent placed elements, including grouped ones and lines, and excludes
       // Group elements. A material referenced by any of them is removed from the candidates.
       List<Element> placedObjs = GetAllPlacedInstances(doc, CurveOption.Any, true, false, false, true);
-      List<int> localHosts = new List<int>();
+      List<int> usedTypeIds = new List<int>();
       MatCompare mc = new MatCompare();
 
       foreach (Element e in placedObjs)
@@ -304,8 +304,8 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
         // materials of used types already show up on the instances.
         if (e.GetTypeId().IntegerValue != ElementId.InvalidElementId.IntegerValue)
         {
-          if (!localHosts.Contains(e.GetTypeId().IntegerValue))
-            localHosts.Add(e.GetTypeId().IntegerValue);
+          if (!usedTypeIds.Contains(e.GetTypeId().IntegerValue))
+            usedTypeIds.Add(e.GetTypeId().IntegerValue);
         }
 
         // Collects both paint materials (true) and non-paint materials (false). Distinct stops the
@@ -330,7 +330,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
       List<Element> others = new FilteredElementCollector(doc).WhereElementIsElementType().WhereElementIsViewIndependent().Distinct().ToList();
       foreach (Element e in others)
       {
-        if (!localHosts.Contains(e.Id.IntegerValue))
+        if (!usedTypeIds.Contains(e.Id.IntegerValue))
         {
           RemoveMatsByParameter(e, doc, total, mc);
           if (e is HostObjAttributes host)
@@ -640,16 +640,16 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API
       vAll.AddRange(sections);
       List<ViewFamily> excludedViewTypes = new List<ViewFamily>()
       {
-        (ViewFamily)106,
-        (ViewFamily)119,
-        (ViewFamily)101,
-        (ViewFamily)117,
-        (ViewFamily)115,
-        (ViewFamily)118,
-        (ViewFamily)116,
-        (ViewFamily)105,
-        (ViewFamily)107,
-        (ViewFamily)103
+        ViewFamily.CostReport,
+        ViewFamily.PanelSchedule,
+        ViewFamily.Invalid,
+        ViewFamily.Sheet,
+        ViewFamily.Elevation,
+        ViewFamily.GraphicalColumnSchedule,
+        ViewFamily.Drafting,
+        ViewFamily.Schedule,
+        ViewFamily.QuantityTakeoff,
+        ViewFamily.Walkthrough
       };
 
       // A view family type is a candidate only when no 3D view, plan, schedule or section uses it

@@ -236,11 +236,11 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
                                flt.Value, "True",
                                StringComparison.CurrentCultureIgnoreCase)
                         ? checkParam?.HasValue != null &&
-                          (bool)checkParam.HasValue &&
+                          checkParam.HasValue &&
                           !string.IsNullOrEmpty(
                               GetParamValue(checkParam, false, false, doc))
                         : checkParam?.HasValue == null ||
-                          !(bool)checkParam.HasValue ||
+                          !checkParam.HasValue ||
                           string.IsNullOrEmpty(
                               GetParamValue(checkParam, false, false, doc));
                 }
@@ -250,11 +250,11 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
                                flt.Value, "True",
                                StringComparison.CurrentCultureIgnoreCase)
                         ? checkParam?.HasValue == null ||
-                          !(bool)checkParam.HasValue ||
+                          !checkParam.HasValue ||
                           string.IsNullOrEmpty(
                               GetParamValue(checkParam, false, false, doc))
                         : checkParam?.HasValue != null &&
-                          (bool)checkParam.HasValue &&
+                          checkParam.HasValue &&
                           !string.IsNullOrEmpty(
                               GetParamValue(checkParam, false, false, doc));
                 }
@@ -327,8 +327,7 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API {
                 return null;
             }
 
-            var paramValue = thePropInfo.GetValue(e, null)?.ToString();
-            return paramValue;
+            return thePropInfo.GetValue(e, null)?.ToString();
         }
         /// <summary>
         /// Accepts a BuiltInCategory enum name or a category name from the document, and returns

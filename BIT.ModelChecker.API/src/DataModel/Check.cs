@@ -235,14 +235,14 @@ namespace JALRANIX.BIT.ModelChecker.API.DataModel
             {
                 var preview = string.Empty;
 
-                foreach (var demo in GetFilterGroupings())
+                foreach (var grouping in GetFilterGroupings())
                 {
                     if (!string.IsNullOrEmpty(preview))
                     {
                         preview += "  <Bold>" + MCResources.Label_Condition_Or + "</Bold> ";
                     }
 
-                    preview += demo.Display;
+                    preview += grouping.Display;
                 }
 
                 return preview;

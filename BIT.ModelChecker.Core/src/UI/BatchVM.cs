@@ -81,12 +81,11 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
 			// Add the currently open document, typically an rvt project, if available
 			// The current model is the one "Add Current" adds back.
 			CurrentFilePath = currentFile;
-			var doc = currentFile;
-			if (!string.IsNullOrEmpty(doc))
+			if (!string.IsNullOrEmpty(currentFile))
 			{
 				// Constructor entries skip the duplicate check used by AddCurrent and Add, so a
 				// preselected path equal to currentFile is listed twice.
-				FileList.Add(new FileCheckSetting(doc));
+				FileList.Add(new FileCheckSetting(currentFile));
 			}
 
 			// Add any files chosen from the UI before the launch of batch checking

@@ -609,7 +609,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.Wizard
                     break;
 
                 case "ELEMENT":
-                    var pg1 = new PageListSelect
+                    var elementPage = new PageListSelect
                     {
                         PageId = "ELEMENT",
                         NextPageId = "E110"
@@ -620,30 +620,30 @@ namespace JALRANIX.BIT.ModelChecker.Core.Wizard
                     switch (_checkMode)
                     {
                         case WizardEnums.S100PageOptions.Annotative:
-                            pg1.SelectedFilter = WizardEnums.CategoryFilters.Annotative;
+                            elementPage.SelectedFilter = WizardEnums.CategoryFilters.Annotative;
                             break;
                         case WizardEnums.S100PageOptions.Datum:
-                            pg1.SelectedFilter = WizardEnums.CategoryFilters.Datum;
+                            elementPage.SelectedFilter = WizardEnums.CategoryFilters.Datum;
                             break;
                         case WizardEnums.S100PageOptions.ElementCheck:
                             switch (_disciplineFilter)
                             {
                                 case WizardEnums.CategoryOptions.Architectural:
-                                    pg1.SelectedFilter = WizardEnums.CategoryFilters.Architectural;
+                                    elementPage.SelectedFilter = WizardEnums.CategoryFilters.Architectural;
                                     break;
                                 case WizardEnums.CategoryOptions.MEP:
-                                    pg1.SelectedFilter = WizardEnums.CategoryFilters.MEP;
+                                    elementPage.SelectedFilter = WizardEnums.CategoryFilters.MEP;
                                     break;
                                 case WizardEnums.CategoryOptions.Structural:
-                                    pg1.SelectedFilter = WizardEnums.CategoryFilters.Structural;
+                                    elementPage.SelectedFilter = WizardEnums.CategoryFilters.Structural;
                                     break;
                             }
                             break;
                         case WizardEnums.S100PageOptions.Views:
-                            pg1.SelectedFilter = WizardEnums.CategoryFilters.View;
+                            elementPage.SelectedFilter = WizardEnums.CategoryFilters.View;
                             break;
                     }
-                    pg = pg1;
+                    pg = elementPage;
                     break;
 
                 case "E001":
@@ -1243,11 +1243,11 @@ namespace JALRANIX.BIT.ModelChecker.Core.Wizard
             {
                 case "ELEMENT":
                     {
-                        // Despite its name, this flag is true when the check already has filters.
+                        // This flag is true when the check already has filters.
                         // In that case only the first of the new filters gets Operators.Or, and
                         // the rest keep the default operator from Filter. When the check has no
                         // filters yet, none of them gets Or.
-                        var isFirst = _buildingCheck.Filters.Count > 0;
+                        var nextGetsOr = _buildingCheck.Filters.Count > 0;
                         var filters = new List<Filter>();
                         // One filter is made for each checked list item. Nothing checked gives an
                         // empty list, and then nothing is added to the check.
@@ -1260,7 +1260,7 @@ namespace JALRANIX.BIT.ModelChecker.Core.Wizard
                                 Property = item.Id.ToString(),
                                 Value = "True"
                             };
-                            if (isFirst) { newFilter.Operator = Operators.Or; isFirst = false; }
+                            if (nextGetsOr) { newFilter.Operator = Operators.Or; nextGetsOr = false; }
                             filters.Add(newFilter);
                         }
 

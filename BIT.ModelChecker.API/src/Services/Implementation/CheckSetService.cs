@@ -11,9 +11,9 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
 
     public class CheckSetService : ICheckSetService
     {
-        [NotNull] private readonly IPreBuiltOptionsService _prebuiltBuiltOptionsService;
+        [NotNull] private readonly IPreBuiltOptionsService _preBuiltOptionsService;
 
-        public CheckSetService([NotNull] IPreBuiltOptionsService preBuiltOptionsService) => _prebuiltBuiltOptionsService = preBuiltOptionsService ?? throw new ArgumentNullException(nameof(preBuiltOptionsService));
+        public CheckSetService([NotNull] IPreBuiltOptionsService preBuiltOptionsService) => _preBuiltOptionsService = preBuiltOptionsService ?? throw new ArgumentNullException(nameof(preBuiltOptionsService));
 
         public CheckSet GetCheckSet(string filePath)
         {
@@ -275,8 +275,8 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
 
             // GetElementsByTagName matches Heading elements at any depth, not just direct children
             // of the root, in document order.
-            var sections = xDoc.GetElementsByTagName("Heading");
-            foreach (XmlNode node in sections)
+            var headingNodes = xDoc.GetElementsByTagName("Heading");
+            foreach (XmlNode node in headingNodes)
             {
                 var id = node.Attributes["ID"]?.Value;
                 if (string.IsNullOrEmpty(id))
@@ -486,7 +486,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
                             // PrebuiltOptions are created only when a CheckType attribute is
                             // present. The PrebuiltOptions child element is read after the
                             // attribute loop, so it can fill them in.
-                            result.PrebuiltOptions = _prebuiltBuiltOptionsService.GetPrebuiltOptions(result.CheckType);
+                            result.PrebuiltOptions = _preBuiltOptionsService.GetPrebuiltOptions(result.CheckType);
                             break;
 
                         case "IsRequired":
@@ -618,12 +618,10 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
                         result.Value = attribute.Value.GetCoreValue();
                         break;
                     case "Unit":
-                        var u = (Enums.Units) Enum.Parse(typeof(Enums.Units), attribute.Value);
-                        result.Unit = u;
+                        result.Unit = (Enums.Units) Enum.Parse(typeof(Enums.Units), attribute.Value);
                         break;
                     case "UnitClass":
-                        var uc = (Enums.UnitClasses) Enum.Parse(typeof(Enums.UnitClasses), attribute.Value);
-                        result.UnitClass = uc;
+                        result.UnitClass = (Enums.UnitClasses) Enum.Parse(typeof(Enums.UnitClasses), attribute.Value);
                         break;
                     case "FieldTitle":
                         result.FieldTitle = attribute.Value;

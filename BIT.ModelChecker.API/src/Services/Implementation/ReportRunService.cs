@@ -226,13 +226,13 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
             {
                 // This fixed heading text is what older flat reports are shown under after
                 // upgrade.
-                var cs = new Heading("Attachment F Sections", null, "", "");
+                var heading = new Heading("Attachment F Sections", null, "", "");
                 foreach (XmlNode c in nd.ChildNodes)
                 {
-                    var sect = CreateSection(c, cs);
-                    cs.AddSection(sect);
+                    var sect = CreateSection(c, heading);
+                    heading.AddSection(sect);
                 }
-                fileResult.Headings.Add(cs);
+                fileResult.Headings.Add(heading);
             }
 
             return fileResult;
@@ -422,7 +422,7 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
                                 continue;
                             }
 
-                            var int1 = new Check()
+                            var curCheck = new Check()
                             {
                                 Name = failNode.Attributes["Name"].Value,
                                 Description = failNode.Attributes["Description"].Value,
@@ -446,10 +446,10 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
                                     AllowShow = bool.Parse(itemNode.Attributes["AllowShow"].Value),
                                     Value = itemNode.Attributes["Value"].Value,
                                 };
-                                int1.CheckResult.ListItems.Add(curEd);
+                                curCheck.CheckResult.ListItems.Add(curEd);
                             }
 
-                            retList.Add(int1);
+                            retList.Add(curCheck);
                         }
 
                         break;
@@ -728,9 +728,9 @@ namespace JALRANIX.BIT.ModelChecker.API.Services.Implementation
             var configDisp = xDoc.CreateAttribute("ConfigImage");
             configDisp.Value = fileReport.CheckSet.ImagePath;
             reportNode.Attributes.Append(configDisp);
-            foreach (var hld in fileReport.Headings)
+            foreach (var heading in fileReport.Headings)
             {
-                reportNode.AppendChild(CreateHeadingNode(xDoc, hld));
+                reportNode.AppendChild(CreateHeadingNode(xDoc, heading));
             }
 
             return reportNode;

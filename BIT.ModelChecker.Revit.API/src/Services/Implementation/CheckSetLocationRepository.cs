@@ -32,12 +32,12 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
         public string GetCurrentCheckSetLocation()
         {
             // Callers treat a null or whitespace result as meaning no check set is attached.
-            return _xsManager.GetFieldData("ConfigPath");
+            return _xsManager.GetFieldData(UtilityRevit.XsNameConfigPath);
         }
 
         public void SaveCheckSetLocation(string path)
         {
-            _xsManager.SetFieldData("ConfigPath", path);
+            _xsManager.SetFieldData(UtilityRevit.XsNameConfigPath, path);
         }
     }
 }

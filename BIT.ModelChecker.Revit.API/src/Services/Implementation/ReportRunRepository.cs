@@ -57,7 +57,7 @@ public class ReportRunRepository : IReportRunRepository
 	public IEnumerable<ReportRun> GetStoredRuns()
 	{
 		// Only one report is kept, in the "LastReport" field, so the result holds at most one run.
-		string storageValue = _xsManager.GetFieldData("LastReport");
+		string storageValue = _xsManager.GetFieldData(UtilityRevit.XsNameLastReport);
 		if (string.IsNullOrEmpty(storageValue))
 			return new List<ReportRun>();
 
@@ -80,6 +80,6 @@ public class ReportRunRepository : IReportRunRepository
 		string storageValue = _reportTranslator.GetStorageValue(run);
 
 		// Overwrites the earlier stored report; only the latest run is kept.
-		_xsManager.SetFieldData("LastReport", storageValue);
+		_xsManager.SetFieldData(UtilityRevit.XsNameLastReport, storageValue);
 	}
 }

@@ -37,12 +37,12 @@ namespace JALRANIX.BIT.ModelChecker.Revit.API.Services.Implementation
 
     public void SaveRunState(RunState runState)
     {
-      _xs.SetFieldData("CheckData", _runStateService.GetStorageValue(runState));
+      _xs.SetFieldData(UtilityRevit.XsNameCheckData, _runStateService.GetStorageValue(runState));
     }
 
     public RunState GetRunState()
     {
-      string storage = _xs.GetFieldData("CheckData");
+      string storage = _xs.GetFieldData(UtilityRevit.XsNameCheckData);
 
       // An empty or missing field means no run was saved; callers get null rather than an
       // exception.

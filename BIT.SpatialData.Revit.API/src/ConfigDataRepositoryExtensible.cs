@@ -3,6 +3,7 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
     using System;
     using System.Linq;
 
+    using JALRANIX.BIT.Common.API;
     using JALRANIX.BIT.Common.API.Enums;
     using JALRANIX.BIT.Common.API.Localization;
     using JALRANIX.BIT.SpatialData.API.DataModel;
@@ -56,14 +57,14 @@ namespace JALRANIX.BIT.SpatialData.Revit.API.Services.Implementation
         {
             // The stored value is read whole; a '|' may stand in the configuration's own text.
             return _xsManagerRepository.GetXSManager(_doc, SoftwareTitles.SpatialData)
-                                       .GetFieldData("Config", true, CommonResources.TransactionName_SetExtensible);
+                                       .GetFieldData(Constants.FnConfig, true, CommonResources.TransactionName_SetExtensible);
         }
 
         private void StoreValue(string value)
         {
             _xsManagerRepository.GetXSManager(_doc, SoftwareTitles.SpatialData)
                                 .SetFieldData(
-                                    "Config",
+                                    Constants.FnConfig,
                                     value,
                                     CommonResources.TransactionName_SetConfigPath,
                                     CommonResources.TransactionName_SetExtensible);

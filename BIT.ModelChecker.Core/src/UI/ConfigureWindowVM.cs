@@ -211,26 +211,16 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
             }
         }
 
-        private void Save()
+        /// <summary>
+        /// Raises SaveCheckSet and returns false when a handler set CancelWindowClose, for example
+        /// after a failed save. The Save command ignores the result; Finish and CheckDirty act on
+        /// it.
+        /// </summary>
+        private bool Save()
         {
             if (_checkSet == null)
             {
-                return;
-            }
-
-            // CancelWindowClose is ignored here. Finish and CheckDirty act on it.
-            SaveCheckSet?.Invoke(new SaveCheckSetArguments()
-            {
-                CancelWindowClose = false,
-                CheckSet = _checkSet
-            });
-        }
-
-        private void Finish()
-        {
-            if (_checkSet == null)
-            {
-                return;
+                return true;
             }
 
             var args = new SaveCheckSetArguments()
@@ -240,10 +230,18 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
             };
 
             SaveCheckSet?.Invoke(args);
+            return !args.CancelWindowClose;
+        }
 
-            // A handler sets CancelWindowClose, for example after a failed save, to keep the
-            // window open.
-            if (!args.CancelWindowClose)
+        private void Finish()
+        {
+            if (_checkSet == null)
+            {
+                return;
+            }
+
+            // A failed save keeps the window open.
+            if (Save())
             {
                 CloseWindow?.Invoke();
             }
@@ -281,15 +279,8 @@ namespace JALRANIX.BIT.ModelChecker.Core.UI
             switch (result)
             {
                 case AutodeskMessagebox.AutodeskMessageboxResults.Button1:
-                    // A handler sets CancelWindowClose after a failed save, which keeps the
-                    // current check set.
-                    var saveArgs = new SaveCheckSetArguments()
-                    {
-                        CancelWindowClose = false,
-                        CheckSet = _checkSet
-                    };
-                    SaveCheckSet?.Invoke(saveArgs);
-                    return !saveArgs.CancelWindowClose;
+                    // A failed save keeps the current check set.
+                    return Save();
 
                 case AutodeskMessagebox.AutodeskMessageboxResults.Button2:
                     return true;

@@ -62,37 +62,11 @@ namespace BIT.Common.RevitAPI
                     throw new InvalidOperationException("Parameters with no storage type are not supported");
 
                 case StorageType.Integer:
-                    // Yes/no parameters are stored as integers, so words listed in
-                    // Constants.FalseOptions and TrueOptions are first turned into "0" and "1".
-                    // The lowercase match makes the check case-insensitive.
-                    var correctedValueInt = value;
-                    if (Constants.FalseOptions.Contains(value?.ToLower()))
-                    {
-                        correctedValueInt = "0";
-                    }
-
-                    if (Constants.TrueOptions.Contains(value?.ToLower()))
-                    {
-                        correctedValueInt = "1";
-                    }
-                    // Any text other than a whole number or one of those words throws, and the
-                    // message keeps the caller's original text.
-                    if (!int.TryParse(correctedValueInt, out var intValue))
-                    {
-                        throw new InvalidDataException(value + " could not be converted to an integer");
-                    }
-
-                    parameter.Set(intValue);
+                    parameter.Set(ToInteger(value));
                     break;
 
                 case StorageType.Double:
-                    // The value is invariant text, as GetParameterValue writes it.
-                    if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
-                    {
-                        throw new InvalidDataException(value + " could not be converted to a double");
-                    }
-
-                    parameter.Set(doubleValue);
+                    parameter.Set(ToDouble(value));
                     break;
 
                 case StorageType.String:
@@ -136,24 +110,11 @@ namespace BIT.Common.RevitAPI
                     throw new InvalidOperationException("Parameters with no storage type are not supported");
 
                 case StorageType.Integer:
-                    // Yes/no words are turned into "0" and "1" as in SetParameter.
-                    var correctedValueInt = Constants.FalseOptions.Contains(value?.ToLower()) ? "0"
-                        : Constants.TrueOptions.Contains(value?.ToLower()) ? "1" : value;
-                    if (!int.TryParse(correctedValueInt, out var intValue))
-                    {
-                        throw new InvalidDataException(value + " could not be converted to an integer");
-                    }
-
-                    doc.FamilyManager.Set(parameter, intValue);
+                    doc.FamilyManager.Set(parameter, ToInteger(value));
                     break;
 
                 case StorageType.Double:
-                    if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
-                    {
-                        throw new InvalidDataException(value + " could not be converted to a double");
-                    }
-
-                    doc.FamilyManager.Set(parameter, doubleValue);
+                    doc.FamilyManager.Set(parameter, ToDouble(value));
                     break;
 
                 case StorageType.String:
@@ -178,6 +139,46 @@ namespace BIT.Common.RevitAPI
         /// Sorts a definition's data type into the coarse ParameterTypes categories used by the
         /// add-in. The checks run in order and the first match wins.
         /// </summary>
+        /// <summary>
+        /// Yes/no parameters are stored as integers, so words listed in Constants.FalseOptions and
+        /// TrueOptions are first turned into 0 and 1. The lowercase match makes the check
+        /// case-insensitive. Any text other than a whole number or one of those words throws, and
+        /// the message keeps the caller's original text.
+        /// </summary>
+        private static int ToInteger(string value)
+        {
+            var correctedValueInt = value;
+            if (Constants.FalseOptions.Contains(value?.ToLower()))
+            {
+                correctedValueInt = "0";
+            }
+
+            if (Constants.TrueOptions.Contains(value?.ToLower()))
+            {
+                correctedValueInt = "1";
+            }
+
+            if (!int.TryParse(correctedValueInt, out var intValue))
+            {
+                throw new InvalidDataException(value + " could not be converted to an integer");
+            }
+
+            return intValue;
+        }
+
+        /// <summary>
+        /// The value is invariant text, as GetParameterValue writes it.
+        /// </summary>
+        private static double ToDouble(string value)
+        {
+            if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
+            {
+                throw new InvalidDataException(value + " could not be converted to a double");
+            }
+
+            return doubleValue;
+        }
+
         public static ParameterTypes GetParameterType(Definition d)
         {
             if (d == null)

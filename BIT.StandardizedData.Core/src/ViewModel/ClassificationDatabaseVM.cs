@@ -455,20 +455,17 @@ namespace JALRANIX.BIT.StandardizedData.Core.ViewModel
                 return new List<Exception>{new Exception( string.Format( CMResources.Error_DBLoad_ExcelRead, DB.Title ), ex )};
             }
 
-            // Exceptions from this call reach the caller once Loading is cleared. Reload catches
-            // them and shows an error.
+            // Loading is cleared whether or not this call throws; its exceptions reach the caller.
+            // Reload catches them and shows an error.
             ExcelParseResult result;
             try
             {
                 result = await _systemExtractor.GetSystemGroups( excelFile ).ConfigureAwait( true );
             }
-            catch
+            finally
             {
                 Loading = false;
-                throw;
             }
-
-            Loading = false;
 
             if (result.Systems.Any())
             {

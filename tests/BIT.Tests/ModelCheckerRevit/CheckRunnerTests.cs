@@ -91,23 +91,24 @@ namespace BIT.Tests.ModelCheckerRevit
         }
 
         /// <summary>
-        /// An API property that is null on some elements, duplicates that need the same point, and
+        /// An API property that is null on some elements, one that is blank or whitespace, duplicates that need the same point, and
         /// each view's count of hidden elements.
         /// </summary>
         [Fact]
         public void HostPropertyDuplicateLocationsAndHiddenElementCountsFollowTheModel()
         {
             var doc = new Document();
-            int[] hosted, unhosted, duplicates;
+            int[] hosted, unhosted, unnamed, duplicates;
             using (var t = new Transaction(doc, "Model"))
             {
                 t.Start();
                 FamilySymbol Symbol(BuiltInCategory category) => doc.AddElement(new FamilySymbol(doc.AddElement(new Family { Name = category.ToString() })) { Category = doc.Settings.Categories.get_Item(category) });
                 var doorType = Symbol(BuiltInCategory.OST_Doors);
                 var wall = doc.AddElement(new Wall());
-                var doors = new[] { new FamilyInstance(doorType, wall), new FamilyInstance(doorType), new FamilyInstance(doorType, wall) }.Select(doc.AddElement).ToList();
+                var doors = new[] { new FamilyInstance(doorType, wall) { Name = "D1" }, new FamilyInstance(doorType) { Name = " " }, new FamilyInstance(doorType, wall) }.Select(doc.AddElement).ToList();
                 hosted = new[] { doors[0].Id.IntegerValue, doors[2].Id.IntegerValue };
                 unhosted = new[] { doors[1].Id.IntegerValue };
+                unnamed = new[] { doors[1].Id.IntegerValue, doors[2].Id.IntegerValue };
                 var deskType = Symbol(BuiltInCategory.OST_Furniture);
                 var desks = new[] { new XYZ(1, 12, 0), new XYZ(11, 2, 0), new XYZ(5, 5, 0), new XYZ(5, 5, 0), new XYZ(20, 30, 0) }
                     .Select(p => doc.AddElement(new FamilyInstance(deskType) { Location = new LocationPoint(p) })).ToList();
@@ -135,6 +136,7 @@ namespace BIT.Tests.ModelCheckerRevit
 
             Custom("Hosted", BuiltInCategory.OST_Doors, new Filter(null, "") { Category = Categories.NotAllowedApi, Property = "Host", Condition = Conditions.Equals, Value = "Autodesk.Revit.DB.Wall" });
             Custom("Unhosted", BuiltInCategory.OST_Doors, new Filter(null, "") { Category = Categories.NotAllowedApi, Property = "Host", Condition = Conditions.NotEquals, Value = "Autodesk.Revit.DB.Wall" });
+            Custom("Unnamed", BuiltInCategory.OST_Doors, new Filter(null, "") { Category = Categories.NotAllowedApi, Property = "Name", Condition = Conditions.IsEmptyOrWhitespace, Value = "True" });
             Custom("Duplicates", BuiltInCategory.OST_Furniture, new Filter(null, "") { Category = Categories.Context, Property = "Location", Condition = Conditions.Equals, Value = "True" });
             section.AddCheck(new Check(cs) { Name = "Hidden", CheckType = CheckTypes.ViewsWithHiddenElements });
 
@@ -143,6 +145,7 @@ namespace BIT.Tests.ModelCheckerRevit
             int[] Ids(string check) => CheckNamed(report, check).CheckResult.ListItems.Cast<ElementDataRevit>().Select(x => x.ID).ToArray();
             Assert.Equal(hosted, Ids("Hosted"));
             Assert.Equal(unhosted, Ids("Unhosted"));
+            Assert.Equal(unnamed, Ids("Unnamed"));
             Assert.Equal(duplicates, Ids("Duplicates"));
             Assert.Equal(new[] { 3, 1 }, CheckNamed(report, "Hidden").CheckResult.ListItems.Select(x => x.ItemsCount));
         }

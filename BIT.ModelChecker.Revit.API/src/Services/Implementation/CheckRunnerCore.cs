@@ -1173,9 +1173,9 @@ public class CheckRunnerCore : ICheckRunnerCore
                             break;
                         case Conditions.IsEmptyOrWhitespace:
                             if ((propInfo != null && string.Equals(f.Value, @"True", StringComparison.CurrentCultureIgnoreCase) &&
-                                 !string.IsNullOrEmpty(propValue?.ToString())) ||
+                                 string.IsNullOrWhiteSpace(propValue?.ToString())) ||
                                 (string.Equals(f.Value, @"False", StringComparison.CurrentCultureIgnoreCase) &&
-                                 string.IsNullOrEmpty(propValue?.ToString())))
+                                 !string.IsNullOrWhiteSpace(propValue?.ToString())))
                             {
                                 filteredElems.Add(checkElement);
                             }

@@ -910,7 +910,6 @@ namespace JALRANIX.BIT.COBie.API
 			CoordinateX = CoordinateXAxis,
 			CoordinateY = CoordinateYAxis,
 			CoordinateZ = CoordinateZAxis,
-			WarrantyDuration = Description,
 
 		}
 

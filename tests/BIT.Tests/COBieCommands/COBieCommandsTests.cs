@@ -123,14 +123,16 @@ namespace BIT.Tests.COBieCommands
         {
             using (var temp = new TempFolder())
             {
-                // A door family with the built-in cost, which the COBie cost takes, and a type whose cost is 1200.
-                File.WriteAllText(temp.File("Single.rfa"), "{ \"Family\": true, \"Parameters\": [ { \"Name\": \"Cost\", \"DataType\": \"CURRENCY\", \"BuiltIn\": \"ALL_MODEL_COST\" } ], " +
-                    "\"Types\": [ { \"Name\": \"900x2100\", \"Values\": { \"Cost\": 1200.0 } } ], \"Elements\": [ { \"Class\": \"Autodesk.Revit.DB.Family\", \"Id\": 1001, \"Category\": -2000023 } ] }");
+                // A door family with the built-in cost and manufacturer, which the COBie cost and manufacturer take, and a type whose cost is 1200.
+                File.WriteAllText(temp.File("Single.rfa"), "{ \"Family\": true, \"Parameters\": [ { \"Name\": \"Cost\", \"DataType\": \"CURRENCY\", \"BuiltIn\": \"ALL_MODEL_COST\" }, " +
+                    "{ \"Name\": \"Manufacturer\", \"DataType\": \"TEXT\", \"BuiltIn\": \"ALL_MODEL_MANUFACTURER\" } ], " +
+                    "\"Types\": [ { \"Name\": \"900x2100\", \"Values\": { \"Cost\": 1200.0, \"Manufacturer\": \"ACME\" } } ], \"Elements\": [ { \"Class\": \"Autodesk.Revit.DB.Family\", \"Id\": 1001, \"Category\": -2000023 } ] }");
                 var vm = new FamilyProcessVM(false) { FamilyPath = temp.Path };
+                vm.Settings.UseDescFromTypeProps = false;
                 foreach (var field in vm.Fields.AllFields)
                 {
                     field.SetToDefault();
-                    field.SetNone = field.FieldType != ColumnTypes.ReplacementCost;
+                    field.SetNone = field.FieldType is not (ColumnTypes.ReplacementCost or ColumnTypes.Manufacturer or ColumnTypes.Description);
                 }
 
                 Assert.Empty(CmdFamilySetup.SetupFamilies(new Autodesk.Revit.ApplicationServices.Application(), null, vm));
@@ -142,6 +144,9 @@ namespace BIT.Tests.COBieCommands
                 var setUp = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(temp.File("Single.rfa"));
                 var cost = setUp.FamilyManager.get_Parameter("COBie.Type.ReplacementCost");
                 Assert.Equal(1200, setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsDouble(cost));
+                // Without the description from the type properties, the description is the family and type name; the manufacturer stays the family's.
+                Assert.Equal("ACME", setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Manufacturer")));
+                Assert.Equal("Single_900x2100", setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Description")));
                 Assert.Equal(backupText, File.ReadAllText(temp.File("PreCOBie 2026_01_01 09_00/Single.rfa")));
                 Assert.Equal(2, Directory.GetDirectories(temp.Path).Length);
             }

@@ -224,18 +224,18 @@ namespace JALRANIX.BIT.COBie.Revit.API.Services.Implementation
                 case ColumnTypes.AssetType:
                     return ExportValueUtilities.GetExportCategory(typ, settings, famDoc);
                 case ColumnTypes.Manufacturer:
+                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER) is FamilyParameter manufacturer ? typ.AsString(manufacturer) : null;
+                case ColumnTypes.ModelNumber:
+                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL) is FamilyParameter model ? typ.AsString(model) : null;
+                case ColumnTypes.Description:
                     if (!settings.UseDescFromTypeProps)
                     {
                         return (documentName + "_" + typ.Name);
                     }
                     else
                     {
-                        return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER) is FamilyParameter manufacturer ? typ.AsString(manufacturer) : null;
+                        return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION) is FamilyParameter description ? typ.AsString(description) : null;
                     }
-                case ColumnTypes.ModelNumber:
-                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL) is FamilyParameter model ? typ.AsString(model) : null;
-                case ColumnTypes.WarrantyDuration:
-                    return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION) is FamilyParameter description ? typ.AsString(description) : null;
                 case ColumnTypes.ReplacementCost:
                     return famDoc.FamilyManager.get_Parameter(BuiltInParameter.ALL_MODEL_COST) is FamilyParameter cost ? typ.AsDouble(cost) : null;
                 default:

@@ -461,10 +461,11 @@ namespace JALRANIX.BIT.ClassificationManager.Core
                 throw new InvalidOperationException("Tried to reload when database was null");
             }
 
-            // If the load fails, the dialog is left with no system groups and the errors are
-            // discarded.
-            if (!LoadExcelFile(Database, out _))
+            // If the load fails, the errors are shown as the first load shows them, and the dialog is
+            // left with the groups that did load.
+            if (!LoadExcelFile(Database, out List<Exception> errors))
             {
+                SharedItems.NotifyService.ShowErrors((errors[0].InnerException is IOException) ? CMResources.Warning_LoadExcelError : CMResources.Warning_LoadExcelPartialError, errors);
                 return;
             }
 

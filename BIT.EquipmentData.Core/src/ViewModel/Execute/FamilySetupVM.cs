@@ -332,11 +332,10 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
             progressDialog.Show();
             progressDialog.UpdateProgress(0, EquipmentDataResources.Progress_LoadingConfig);
 
-            // CurrentConfig is set before the database check. A failed check therefore still
-            // leaves the new config in place, and the next attempt with the same path skips
-            // validation.
-            CurrentConfig = _configurationRepository.GetConfig(filePath);
-            string localDatabase = _localCacheService.GetLocalPathLocation(CurrentConfig.ClassificationDatabase);
+            // CurrentConfig is set only after the database check, so a failed check is made again
+            // on the next attempt with the same path.
+            EquipmentDataConfig config = _configurationRepository.GetConfig(filePath);
+            string localDatabase = _localCacheService.GetLocalPathLocation(config.ClassificationDatabase);
             // The database VM is used only for this check. Its name comes from the local cache
             // file and its date is the current time.
             var parameterLoaderCS = new ClassificationDatabaseVM(new ClassificationDatabase(Path.GetFileNameWithoutExtension(localDatabase), string.Empty, DateTime.Now, localDatabase, Trace.Source), _systemGroupExtractor, new SystemGrouper(), _localCacheService, _excelFileService, new NotifyService(), _downloadService, null);
@@ -350,6 +349,7 @@ namespace JALRANIX.BIT.EquipmentData.Core.ViewModel.Execute
                 throw new InvalidDataException(EquipmentDataResources.Error_GetSystemGroupsFailed);
             }
             
+            CurrentConfig = config;
             progressDialog.UpdateProgress(100, CommonResources.ProgressSteps_Complete);
             progressDialog.Close();
         }

@@ -142,11 +142,11 @@ namespace BIT.Tests.COBieCommands
                 Assert.Empty(CmdFamilySetup.SetupFamilies(new Autodesk.Revit.ApplicationServices.Application(), null, vm));
 
                 var setUp = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(temp.File("Single.rfa"));
-                var cost = setUp.FamilyManager.get_Parameter("COBie.Type.ReplacementCost");
-                Assert.Equal(1200, setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsDouble(cost));
+                var type = setUp.FamilyManager.Types.Cast<FamilyType>().Single();
+                Assert.Equal(1200, type.AsDouble(setUp.FamilyManager.get_Parameter("COBie.Type.ReplacementCost")));
                 // Without the description from the type properties, the description is the family and type name; the manufacturer stays the family's.
-                Assert.Equal("ACME", setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Manufacturer")));
-                Assert.Equal("Single_900x2100", setUp.FamilyManager.Types.Cast<FamilyType>().Single().AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Description")));
+                Assert.Equal("ACME", type.AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Manufacturer")));
+                Assert.Equal("Single_900x2100", type.AsString(setUp.FamilyManager.get_Parameter("COBie.Type.Description")));
                 Assert.Equal(backupText, File.ReadAllText(temp.File("PreCOBie 2026_01_01 09_00/Single.rfa")));
                 Assert.Equal(2, Directory.GetDirectories(temp.Path).Length);
             }

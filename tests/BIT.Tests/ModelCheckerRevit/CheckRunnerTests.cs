@@ -91,8 +91,8 @@ namespace BIT.Tests.ModelCheckerRevit
         }
 
         /// <summary>
-        /// An API property that is null on some elements, one that is blank or whitespace, duplicates that need the same point, and
-        /// each view's count of hidden elements.
+        /// An API property that is null on some elements, one that is blank or whitespace, duplicates
+        /// that need the same point, and each view's count of hidden elements.
         /// </summary>
         [Fact]
         public void HostPropertyDuplicateLocationsAndHiddenElementCountsFollowTheModel()
